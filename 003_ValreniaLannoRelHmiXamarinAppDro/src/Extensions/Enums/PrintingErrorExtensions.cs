@@ -1,0 +1,32 @@
+using Valrenia.LannoRel.HmiXamarinApp.Core.ViewModels.Dialogs.PrintingProcess;
+
+namespace Valrenia.LannoRel.HmiXamarinApp.Droid.Extensions.Enums
+{
+    public static class PrintingErrorExtensions
+    {
+        /// <summary>
+        /// These are compiled Android resource IDs, and they must change whenever the generated
+        /// resources change.
+        /// </summary>
+        private const int ErrorImageId = 2131165287;
+        private const int WarningImageId = 2131165606;
+
+        /// <summary>
+        /// Unlisted and future error values fall back to the error icon.
+        /// </summary>
+        public static int ToImageId(this EPrintingError error) => error switch
+        {
+            EPrintingError.InvalidMatfile => ErrorImageId,
+            EPrintingError.PrinterNotFound => ErrorImageId,
+            EPrintingError.NoOrInvalidLicense => WarningImageId,
+            EPrintingError.NotAllPermissionsFullFilled => WarningImageId,
+            EPrintingError.PreparationFailed => WarningImageId,
+            EPrintingError.NoValidConnectionFound => ErrorImageId,
+            EPrintingError.NoPowerSupply => ErrorImageId,
+            EPrintingError.InternetConnectionIsNeeded => WarningImageId,
+            EPrintingError.TimeoutForWaitingPrintingConfirmationIsExceeded => WarningImageId,
+            EPrintingError.PrintingInterrupted => WarningImageId,
+            _ => ErrorImageId,
+        };
+    }
+}

@@ -1,0 +1,26 @@
+#pragma warning disable 1591
+
+namespace Valrenia.LannoRel.HmiXamarinApp.Droid {
+    
+    
+    /// <summary>
+    ///  Aapt-Generated class. DO NOT EDIT! 
+    /// </summary>
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("Xamarin.Android.Build.Tasks", "13.2.2.120")]
+    public partial class Resource {
+        
+        /// <summary>
+        ///  Style resources 
+        /// </summary>
+        public partial class Style {
+            
+            static Style() {
+                global::Android.Runtime.ResourceIdManager.UpdateIdValues();
+            }
+            
+            private Style() {
+            }
+        }
+    }
+}
+#pragma warning restore 1591

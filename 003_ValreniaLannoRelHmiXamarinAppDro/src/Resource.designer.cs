@@ -1,0 +1,12 @@
+#pragma warning disable 1591
+
+namespace Valrenia.LannoRel.HmiXamarinApp.Droid {
+	
+	
+    [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Xamarin.Android.Build.Tasks", "13.2.2.120")]
+    public partial class Resource {
+        static Resource() {
+            global::Android.Runtime.ResourceIdManager.UpdateIdValues();
+        }
+    }
+}

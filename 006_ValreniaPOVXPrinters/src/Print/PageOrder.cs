@@ -1,0 +1,13 @@
+namespace Valrenia.POVX.Printers.Print
+{
+  /// <summary>
+  /// This class has no members.
+  /// </summary>
+  public class PageOrder
+  {
+    public PageOrder()
+    {
+
+    }
+  }
+}

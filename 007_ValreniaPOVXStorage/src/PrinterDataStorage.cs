@@ -1,0 +1,150 @@
+using Valrenia.POVX.Storage.Core;
+using Valrenia.POVX.Storage.Model;
+using Valrenia.POVX.Storage.Repositories;
+using System;
+using System.Linq;
+using System.Threading.Tasks;
+using Xamarin.Essentials;
+
+namespace Valrenia.POVX.Storage
+{
+    /// <summary>
+    /// Stores per-printer values as BinaryFormatter blobs keyed by printer uid, content id and the
+    /// value type's FullName.
+    /// </summary>
+    public class PrinterDataStorage
+    {
+        private IPrinterDataRepository<PrinterDataEntity> _printerDataRepository = null;
+
+        public PrinterDataStorage()
+        {
+            if (DeviceInfo.Platform == DevicePlatform.iOS)
+            {
+                _printerDataRepository = new PrinterDataRepositoryiOS();
+            }
+            else
+            {
+                _printerDataRepository = new PrinterDataRepository();
+            }
+            _printerDataRepository.Init();
+        }
+
+        /// <summary>
+        /// Upsert: if a row with the same key is found, it is overwritten with the new content and
+        /// a fresh UpdatedAt.
+        /// </summary>
+        public async Task<bool> AddDataToStorage<T>(string printerUid, string contentId, T data)
+        {
+            var entity = ConvertDataToDbEntity(printerUid, contentId, data);
+            // The lookup matches with Contains on each column, so a key that is a substring of
+            // another can match its row. FirstOrDefault then picks one of the matches.
+            var existEntity = (await _printerDataRepository.FindPrinterData(printerUid, contentId, typeof(T))).FirstOrDefault();
+            if(existEntity != null)
+            {
+                entity.Id = existEntity.Id;
+                entity.UpdatedAt = DateTime.UtcNow;
+            }
+            
+            var createOrUpdateResult = await _printerDataRepository.CreateOrUpdate(entity);
+
+            return createOrUpdateResult;
+        }
+
+        public async Task<TData> GetData<TData>(string printerUid, string contentId)
+        {
+            var result = (await _printerDataRepository
+                .FindPrinterData(printerUid, contentId, typeof(TData))).FirstOrDefault();
+            if(result != null)
+            {
+                return ConvertDbEntityToData<TData>(result);
+            }
+            // Returns null, or the zero value for value types, when no row matches.
+            return default(TData);
+        }
+
+        /// <summary>
+        /// Always returns true; the number of deleted rows is not checked.
+        /// </summary>
+        public bool RemoveData<T>(string printerUid, string contentId)
+        {
+            _printerDataRepository
+                .RemovePrinterData(printerUid, contentId, typeof(T));
+            return true;
+        }
+
+        /// <summary>
+        /// The repository's DropStorage already calls Init, so this second Init repeats a
+        /// CreateTable.
+        /// </summary>
+        public void Clear()
+        {
+            _printerDataRepository.DropStorage();
+            _printerDataRepository.Init();
+        }
+
+        public void RemoveForPrinter(string printerUid)
+        {
+            _printerDataRepository.RemovePrinterData(printerUid);
+        }
+
+        public void RemoveForPrinter(string printerUid, Type dataType)
+        {
+            _printerDataRepository.RemovePrinterData(printerUid, dataType);
+        }
+
+        #region data<->entity
+
+        private PrinterDataEntity ConvertDataToDbEntity<TData>(string printerUid, string contentId, TData data)
+        {
+            var entity = new PrinterDataEntity
+            {
+                ContentType = typeof(TData).FullName,
+                PrinterUid = printerUid,
+                ContentId = contentId
+            };
+            // T must be marked [Serializable], otherwise Serialize throws.
+            var bf = new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter();
+            using (var ms = new System.IO.MemoryStream())
+            {
+                bf.Serialize(ms, data);
+                entity.Content = ms.ToArray();
+            }
+            return entity;
+        }
+
+        private TData ConvertDbEntityToData<TData>(PrinterDataEntity printerData)
+        {
+            var bf = new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter();
+            // The binder accepts only the requested type's FullName, so a blob whose graph
+            // contains any other type throws SerializationException instead of loading.
+            bf.Binder = new ContentTypeBinder(typeof(TData));
+            TData result;
+            using (var ms = new System.IO.MemoryStream(printerData.Content))
+            {
+                result = (TData)bf.Deserialize(ms);
+            }
+            return result;
+        }
+
+        private sealed class ContentTypeBinder : System.Runtime.Serialization.SerializationBinder
+        {
+            private readonly Type _allowedType;
+
+            public ContentTypeBinder(Type allowedType)
+            {
+                _allowedType = allowedType;
+            }
+
+            /// <summary>
+            /// The assembly name is ignored; only the type name has to match.
+            /// </summary>
+            public override Type BindToType(string assemblyName, string typeName)
+            {
+                if (typeName == _allowedType.FullName)
+                    return _allowedType;
+                throw new System.Runtime.Serialization.SerializationException($"Unexpected type in stored content: {typeName}");
+            }
+        }
+        #endregion
+    }
+}

@@ -1,0 +1,79 @@
+using Valrenia.POVX.Logs;
+using Valrenia.POVX.Storage.Core;
+using Valrenia.POVX.Storage.DataProviders;
+using Valrenia.POVX.Storage.Model;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+
+namespace Valrenia.POVX.Storage.Repositories
+{
+    /// <summary>
+    /// The iOS connector table. Init and CreateOrUpdate open a short-lived connection per call
+    /// instead of using a shared session.
+    /// </summary>
+    class PrinterConnectorRepositoryiOS : SqliteNetDataprovideriOS<PrinterConnectorDataEntity>, IStorage<PrinterConnectorDataEntity>
+    {
+        public bool Init()
+        {
+            using (var connection = SqliteNetSession.BuildConnection())
+            {
+                connection.CreateTable<PrinterConnectorDataEntity>();
+            }
+            return true;
+        }
+        public void DropStorage()
+        {
+            ClearAll();
+            Init();
+        }
+
+        /// <summary>
+        /// Looking the row up first means a repeated Uid becomes an update instead of violating the
+        /// unique constraint.
+        /// </summary>
+        public async Task<bool> CreateOrUpdate(PrinterConnectorDataEntity data)
+        {
+            var printerData = await FindByUid(data.Uid);
+
+            bool result;
+            if (printerData == null)
+            {
+                result = await Insert(data);
+            }
+            else
+            {
+                data.Id = printerData.Id;
+                data.UpdatedAt = DateTime.UtcNow;
+                result = await Update(data);
+            }
+            return result;
+        }
+
+        public async Task<bool> Delete(PrinterConnectorDataEntity data)
+        {
+            var result = await Remove(data);
+            if (result)
+            {
+                PLog.V($"Removed printerConnectorData from storage: {data.ToString()}");
+            }
+            return result;
+        }
+
+        public async Task<IList<PrinterConnectorDataEntity>> AllAsync()
+        {
+            return await GetAllAsync();
+        }
+
+        public IList<PrinterConnectorDataEntity> All()
+        {
+            return GetAll();
+        }
+
+        public async Task<PrinterConnectorDataEntity> FindByUid(string uid)
+        {
+            return await FindOne(x => x.Uid == uid);
+        }
+    }
+}

@@ -1,0 +1,15 @@
+using System.ComponentModel;
+
+namespace Valrenia.POVX.Printers.Print
+{
+    public enum SplitLineEnum
+    {
+        /// <summary>
+        /// Stored by declaration order, like other enums; keep None last.
+        /// </summary>
+        [Description("Solid")] Solid,
+        [Description("Dashed")] Dashed,
+        [Description("Cut")] Cut,
+        [Description("None")] None
+    }
+}

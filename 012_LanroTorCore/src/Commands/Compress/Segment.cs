@@ -1,0 +1,5 @@
+using LanroTor.Core.Utils;
+
+namespace LanroTor.Core.Commands.Compress
+{
+}

@@ -1,0 +1,7 @@
+using LanroTor.POVX.Printers.Print;
+using Valrenia.POVX.EventManagement;
+using Valrenia.POVX.Logs;
+
+namespace LanroTor.Controller
+{
+}

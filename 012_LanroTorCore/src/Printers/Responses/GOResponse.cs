@@ -1,0 +1,11 @@
+namespace LanroTor.Core.Printers.Responses {
+    /// <summary>
+    /// Gets calibration values for opto coupler.
+    /// </summary>
+    public class GOResponse {
+        /// <summary>
+        /// Two raw ASCII characters, not parsed.
+        /// </summary>
+        public string OptocouplerCalibrationValue { get; set; }
+    }
+}

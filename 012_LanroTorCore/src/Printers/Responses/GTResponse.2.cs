@@ -1,0 +1,15 @@
+namespace LanroTor.Core.Printers.Responses
+{
+    /// <summary>
+    /// Holds the time reply as an integer, printed back inside "{GT;...|}".
+    /// </summary>
+    public class GTResponse
+    {
+        public int Time { get; set; }
+
+        public override string ToString()
+        {
+            return "{GT;" + Time.ToString() + "|}";
+        }
+    }
+}

@@ -1,0 +1,11 @@
+namespace LanroTor.Core.Printers.Responses {
+    /// <summary>
+    /// Has HLC1 & HLC2 values for machine calibration.
+    /// </summary>
+    public class HLResponse {
+        /// <summary>
+        /// Holds a sign and three digits, e.g. "+123".
+        /// </summary>
+        public string CalibrationValue { get; set; }
+    }
+}
