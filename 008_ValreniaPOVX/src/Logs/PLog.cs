@@ -35,15 +35,30 @@ namespace Valrenia.POVX.Logs
             Logger?.V(Tag, $"{GetCallingMethodFullName()}: {message}");
         }
 
-        public static void VMC(string message)
+        public static void VMC(string message = "")
         {
             // Depth 3 names the caller's caller, so the output reads as caller->method.
             Logger?.V(Tag, $"t({GetCurrentThreadId()})/{GetCallingMethodFullName(3)}->{GetCallingMethodFullName()}: {message}");
         }
 
-        public static void VTM(string message)
+        public static void VTM(string message = "")
         {
             Logger?.V(Tag, $"t({GetCurrentThreadId()})/{GetCallingMethodFullName()}: {message}");
+        }
+
+        public static void E(string message)
+        {
+            Logger?.V(Tag, $"E/{message}");
+        }
+
+        public static void W(string message)
+        {
+            Logger?.V(Tag, $"W/{message}");
+        }
+
+        public static void I(string message)
+        {
+            Logger?.V(Tag, $"I/{message}");
         }
 
         private static int GetCurrentThreadId()

@@ -19,7 +19,7 @@ namespace Valrenia.POVX.Printers
       * @param success The true - if this job has been completed successfully; the false - otherwise.
       * @param exception the exception thrown during job processing or null.
       */
-    void PrintOver(bool success, System.Exception exception);
+    void PrintOver(bool success, System.Exception exception = null);
 
     /**
       * A call to this method means that the job has been cancelled by the user.

@@ -9,6 +9,8 @@ namespace Valrenia.POVX.Printers
     Ble = 0,
     Wifi = 1,
     Usb = 2,
-    Btc = 3
+    Btc = 3,
+    LAZULI_CONNECTOR_BT = 4,
+    TCP = Btc
   }
 }

@@ -34,5 +34,24 @@ namespace Valrenia.POVX.Printers.Config
         /// Invalid is the last member and sits outside the real languages.
         /// </summary>
         [Description("Invalid")] Invalid,
+        [Description("Unknown")] Unknown,
+        [Description("Arabic")] Arabic,
+        [Description("Brazilian")] Brazilian,
+        [Description("Chinese (Hong Kong)")] ChineseHK,
+        [Description("Chinese (RTL)")] ChineseRTL,
+        [Description("Chinese (Simplified)")] ChineseSimplified,
+        [Description("Croatian")] Croatian,
+        [Description("German 2")] German2,
+        [Description("Hebrew")] Hebrew,
+        [Description("Indonesian")] Indonesian,
+        [Description("Japanese (Katakana)")] JapaneseKatakana,
+        [Description("Serbo-Croatian")] SerboCroatian,
+        [Description("Spanish (Iberian)")] SpanishIberian,
+        [Description("Spanish (Latin America)")] Spanish_LA,
+        [Description("Thai")] Thai,
+        [Description("Thirdded")] Thirdded,
+
+        INVALID = Invalid,
+        Slovenic = Slovenian,
     }
 }

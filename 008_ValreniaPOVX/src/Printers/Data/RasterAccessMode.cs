@@ -16,6 +16,10 @@ namespace Valrenia.POVX.Printers.Data
         /// <summary>
         /// Read column by column.
         /// </summary>
-        ByColumns
+        ByColumns,
+        /// <summary>
+        /// Read sequentially along X, then Y: row by row.
+        /// </summary>
+        SeqXY = ByRows
     }
 }

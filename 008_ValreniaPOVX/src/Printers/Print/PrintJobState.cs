@@ -24,6 +24,20 @@ namespace Valrenia.POVX.Printers.Print
         Completed,
         Error,
         Canceled,
-        Failed
+        Failed,
+
+        EMPTY = None,
+        Idle = None,
+        WAITING_PAGES = Created,
+        PROCESSING = Processing,
+        SENDING_WAITING = Processed,
+        WAITING_SPOOL = Ready,
+        ReadyToSend = Ready,
+        SENDING = Started,
+        Sending = Started,
+        COMPLETED = Completed,
+        Done = Completed,
+        ERROR = Error,
+        ERROR_CANCELED = Canceled
     }
 }

@@ -10,6 +10,17 @@ namespace Valrenia.POVX.Printers.Print
         [Description("Solid")] Solid,
         [Description("Dashed")] Dashed,
         [Description("Cut")] Cut,
-        [Description("None")] None
+        [Description("None")] None,
+        [Description("BarCode")] BarCode,
+        [Description("Slash")] Slash,
+        [Description("WhiteSpace")] WhiteSpace,
+
+        SolidLine = Solid,
+        SolideLine = Solid,
+        DottedLine = Dashed,
+        DotLine = Dashed,
+        CutLine = Cut,
+        Empty = None,
+        NoLine = None
     }
 }

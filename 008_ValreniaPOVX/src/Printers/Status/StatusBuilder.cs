@@ -121,7 +121,7 @@ public class StatusArrayBuilder : StatusNodeBuilder
   private event EventHandler<ArrayChangedEventArgs> ArrayUpdated;
   private readonly NodesArrayBuilder nodesArrayBuilder = new();
 
-  public StatusArrayBuilder(IPrinter printer, string mapId, bool? isNotifiable)
+  public StatusArrayBuilder(IPrinter printer, string mapId, bool? isNotifiable = null)
       : base(printer, mapId, isNotifiable) { }
 
   public void AddNode(StatusNodeBuilder subnode)
@@ -419,7 +419,7 @@ public class StatusMapBuilder : StatusNodeBuilder
   private event EventHandler<MapUpdatedEventArgs> MapUpdated;
   private readonly NodesMapBuilder nodeMapBuilder = new();
 
-  public StatusMapBuilder(IPrinter printer, string mapId, bool? isNotifiable)
+  public StatusMapBuilder(IPrinter printer, string mapId, bool? isNotifiable = null)
       : base(printer, mapId, isNotifiable) { }
 
   public void AddNode(string id, StatusNodeBuilder subnode)
@@ -645,6 +645,7 @@ public abstract class StatusNodeBuilder
   }
 
   public abstract IStatusNode Build(bool triggerUpdateEvents);
+  public IStatusNode Build() => Build(true);
   protected event EventHandler<NodeRemovedEventArgs> NodeRemoved;
   public virtual void TriggerUpdateEvents()
   {

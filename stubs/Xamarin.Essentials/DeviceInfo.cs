@@ -1,0 +1,39 @@
+// Stand-in for Xamarin.Essentials (the Android host's device API): the served package throws off-device.
+// Values come from the host's settings (environment variables), with an Android device as default.
+using System;
+
+namespace Xamarin.Essentials
+{
+    public readonly struct DevicePlatform : IEquatable<DevicePlatform>
+    {
+        private readonly string name;
+
+        private DevicePlatform(string name) => this.name = name;
+
+        public static DevicePlatform Android { get; } = new DevicePlatform("Android");
+        public static DevicePlatform iOS { get; } = new DevicePlatform("iOS");
+        public static DevicePlatform Unknown { get; } = new DevicePlatform("Unknown");
+
+        public static DevicePlatform Create(string name) => new DevicePlatform(name);
+
+        public bool Equals(DevicePlatform other) => string.Equals(name, other.name);
+        public override bool Equals(object obj) => obj is DevicePlatform other && Equals(other);
+        public override int GetHashCode() => name?.GetHashCode() ?? 0;
+        public override string ToString() => name ?? string.Empty;
+
+        public static bool operator ==(DevicePlatform left, DevicePlatform right) => left.Equals(right);
+        public static bool operator !=(DevicePlatform left, DevicePlatform right) => !left.Equals(right);
+    }
+
+    public static class DeviceInfo
+    {
+        internal static string Setting(string name, string fallback) =>
+            Environment.GetEnvironmentVariable(name) is { Length: > 0 } value ? value : fallback;
+
+        public static string Manufacturer => Setting("DEVICE_MANUFACTURER", "Host");
+        public static string Model => Setting("DEVICE_MODEL", "AndroidHost");
+        public static string Name => Setting("DEVICE_NAME", Environment.MachineName);
+        public static string VersionString => Setting("DEVICE_VERSION", "10");
+        public static DevicePlatform Platform => DevicePlatform.Create(Setting("DEVICE_PLATFORM", "Android"));
+    }
+}
