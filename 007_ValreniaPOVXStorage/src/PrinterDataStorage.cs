@@ -9,7 +9,7 @@ using Xamarin.Essentials;
 namespace Valrenia.POVX.Storage
 {
     /// <summary>
-    /// Stores per-printer values as BinaryFormatter blobs keyed by printer uid, content id and the
+    /// Stores per-printer values as JSON blobs keyed by printer uid, content id and the
     /// value type's FullName.
     /// </summary>
     public class PrinterDataStorage
@@ -102,31 +102,23 @@ namespace Valrenia.POVX.Storage
                 PrinterUid = printerUid,
                 ContentId = contentId
             };
-            // T must be marked [Serializable], otherwise Serialize throws.
-            var bf = new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter();
-            using (var ms = new System.IO.MemoryStream())
-            {
-                bf.Serialize(ms, data);
-                entity.Content = ms.ToArray();
-            }
+            var settings = new Newtonsoft.Json.JsonSerializerSettings { TypeNameHandling = Newtonsoft.Json.TypeNameHandling.Objects };
+            entity.Content = System.Text.Encoding.UTF8.GetBytes(Newtonsoft.Json.JsonConvert.SerializeObject(data, typeof(TData), settings));
             return entity;
         }
 
         private TData ConvertDbEntityToData<TData>(PrinterDataEntity printerData)
         {
-            var bf = new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter();
+            var settings = new Newtonsoft.Json.JsonSerializerSettings { TypeNameHandling = Newtonsoft.Json.TypeNameHandling.Objects };
             // The binder accepts only the requested type's FullName, so a blob whose graph
-            // contains any other type throws SerializationException instead of loading.
-            bf.Binder = new ContentTypeBinder(typeof(TData));
+            // contains any other type throws instead of loading.
+            settings.SerializationBinder = new ContentTypeBinder(typeof(TData));
             TData result;
-            using (var ms = new System.IO.MemoryStream(printerData.Content))
-            {
-                result = (TData)bf.Deserialize(ms);
-            }
+            result = Newtonsoft.Json.JsonConvert.DeserializeObject<TData>(System.Text.Encoding.UTF8.GetString(printerData.Content), settings);
             return result;
         }
 
-        private sealed class ContentTypeBinder : System.Runtime.Serialization.SerializationBinder
+        private sealed class ContentTypeBinder : Newtonsoft.Json.Serialization.DefaultSerializationBinder
         {
             private readonly Type _allowedType;
 

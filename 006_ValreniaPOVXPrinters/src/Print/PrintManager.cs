@@ -6,7 +6,6 @@ using System.Threading.Tasks;
 using Valrenia.POVX.Logs;
 using Valrenia.POVX.Printers.Connection;
 using Valrenia.POVX.Printers.Data;
-using Valrenia.POVX.Printers.Messages;
 using Valrenia.POVX.Printers.Print.Errors;
 
 namespace Valrenia.POVX.Printers.Print

@@ -1,7 +1,4 @@
-using Valrenia.POVX.Core;
-using Valrenia.POVX.Core.Network;
 using Valrenia.POVX.Printers;
-using Valrenia.POVX.Jobs;
 
 namespace Valrenia.POVX.Storage.Core
 {
