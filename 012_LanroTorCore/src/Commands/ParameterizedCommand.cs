@@ -2,7 +2,6 @@ using System.Threading.Tasks;
 using LanroTor.Core.Printers;
 using LanroTor.Core.Printers.Responses;
 using LanroTor.Core.Utils;
-using Valrenia.POVX.EventManagement;
 using Valrenia.POVX.Logs;
 
 namespace LanroTor.Core.Commands

@@ -5,7 +5,6 @@ using LanroTor.Core.Commands;
 using LanroTor.Core.Utils;
 using LanroTor.Core.Printers.Responses;
 using LanroTor.Core.Printers;
-using POVX.Common.ExtensionMethods;
 using Valrenia.POVX.Logs;
 using Valrenia.POVX.Printers.Config;
 

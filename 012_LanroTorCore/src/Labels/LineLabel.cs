@@ -6,7 +6,7 @@ using LanroTor.Core.Commands;
 namespace LanroTor.Core.Labels
 {
 	/// <summary>
-	/// Builds a separator strip. For BarCode this is a single XT command; otherwise it is bitmap
+	/// Builds a separator strip. For BarCode, CutLine and Slash this is a single XT command; otherwise it is bitmap
 	/// data that can also be merged onto a label.
 	/// </summary>
 	public class LineLabel : AbstractLabel, IMergeable
@@ -42,8 +42,8 @@ namespace LanroTor.Core.Labels
 
 		public override void ConstructLabel()
 		{
-			// For BarCode, _data is never set, so MergeLabelTo would throw on this type.
-			if (_lineEnum == SplitLineEnum.BarCode)
+			// For BarCode, CutLine and Slash, _data is never set, so MergeLabelTo would throw on these types.
+			if (_lineEnum == SplitLineEnum.BarCode || _lineEnum == SplitLineEnum.CutLine || _lineEnum == SplitLineEnum.Slash)
 			{
 				CommandQueue = new ConcurrentQueue<AbstractCommand>();
                 CommandQueue.Enqueue(new GeneralCommand("XT"));

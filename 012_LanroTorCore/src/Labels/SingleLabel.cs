@@ -53,7 +53,7 @@ namespace LanroTor.Core.Labels
 				int bufferLength = hArray[i] * (this.Width / 8);
 				// Chunks are taken in order, and each one starts at the offset where the previous
 				// one ended.
-				byte[] sgBuffer = DataTransferHelper.SubArray<byte>(this.Data, length, length + bufferLength);
+				byte[] sgBuffer = DataTransferHelper.SubArray(this.Data, length, length + bufferLength);
 				sgArray[i] = ParameterizedCommandBuilder.SGCommandBuilder(Xoffset, Yoffset, Width, hArray[i], sgBuffer);
 				length = length + bufferLength;
 			}

@@ -20,6 +20,7 @@ using LanroTor.Core.Labels;
 using LanroTor.Core.Printers.Responses;
 using LanroTor.Core.Utils;
 using LanroTor.POVX.Printers.Print;
+using PrintJob = Valrenia.POVX.Logs.Models.PrintJob;
 
 namespace LanroTor.Core.Printers
 {
@@ -108,7 +109,7 @@ namespace LanroTor.Core.Printers
                     FWDataPackage resHandShake = await fwClient.FWHandShakeAsync();
                     if (resHandShake != null)
                     {
-                        if (resHandShake.ucCMD == FWCmdType.FW_HANDSHAKE)
+                        if (resHandShake.ucCMD == FWCommandConstant.WO_CMD)
                         {
                             PLog.VT("FW: Handshake command success.");
                             if (FWUtils.CurrentMode(resHandShake) == PrinterMode.App)
@@ -588,11 +589,11 @@ namespace LanroTor.Core.Printers
                     throw new LanrotorException("Material Type is Invalid");
                 }
 
-                // forceDieCut overrides the detected type. ForceDiecut, like any non-Consecutive
+                // forceDieCut overrides the detected type. Diecut, like any non-Consecutive
                 // type, goes to the die-cut branch.
                 if (forceDieCut.HasValue)
                 {
-                    type = forceDieCut == true ? MaterialTypeEnum.ForceDiecut : MaterialTypeEnum.Consecutive;
+                    type = forceDieCut == true ? MaterialTypeEnum.Diecut : MaterialTypeEnum.Consecutive;
                 }
 
                 if (type == MaterialTypeEnum.Consecutive)
@@ -683,11 +684,11 @@ namespace LanroTor.Core.Printers
                 List<AbstractLabel> finalLabs = new List<AbstractLabel>();
                 List<Coordinate> coordinates =
                     ConstructCoordinateList(ref labelsSub, copy, splitLineSub, splitLine, cutBefore);
-                ParseCoordinates(ref finalLabs, ref labelsSub, coordinates, copy, cutBefore, lastCut, bitmaps[0],
-                    margin);
                 // This must be set before ParseCoordinates finishes, because HandleFirstLabel
                 // reads it.
                 Variables.LastCutAfter = lastCut;
+                ParseCoordinates(ref finalLabs, ref labelsSub, coordinates, copy, cutBefore, lastCut, bitmaps[0],
+                    margin);
                 await PrintConsecutiveLabelsAsync(ignoreLength, finalLabs.ToArray());
             }
         }

@@ -433,6 +433,8 @@ namespace LanroTor.Core.Printers
 
         }
 
+        public abstract bool SetNotify(string id, bool notify);
+
         public bool RequestUpdate(string id)
         {
             // This is fire and forget, so the method always returns true. Failures, including

@@ -1,5 +1,4 @@
 using LanroTor.POVX.Printers.Print;
-using Valrenia.POVX.EventManagement;
 using Valrenia.POVX.Logs;
 
 namespace LanroTor.Controller

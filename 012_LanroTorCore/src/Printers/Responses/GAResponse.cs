@@ -2,7 +2,7 @@ namespace LanroTor.Core.Printers.Responses {
     /// <summary>
     /// Has PC6? Data for ESC/VCT command GA. Calibration value for machine calibration.
     /// </summary>
-    public class GAResponse {
+    public partial class GAResponse {
         /// <summary>
         /// Stays null if the reply was never parsed.
         /// </summary>

@@ -5,10 +5,8 @@ namespace LanroTor.Core.Printers.Responses
     /// <summary>
     /// Holds the language reply; the enum prints by member name inside "{GL;...|}".
     /// </summary>
-    public class GLResponse
+    public partial class GLResponse
     {
-        public LanguageEnum Language { get; set; }
-
         public override string ToString()
         {
             return "{GL;" + Language.ToString() + "|}";

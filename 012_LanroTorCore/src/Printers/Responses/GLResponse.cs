@@ -4,7 +4,7 @@ namespace LanroTor.Core.Printers.Responses {
     /// <summary>
     /// Has language code for ESC/VCT command GL.
     /// </summary>
-    public class GLResponse {
+    public partial class GLResponse {
         /// <summary>
         /// INVALID marks an unknown code.
         /// </summary>

@@ -2,7 +2,7 @@ namespace LanroTor.Core.Printers.Responses {
     /// <summary>
     /// Gets calibration values for opto coupler.
     /// </summary>
-    public class GOResponse {
+    public partial class GOResponse {
         /// <summary>
         /// Two raw ASCII characters, not parsed.
         /// </summary>

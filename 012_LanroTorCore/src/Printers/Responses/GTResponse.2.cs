@@ -3,10 +3,8 @@ namespace LanroTor.Core.Printers.Responses
     /// <summary>
     /// Holds the time reply as an integer, printed back inside "{GT;...|}".
     /// </summary>
-    public class GTResponse
+    public partial class GTResponse
     {
-        public int Time { get; set; }
-
         public override string ToString()
         {
             return "{GT;" + Time.ToString() + "|}";

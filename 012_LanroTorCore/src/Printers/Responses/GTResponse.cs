@@ -2,7 +2,7 @@ namespace LanroTor.Core.Printers.Responses {
     /// <summary>
     /// Has cutting time data for ESC/VCT command GT.
     /// </summary>
-    public class GTResponse {
+    public partial class GTResponse {
         /// <summary>
         /// Parsed from four ASCII digits; -1 on failure.
         /// </summary>

@@ -2,7 +2,7 @@ namespace LanroTor.Core.Printers.Responses {
     /// <summary>
     /// Has HLC1 & HLC2 values for machine calibration.
     /// </summary>
-    public class HLResponse {
+    public partial class HLResponse {
         /// <summary>
         /// Holds a sign and three digits, e.g. "+123".
         /// </summary>

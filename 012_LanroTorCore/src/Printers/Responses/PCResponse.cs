@@ -2,7 +2,7 @@ namespace LanroTor.Core.Printers.Responses {
     /// <summary>
     /// Has year, month and day data for ESC/VCT command PC.
     /// </summary>
-    public class PCResponse {
+    public partial class PCResponse {
         public string Year { get; set; }
         public string Month { get; set; }
         public string Day { get; set; }

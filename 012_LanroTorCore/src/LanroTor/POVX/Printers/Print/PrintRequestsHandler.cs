@@ -88,7 +88,7 @@ namespace LanroTor.POVX.Printers.Print
                 foreach (var command in label.CommandQueue)
                 {
                     // Every command of a label is retagged with the current material type.
-                    command.SetLabelTypeUsed(isDieCut ? MaterialTypeEnum.Diecut:MaterialTypeEnum.Continue);
+                    command.SetLabelTypeUsed(isDieCut ? MaterialTypeEnum.Diecut:MaterialTypeEnum.Consecutive);
                     queue.Enqueue(command);
                 }
             }
