@@ -64,7 +64,7 @@ namespace Valrenia.POVX.Printers.Print
                 var g = colorRGB & 0xFF;
                 colorRGB >>= 8;
                 var r = colorRGB & 0xFF;
-                return b * 2126 + g * 7152 + r * 722 < lightnessThreshold;
+                return r * 2126 + g * 7152 + b * 722 < lightnessThreshold;
             }
 
             public override string ToString()
