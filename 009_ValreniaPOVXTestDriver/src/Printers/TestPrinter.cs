@@ -11,10 +11,10 @@ using Valrenia.POVX.Printers.Print;
 using Valrenia.POVX.Printers.Status;
 using Valrenia.POVX.Storage.Core;
 using Valrenia.POVX.TestDriver.Core.Printers.Storage;
-using Valrenia.POVX.TestDriver.Printers.Config;
 using Valrenia.POVX.TestDriver.Printers.Connection;
 using Valrenia.POVX.TestDriver.Printers.Print;
 using Valrenia.POVX.TestDriver.Printers.Status;
+using PrintJob = Valrenia.POVX.Logs.Models.PrintJob;
 
 namespace Valrenia.POVX.TestDriver.Printers
 {
@@ -22,7 +22,7 @@ namespace Valrenia.POVX.TestDriver.Printers
     /// Fakes a printer: connecting, printing, cutting and feeding only wait on timers or sleeps and
     /// update the busy count.
     /// </summary>
-    public class TestPrinter : IPrinter, IPov2Print, IPov2Commands, IPov2Configuration, IDebugPrinter
+    public class TestPrinter : IPrinter, IPov2Print, IPov2Commands, IPov2Configuration, IDebugPrinter, IStorablePrinter
     {
         private readonly TestPov2Status status;
         private readonly SynchronizationContext syncContext;
@@ -83,6 +83,8 @@ namespace Valrenia.POVX.TestDriver.Printers
 
 
         public IConnectionManager ConnectionManager { get; protected set; }
+
+        public object LocalConfig => null;
 
         public IPov2RemoteConfig RemoteConfig { get; }
 

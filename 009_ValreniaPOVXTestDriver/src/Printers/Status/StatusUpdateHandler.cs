@@ -2,7 +2,6 @@ using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Threading;
-using Connectivity.Utils.Interfaces.Logger;
 using Valrenia.POVX.Printers.Status;
 
 namespace Valrenia.POVX.TestDriver.Printers.Status
