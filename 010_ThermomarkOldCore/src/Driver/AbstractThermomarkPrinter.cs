@@ -47,9 +47,9 @@ namespace ThermomarkOld.Core.Driver
             Address = address;
             // Joined with "|", so "addr" and "THERMOMARK CARD" give "addr|THERMOMARK CARD".
             PrinterId = address + "|" + name;
-            // Model is picked by name prefix; a name matching neither prefix leaves Model null,
+            // Model is picked by name prefix; a name matching none of them leaves Model null,
             // and a null name throws here.
-            if (Name.StartsWith("THERMOMARK CARD"))
+            if (Name.StartsWith("THERMOMARK CARD") || Name.StartsWith("THERMOMARK PRIME"))
             {
                 Model = new ThermomarkCardPrinterModel();
             }
