@@ -812,7 +812,7 @@ namespace MaterialCatalog.Controllers
 
                     StringBuilder swtxtMaterial = new StringBuilder();
                     // Only existence matters below: a count above zero makes the entry available.
-                    swtxtMaterial.Append("SELECT count(*)");
+                    swtxtMaterial.Append("SELECT 1");
                     swtxtMaterial.Append(" FROM \"material\" ");
                     swtxtMaterial.Append(" WHERE ");
                     swtxtMaterial.Append(filtersWhereUnused);
@@ -1155,6 +1155,11 @@ namespace MaterialCatalog.Controllers
             {
                 { "$article", lannorelNumber ?? string.Empty },
             };
+
+            if (wizardColumns.Count == 0)
+            {
+                return new List<string>();
+            }
 
             StringBuilder sb = new StringBuilder(string.Empty, 1024);
             sb.Append("SELECT ");

@@ -39,8 +39,6 @@ namespace MaterialCatalog.Controllers
                         key = propertyKey
                     };
 
-                    // Each level gets the first row's key as its id, not its own row's key, so all
-                    // levels of one resistance share that id.
                     foreach (var entry in rows)
                     {
                         var levelRow = entry.Value;
@@ -52,7 +50,7 @@ namespace MaterialCatalog.Controllers
                         }
                         resistance.levels.Add(new Level
                         {
-                            id = resistanceId,
+                            id = entry.Key,
                             name = repo.GetTranslationForId(levelRow, "resistance_level_name__t9n"),
                             key = repo.GetValueKeyForId(levelRow, "resistance_level_name__t9n"),
                             description = repo.GetTranslationForId(levelRow, "resistance_level_description__t9n")

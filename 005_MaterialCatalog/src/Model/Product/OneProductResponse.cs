@@ -1,0 +1,8 @@
+namespace MaterialCatalog.Model.Product
+{
+    public class OneProductResponse
+    {
+        public Product data { get; set; }
+        public IncludesProduct included { get; set; }
+    }
+}
