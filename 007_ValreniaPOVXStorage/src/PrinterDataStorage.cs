@@ -36,8 +36,6 @@ namespace Valrenia.POVX.Storage
         public async Task<bool> AddDataToStorage<T>(string printerUid, string contentId, T data)
         {
             var entity = ConvertDataToDbEntity(printerUid, contentId, data);
-            // The lookup matches with Contains on each column, so a key that is a substring of
-            // another can match its row. FirstOrDefault then picks one of the matches.
             var existEntity = (await _printerDataRepository.FindPrinterData(printerUid, contentId, typeof(T))).FirstOrDefault();
             if(existEntity != null)
             {

@@ -3,7 +3,7 @@ using System;
 namespace Valrenia.POVX.Storage.Model
 {
     /// <summary>
-    /// Must stay [Serializable] because it is stored through BinaryFormatter.
+    /// Stored through PrinterDataStorage.
     /// </summary>
     [Serializable]
     public class PrinterSettings

@@ -67,18 +67,12 @@ namespace Valrenia.POVX.Storage.Repositories
             return await FindOne(x => x.Uid == uid);
         }
 
-        /// <summary>
-        /// Contains compiles to LIKE, which matches substrings, so uid "a1" also matches "a10".
-        /// </summary>
         public async Task<IList<PrinterDataEntity>> FindPrinterData(string printerUid, string contentId, Type dataType)
         {
-            return await FindAll(x => x.PrinterUid.Contains(printerUid) &&
-            x.ContentType.Contains(dataType.FullName) && x.ContentId.Contains(contentId));
+            return await FindAll(x => x.PrinterUid == printerUid &&
+            x.ContentType == dataType.FullName && x.ContentId == contentId);
         }
 
-        /// <summary>
-        /// These deletes use exact equality, unlike the Contains matching in FindPrinterData.
-        /// </summary>
         public bool RemovePrinterData(string printerUid)
         {
             _session.DbConnection.Execute($"delete from printers_data where printer_uid=?", new object[] { printerUid });

@@ -74,14 +74,10 @@ namespace Valrenia.POVX.Storage.Repositories
             return await FindOne(x => x.Uid == uid);
         }
 
-        /// <summary>
-        /// Contains matches substrings here too, so a lookup for one uid can return rows for a
-        /// longer uid that contains it.
-        /// </summary>
         public async Task<IList<PrinterDataEntity>> FindPrinterData(string printerUid, string contentId, Type dataType)
         {
-            return await FindAll(x => x.PrinterUid.Contains(printerUid) &&
-            x.ContentType.Contains(dataType.FullName) && x.ContentId.Contains(contentId));
+            return await FindAll(x => x.PrinterUid == printerUid &&
+            x.ContentType == dataType.FullName && x.ContentId == contentId);
         }
 
         public bool RemovePrinterData(string printerUid)

@@ -322,9 +322,7 @@ namespace Valrenia.POVX.TestDriver.Printers.Status
             SetNextUpdateValue(firmwareVersion.id, "105");
             SetNextUpdateValue<bool?>(isConnectable.id, true);
             currentConnections.SetValue(Array.AsReadOnly(new[] { "BLE" })).SetLastSyncTime(1557779999000);
-            // This is staged as int?, but battery updates are read as decimal?, so this value
-            // reaches OnBatteryUpdated as null and clears the low-battery notice.
-            SetNextUpdateValue<int?>(batteryPercentage.id, 99);
+            SetNextUpdateValue<decimal?>(batteryPercentage.id, 99);
             SetNextUpdateValue<bool?>(powerConnected.id, false);
             SetNextUpdateValue(batteryType.id, "LiBattery");
             SetNextUpdateValue(materialOrderNumber.id, "0803940");

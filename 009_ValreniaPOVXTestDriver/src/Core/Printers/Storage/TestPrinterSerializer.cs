@@ -25,9 +25,8 @@ namespace Valrenia.POVX.TestDriver.Core.Printers.Storage
 
         public PrinterConnectorDataWrapper Deserialize(PrinterConnectorDataEntity data)
         {
-            // Uid goes in as the address, so the restored PrinterId becomes "Uid|name" rather than
-            // the saved Uid.
-            var p = new TestPrinter(data.PrinterName, data.Uid, System.Threading.SynchronizationContext.Current);
+            // Uid is "address|name" (the PrinterId), so the address is the part before "|name".
+            var p = new TestPrinter(data.PrinterName, data.Uid.Substring(0, data.Uid.Length - data.PrinterName.Length - 1), System.Threading.SynchronizationContext.Current);
             var r = new PrinterConnectorDataWrapper(p, data.Uid);
 
             return r;
