@@ -1,4 +1,3 @@
-using System.Diagnostics;
 using MaterialCatalog.Public;
 
 namespace MaterialCatalog.Logger
