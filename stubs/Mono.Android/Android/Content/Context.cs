@@ -1,0 +1,76 @@
+// Stands in for Android.Content.Context/ContextWrapper of Mono.Android: system services and broadcast receivers.
+using System.Collections.Generic;
+using System.Linq;
+using Android.Bluetooth;
+
+namespace Android.Content
+{
+    public partial class Context : Java.Lang.Object
+    {
+        public const string BluetoothService = "bluetooth";
+
+        private static readonly Dictionary<string, object> systemServices = new Dictionary<string, object>();
+        private static readonly List<KeyValuePair<BroadcastReceiver, IntentFilter>> receivers =
+            new List<KeyValuePair<BroadcastReceiver, IntentFilter>>();
+
+        /// <summary>
+        /// Lets the host put a service behind a name; the Bluetooth manager is there from the start.
+        /// </summary>
+        public static void SetSystemService(string name, object service)
+        {
+            lock (systemServices)
+            {
+                systemServices[name] = service;
+            }
+        }
+
+        public virtual object GetSystemService(string name)
+        {
+            lock (systemServices)
+            {
+                if (!systemServices.ContainsKey(BluetoothService))
+                {
+                    systemServices[BluetoothService] = new BluetoothManager();
+                }
+                return systemServices.TryGetValue(name, out var service) ? service : null;
+            }
+        }
+
+        public virtual Intent RegisterReceiver(BroadcastReceiver receiver, IntentFilter filter)
+        {
+            lock (receivers)
+            {
+                receivers.Add(new KeyValuePair<BroadcastReceiver, IntentFilter>(receiver, filter));
+            }
+            return null;
+        }
+
+        public virtual void UnregisterReceiver(BroadcastReceiver receiver)
+        {
+            lock (receivers)
+            {
+                receivers.RemoveAll(r => r.Key == receiver);
+            }
+        }
+
+        /// <summary>
+        /// Delivers the intent to every registered receiver whose filter holds its action.
+        /// </summary>
+        public virtual void SendBroadcast(Intent intent)
+        {
+            List<BroadcastReceiver> targets;
+            lock (receivers)
+            {
+                targets = receivers.Where(r => r.Value.HasAction(intent.Action)).Select(r => r.Key).ToList();
+            }
+            foreach (var receiver in targets)
+            {
+                receiver.OnReceive(this, intent);
+            }
+        }
+    }
+
+    public partial class ContextWrapper : Context
+    {
+    }
+}

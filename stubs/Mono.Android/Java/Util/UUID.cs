@@ -1,0 +1,35 @@
+// Stands in for Java.Util.UUID of Mono.Android.
+using System;
+
+namespace Java.Util
+{
+    public sealed partial class UUID : Java.Lang.Object
+    {
+        private readonly Guid value;
+
+        private UUID(Guid value)
+        {
+            this.value = value;
+        }
+
+        public static UUID FromString(string name)
+        {
+            return new UUID(Guid.Parse(name));
+        }
+
+        public override bool Equals(object obj)
+        {
+            return obj is UUID other && other.value == value;
+        }
+
+        public override int GetHashCode()
+        {
+            return value.GetHashCode();
+        }
+
+        public override string ToString()
+        {
+            return value.ToString("D");
+        }
+    }
+}
