@@ -3,7 +3,6 @@ using Connectivity.Droid.Discovery;
 using LanroTor.Core.Utils;
 using LanroTor.Droid.Printers;
 
-using Valrenia.POVX.Ble;
 using Valrenia.POVX.Discovery;
 using Valrenia.POVX.Printers;
 using Valrenia.POVX.Printers.Print;

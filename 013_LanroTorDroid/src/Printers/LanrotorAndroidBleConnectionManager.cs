@@ -3,7 +3,6 @@ using System.Threading.Tasks;
 using Android.Bluetooth;
 using Valrenia.POVX.Logs;
 using Valrenia.POVX.Printers.Connection;
-using Valrenia.POVX.Printers.Managers;
 using LanroTor.Core.Commands;
 using LanroTor.Core.Printers;
 using LanroTor.Core.Printers.BleAd;
@@ -96,6 +95,32 @@ namespace LanroTor.Droid.Printers
             // A null response means the wait timed out or the link dropped, so any reply at all
             // counts as a successful handshake.
             return (await new ParameterizedCommand("WO", new WOParameterData(0, 2), true).ExecuteAsync(_connModule)) != null;
+        }
+
+        /// <summary>
+        /// Mirrors the module's state. Listeners hear only a change of connected or can-send-data;
+        /// a link that goes down hands over to AutoReconnect, which acts only while reconnecting
+        /// is allowed.
+        /// </summary>
+        private void OnConnectionStatusChanged(object sender, ConnectedEventArgs e)
+        {
+            PLog.VTM(e.ToString());
+            IsConnected = e.IsConnected;
+            CanSendData = e.CanSendData;
+            lastConnectionError = e.Error;
+
+            bool wasConnected = _prevConnectionState;
+            if (wasConnected != e.IsConnected || _prevSendDataState != e.CanSendData)
+            {
+                _prevConnectionState = e.IsConnected;
+                _prevSendDataState = e.CanSendData;
+                ChangedConnectionState?.Invoke(this, new ChangedConnectionStateEventArgs(e.IsConnected, e.CanSendData));
+
+                if (wasConnected && !e.IsConnected)
+                {
+                    Task.Run(() => AutoReconnect(e.Error != null));
+                }
+            }
         }
 
         private void OnBusyStatusChanged(object sender, EventArgs args)

@@ -306,6 +306,15 @@ namespace Valrenia.POVX.Printers.Connection
         {
         }
 
+        /// <summary>
+        /// Runs the reconnect attempts on a worker thread: the error budget after a connection
+        /// error, otherwise the normal attempt count.
+        /// </summary>
+        protected Task StartAutoReconnectThreadAsync(ConnectionError error)
+        {
+            return Task.Run(() => ReconnectUseAttempts(error != null ? ErrorReconnectAttempts : AttemptsConnectionCount));
+        }
+
         #endregion
 
         protected bool HasRecentBroadcastFromPrinter => lastSuccessfulBroadcastTime != null
