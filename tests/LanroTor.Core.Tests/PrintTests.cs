@@ -1,7 +1,9 @@
 using System.Collections.Concurrent;
 using LanroTor.Core.Commands;
+using LanroTor.Core.Commands.Compress;
 using LanroTor.Core.Labels;
 using LanroTor.Core.Utils;
+using Valrenia.POVX.Printers.Data;
 using Valrenia.POVX.Printers.Print;
 using Valrenia.POVX.Printers.Print.Errors;
 using Xunit;
@@ -97,6 +99,28 @@ namespace LanroTor.Core.Tests
             }
         }
 
+        [Fact]
+        public async Task PrintManagerJob_CutDividerBecomesXtOneCutDistanceOn()
+        {
+            var module = new SimModule();
+            var manager = new SimPrinter(module).GetPrintManager();
+            var id = PrintJobID.NewId();
+            var done = new TaskCompletionSource<bool>(TaskCreationOptions.RunContinuationsAsynchronously);
+            manager.QueueStatusChanged += (s, e) =>
+            {
+                if (module.Names.Any() && manager.GetJobStatus(id) == null)
+                    done.TrySetResult(true);
+            };
+
+            manager.InitPrintJob(id, PrintConfig.New().SetPagesCount(2, SplitLineEnum.Cut).Build());
+            manager.AddRasterPage(id, 0, PatternImageSource.TopBottomEdges(192, 64));
+            manager.AddRasterPage(id, 1, PatternImageSource.TopBottomEdges(192, 64));
+
+            Assert.Same(done.Task, await Task.WhenAny(done.Task, Task.Delay(10000)));
+            var sent = module.Sent.Select(c => c.Name == "SG" ? "SG:" + System.Text.Encoding.ASCII.GetString(c.Data, 19, 4) : c.Name);
+            Assert.Equal(new[] { "WO", "SG:0064", "WO", "SG:0060", "XT", "SG:0004", "WO" }, sent);
+        }
+
         [Theory]
         [InlineData(0x00, 2, 0, 0x02, false, null, 3)]
         [InlineData(0x00, 6, 0, 0x02, false, "BadConnection", 6)]
@@ -145,6 +169,13 @@ namespace LanroTor.Core.Tests
 
         private static AbstractCommand Sg(int w, int h) => ParameterizedCommandBuilder.SGCommandBuilder(0, 0, w, h, new byte[w / 8 * h]);
 
+        [Theory]
+        [InlineData("00000000000000000000000000000000000000000000000000", "AA557F49")]
+        [InlineData("FFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFC000000000000", "AA55FF9732")]
+        public void Rle_LongRunsTakeTwoBytes(string column, string expected)
+        {
+            Assert.Equal(expected, Convert.ToHexString(new RLECompressor(200, 1, Convert.FromHexString(column)).Compress()));
+        }
         [Theory]
         [InlineData(0xE6, 0xE6, 0xE6, false)]
         [InlineData(0xE5, 0xE5, 0xE5, true)]
