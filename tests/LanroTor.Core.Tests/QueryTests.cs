@@ -3,6 +3,7 @@ using System.Text;
 using LanroTor.Core.Printers;
 using LanroTor.Core.Printers.Responses;
 using LanroTor.Core.Utils;
+using Valrenia.POVX.Printers.Status;
 using Xunit;
 
 namespace LanroTor.Core.Tests
@@ -124,6 +125,21 @@ namespace LanroTor.Core.Tests
 
             await Assert.ThrowsAsync<LanrotorException>(() => new SimPrinter(module).FeedPaperAsync(10000));
             Assert.Empty(module.Sent);
+        }
+    
+        [Fact]
+        public async Task StatusRequestUpdate_StoresPaperWidthFromDs()
+        {
+            var module = new SimModule();
+            IStatus status = new SimPrinter(module).GetStatus();
+            var published = new TaskCompletionSource<object>(TaskCreationOptions.RunContinuationsAsynchronously);
+            status.Root.MapUpdated += (s, e) => published.TrySetResult(null);
+
+            Assert.True(status.RequestUpdate("materials.povx_material.paper_width"));
+
+            Assert.Same(published.Task, await Task.WhenAny(published.Task, Task.Delay(5000)));
+            var material = (IStatusMap)((IStatusArray)status.Root.Items["materials"]).Items[0];
+            Assert.Equal(12f, ((IStatusField)material.Items["paper_width"]).Value.Value);
         }
     }
 }

@@ -604,8 +604,8 @@ namespace LanroTor.Core.Printers
                     break;
 
                 case IdMaterials + "." + IdPovxMaterial + "." + IdPaperWidth:
-                    float width = await Printer.GetPaperWidthAsync();
-                    width = await RequestAndUpdateAsync<float>(width, -1, tryRequestTimes, leafNode, "PaperWidth", Printer.GetPaperWidthAsync);
+                    float? width = await Printer.GetPaperWidthAsync();
+                    width = await RequestAndUpdateAsync<float?>(width, -1, tryRequestTimes, leafNode, "PaperWidth", async () => await Printer.GetPaperWidthAsync());
 
                     PLog.I("Request Paper Width of " + Printer.Name + "," + Printer.Address + " is " + width.ToString());
                     break;
