@@ -39,7 +39,7 @@ namespace AndroidHost.Radio
 
         public bool Advertising { get; set; } = true;
 
-        public bool Connectable { get; set; } = true;
+        public virtual bool Connectable { get; set; } = true;
 
         public int Rssi { get; set; } = -60;
 

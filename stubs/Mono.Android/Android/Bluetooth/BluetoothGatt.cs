@@ -218,23 +218,23 @@ namespace Android.Bluetooth
 
         internal void OnNotification(GattLink from, UUID characteristicUuid, byte[] value)
         {
-            Post(() =>
+            BluetoothGattCharacteristic characteristic;
+            lock (sync)
             {
-                BluetoothGattCharacteristic characteristic;
-                lock (sync)
+                if (link != from || !notifying.Contains(characteristicUuid))
                 {
-                    if (link != from || !notifying.Contains(characteristicUuid))
-                    {
-                        return;
-                    }
-                    characteristic = services.SelectMany(s => s.Characteristics).FirstOrDefault(c => c.Uuid.Equals(characteristicUuid));
+                    return;
                 }
-                if (characteristic != null)
+                characteristic = services.SelectMany(s => s.Characteristics).FirstOrDefault(c => c.Uuid.Equals(characteristicUuid));
+            }
+            if (characteristic != null)
+            {
+                Post(() =>
                 {
                     characteristic.SetValue(value);
                     callback.OnCharacteristicChanged(this, characteristic);
-                }
-            });
+                });
+            }
         }
 
         /// <summary>
