@@ -42,7 +42,7 @@ namespace Valrenia.POVX.Printers.Tests
         [Fact]
         public async Task EditorReadsWritesAndRereadsTestPrinterConfig()
         {
-            var config = new TestPrinter("TestPrinter C1", "C1:00:00:01", new SynchronizationContext()).RemoteConfig;
+            var config = new TestPrinter("TestPrinter C1", "C1:00:00:01").RemoteConfig;
 
             await Sync(config, config.RequestUpdate, () => config.HasUpdatedConfig);
             var editor = config.Editor;

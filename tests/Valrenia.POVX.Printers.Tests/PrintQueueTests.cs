@@ -37,7 +37,7 @@ namespace Valrenia.POVX.Printers.Tests
         [Fact]
         public async Task TwoPageJobCompletesThenCancelRepeatAndClear()
         {
-            var manager = new TestPrinter("TestPrinter Q1", "Q1:00:00:01", new SynchronizationContext()).GetPrintManager();
+            var manager = new TestPrinter("TestPrinter Q1", "Q1:00:00:01").GetPrintManager();
             var first = PrintJobID.NewId();
             var states = new ConcurrentQueue<PrintJobState>();
             manager.QueueStatusChanged += (s, e) =>

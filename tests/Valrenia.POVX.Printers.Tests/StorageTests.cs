@@ -18,7 +18,7 @@ namespace Valrenia.POVX.Printers.Tests
             Assert.StartsWith(Path.GetTempPath(), SqliteNetSession.Instance().DatabaseFilePath);
             new PrinterManager().ClearPrinters(true);
 
-            var discovered = new TestPrinter("TestPrinter A1", "A1:00:00:01", new SynchronizationContext());
+            var discovered = new TestPrinter("TestPrinter A1", "A1:00:00:01");
             new PrinterManager().OnPrinterDiscovered(discovered);
 
             // A new manager (the next app start) restores the printer under its stored id.

@@ -32,7 +32,7 @@ namespace Valrenia.POVX.Printers.Tests
         [Fact]
         public async Task DummyResultBecomesTestPrinterWithStatusValues()
         {
-            var context = new SynchronizationContext();
+            var context = new MainThreadContext();
             var discovery = new AppDiscoveryManager();
             var dummy = new SimulatedDummyDiscovery(discovery, context);
             discovery.AddDiscoveryMethod(dummy);
@@ -68,7 +68,7 @@ namespace Valrenia.POVX.Printers.Tests
         [InlineData("throw_PrintCanceled", "PrintCanceled", PrintJobState.ERROR_CANCELED)]
         public async Task PageMetadataSimulatesPrinterError(string metadata, string errorId, PrintJobState state)
         {
-            var manager = new TestPrinter("TestPrinter E1", "E1:00:00:01", new SynchronizationContext()).GetPrintManager();
+            var manager = new TestPrinter("TestPrinter E1", "E1:00:00:01").GetPrintManager();
             var id = PrintJobID.NewId();
             var failed = PrintQueueTests.Next(manager, q => q.Queue.Any(j => j.ErrorState != null));
 

@@ -1,7 +1,9 @@
 using System;
+using System.Collections.Concurrent;
 using System.Diagnostics;
 using System.IO;
 using System.Runtime.CompilerServices;
+using System.Threading;
 using System.Threading.Tasks;
 using Xunit;
 
@@ -33,5 +35,21 @@ namespace Valrenia.POVX.Printers.Tests
                 await Task.Delay(25);
             }
         }
+    }
+
+    /// <summary>
+    /// Stands in for the app's main thread context (Application.SynchronizationContext): one thread
+    /// runs the posted work in order.
+    /// </summary>
+    internal sealed class MainThreadContext : SynchronizationContext
+    {
+        private readonly BlockingCollection<(SendOrPostCallback, object)> work = new BlockingCollection<(SendOrPostCallback, object)>();
+
+        public MainThreadContext()
+        {
+            new Thread(() => { foreach (var (callback, state) in work.GetConsumingEnumerable()) callback(state); }) { IsBackground = true }.Start();
+        }
+
+        public override void Post(SendOrPostCallback d, object state) => work.Add((d, state));
     }
 }
