@@ -13,6 +13,7 @@ using AndroidHost.Radio;
 using Connectivity.Droid.Discovery;
 using LanroTor.Droid.Printers;
 using LanroTorPrinterDevice;
+using Valrenia.POVX.Printers.Connection;
 using Valrenia.POVX.Printers.Status;
 using Xunit;
 
@@ -49,10 +50,13 @@ namespace LanroTor.Droid.Tests
             return new LanrotorAndroidBlePrinter(new LanrotorAndroidBleModule(device.Address));
         }
 
-        /// <summary>Connects through the printer's connection manager and waits until data can be sent and the handshake went out.</summary>
+        /// <summary>
+        /// Asks the printer's connection manager for the link as the app's users do (a token held
+        /// for the test) and waits until data can be sent and the handshake went out.
+        /// </summary>
         public static async Task Connect(LanrotorAndroidBlePrinter printer, LanroTorPrinterDevice.LanroTorPrinterDevice device)
         {
-            printer.ConnectionManager.Connect();
+            printer.ConnectionManager.RequestConnection(new GuidConnectionToken(printer));
             await Until(() => printer.ConnectionManager.CanSendData && device.Frames.Any(f => f.Name == "WO"), "connection and handshake");
         }
 

@@ -62,9 +62,10 @@ namespace LanroTor.Droid.Printers
             // running command does nothing.
             if (!IsConnected && !IsBusy)
             {
-                // The callback is replaced on each connect, so only the most recent handler runs
-                // the handshake once notifications are enabled.
-                _connModule.ConnectedCallback = (sender, e) =>
+                // A callback already set, such as the printer's own connect with its firmware
+                // handshake, is kept, so one handler runs the handshake once notifications are
+                // enabled.
+                _connModule.ConnectedCallback ??= (sender, e) =>
                 {
                     // The handshake runs on a pool thread because the callback is invoked from the
                     // notification timer thread and must not block it.

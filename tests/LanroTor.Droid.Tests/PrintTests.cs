@@ -1,0 +1,81 @@
+using System.IO;
+using System.Linq;
+using System.Threading.Tasks;
+using Android.Graphics;
+using LanroTor.Droid.Labels;
+using LanroTorPrinterDevice;
+using Valrenia.POVX.Printers.Data;
+using Valrenia.POVX.Printers.Print;
+using Xunit;
+
+namespace LanroTor.Droid.Tests
+{
+    public class PrintTests
+    {
+        /// <summary>A label page as the app gets it: a PNG decoded into an Android bitmap, white with a black bar.</summary>
+        private static LanrotorAndroidBitmap Label(int width, int height, int barFrom, int barTo)
+        {
+            var page = Bitmap.CreateBitmap(width, height, Bitmap.Config.Argb8888);
+            new Canvas(page).DrawColor(Color.White);
+            for (int x = barFrom; x < barTo; x++)
+                for (int y = 8; y < height - 8; y++)
+                    page.SetPixel(x, y, new Color(unchecked((int)0xFF000000)));
+            using var png = new MemoryStream();
+            page.Compress(Bitmap.CompressFormat.Png, 100, png);
+            return new LanrotorAndroidBitmap(BitmapFactory.DecodeByteArray(png.ToArray(), 0, (int)png.Length));
+        }
+
+        /// <summary>Each SG the device took checks out and carries the serial following the last XT or WO.</summary>
+        private static void AssertSerialsInOrder(ReceivedFrame[] frames)
+        {
+            byte expected = 0;
+            foreach (var frame in frames)
+            {
+                if (frame.Name == "XT" || frame.Name == "WO") expected = 0;
+                if (frame.Name != "SG") continue;
+                Assert.True(frame.Valid, "checksum and data of SG " + frame.Serial);
+                Assert.Equal(++expected, frame.Serial);
+            }
+        }
+
+        [Fact]
+        public async Task TwoLabelsWithCut_ReachThePrinterAsCheckedSgFrames_ThroughPrintAndThroughPrintManager()
+        {
+            var device = Host.Printer();
+            var printer = Host.AppPrinter(device);
+            await Host.Connect(printer, device);
+
+            var labels = new[] { Label(200, 64, 20, 60), Label(160, 64, 100, 130) };
+            await printer.Print(labels.Cast<AbstractBitmap>().ToArray(), 0, 0, 2f, SplitLineEnum.CutLine, 1,
+                SplitLineEnum.CutLine, false, false, false, true, null, false);
+
+            var frames = device.Frames.SkipWhile(f => f.Name != "DB").ToArray();
+            Assert.Equal(new[] { "DB", "WO", "DT", "DS", "DS", "SG" }, frames.Take(6).Select(f => f.Name));
+            AssertSerialsInOrder(frames);
+            Assert.Equal(2, device.Cuts);
+            Assert.Equal("XT", frames.Last().Name);
+            // Every black dot of both labels was printed, nothing else.
+            Assert.Equal((40 + 30) * 48, frames.Sum(f => f.DarkDots));
+
+            var manager = printer.GetPrintManager();
+            int before = device.Frames.Count;
+            var id = PrintJobID.NewId();
+            var done = new TaskCompletionSource<bool>(TaskCreationOptions.RunContinuationsAsynchronously);
+            manager.QueueStatusChanged += (s, e) =>
+            {
+                if (device.Frames.Count > before && manager.GetJobStatus(id) == null) done.TrySetResult(true);
+            };
+            manager.InitPrintJob(id, PrintConfig.New().SetPagesCount(2, SplitLineEnum.Cut).Build());
+            manager.AddRasterPage(id, 0, new PatternImageSource(192, 64, (x, y) => x < 16 ? unchecked((int)0xFF000000) : -1));
+            manager.AddRasterPage(id, 1, new PatternImageSource(192, 64, (x, y) => x < 16 ? unchecked((int)0xFF000000) : -1));
+            Assert.Same(done.Task, await Task.WhenAny(done.Task, Task.Delay(20000)));
+
+            frames = device.Frames.Skip(before).ToArray();
+            AssertSerialsInOrder(frames);
+            Assert.Equal(3, device.Cuts);
+            Assert.Equal(2 * 16 * 64, frames.Sum(f => f.DarkDots));
+            printer.ConnectionManager.Disconnect(false);
+            AndroidHost.Radio.SimulatedRadio.Unregister(device);
+        }
+    }
+}
