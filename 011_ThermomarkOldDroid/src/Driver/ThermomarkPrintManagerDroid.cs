@@ -85,7 +85,7 @@ namespace ThermomarkOld.Droid.Driver
         /// <param name="dstPath"></param>
         private void WriteBitmapToFile(Bitmap bmp, string dstPath)
         {
-            using var fileStream = new FileStream(dstPath, FileMode.OpenOrCreate, FileAccess.Write);
+            using var fileStream = new FileStream(dstPath, FileMode.Create, FileAccess.Write);
             try
             {
                 AndroidBitmapInfo info = bmp.GetBitmapInfo();
@@ -163,7 +163,7 @@ namespace ThermomarkOld.Droid.Driver
         /// <param name="dstPath"></param>
         private void WriteBitmapToFile1Bit(Bitmap bmp, string dstPath)
         {
-            using var fileStream = new FileStream(dstPath, FileMode.OpenOrCreate, FileAccess.Write);
+            using var fileStream = new FileStream(dstPath, FileMode.Create, FileAccess.Write);
             try
             {
                 AndroidBitmapInfo info = bmp.GetBitmapInfo();
