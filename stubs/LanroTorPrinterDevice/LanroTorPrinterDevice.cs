@@ -101,6 +101,11 @@ namespace LanroTorPrinterDevice
         public int TestPrints { get; private set; }
 
         /// <summary>
+        /// Fault setting: frames with these names are taken in but their answers are lost.
+        /// </summary>
+        public HashSet<string> LostReplies { get; } = new HashSet<string>();
+
+        /// <summary>
         /// Fault setting: the next this many firmware data packages are answered with "repeat".
         /// </summary>
         public int RefusePackages { get; set; }
@@ -211,7 +216,7 @@ namespace LanroTorPrinterDevice
                     frames.Add(frame);
                 }
                 FrameReceived?.Invoke(this, frame);
-                if (reply != null)
+                if (reply != null && !LostReplies.Contains(frame.Name))
                 {
                     link.Notify(NotifyUuid, reply);
                 }

@@ -77,5 +77,23 @@ namespace LanroTor.Droid.Tests
             printer.ConnectionManager.Disconnect(false);
             AndroidHost.Radio.SimulatedRadio.Unregister(device);
         }
+        [Fact]
+        public async Task SgAnswersLost_PrintGivesUpAfterFiveResends()
+        {
+            var device = Host.Printer();
+            device.DieCut = true;
+            var printer = Host.AppPrinter(device);
+            await Host.Connect(printer, device);
+            device.LostReplies.Add("SG");
+
+            var print = printer.Print(new AbstractBitmap[] { Label(60, 64, 10, 20) }, 0, 0, 0f, SplitLineEnum.None, 1,
+                SplitLineEnum.None, false, false, false, false, null, false);
+            Assert.Same(print, await Task.WhenAny(print, Task.Delay(30000)));
+            var error = await Assert.ThrowsAsync<Valrenia.POVX.Printers.Print.Errors.PrintException>(() => print);
+            Assert.Equal("BadConnection", error.ErrorId);
+            Assert.Equal(new byte[] { 1, 1, 1, 1, 1, 1 }, device.Frames.Where(f => f.Name == "SG").Select(f => f.Serial));
+            printer.ConnectionManager.Disconnect(false);
+            AndroidHost.Radio.SimulatedRadio.Unregister(device);
+        }
     }
 }

@@ -355,9 +355,9 @@ namespace LanroTor.Core.Commands
                                                     dsResponse = dsResponse2;
                                                     break;
                                                 }
-                                                repeat++;
                                                 dsResponse2 = null;
                                             }
+                                            repeat++;
                                             resp = null;
                                         }
                                         if (repeat == 5)
