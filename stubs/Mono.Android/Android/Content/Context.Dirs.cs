@@ -9,7 +9,7 @@ namespace Android.Content
         /// <summary>
         /// The app's data folder on the host: ANDROID_HOST_DATA if set, else one in the temp folder.
         /// </summary>
-        public static string HostDataDir =>
+        private static string HostDataDir =>
             Environment.GetEnvironmentVariable("ANDROID_HOST_DATA") is { Length: > 0 } dir
                 ? dir
                 : System.IO.Path.Combine(System.IO.Path.GetTempPath(), "android-host-data");
