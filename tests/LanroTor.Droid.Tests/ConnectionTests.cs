@@ -48,5 +48,23 @@ namespace LanroTor.Droid.Tests
             lock (states) Assert.Equal(new[] { true, false }, states.Skip(states.Count - 2));
             AndroidHost.Radio.SimulatedRadio.Unregister(device);
         }
+            [Fact]
+        public async Task LinkDroppedByThePrinter_ComesBackWhileTheLinkIsHeld()
+        {
+            var device = Host.Printer();
+            var printer = Host.AppPrinter(device);
+            var states = new List<bool>();
+            printer.ConnectionManager.ChangedConnectionState += (s, e) => { lock (states) states.Add(e.IsConnected && e.CanSendData); };
+            await Host.Connect(printer, device);
+            var firstLink = device.Links.Single();
+
+            device.DropLinks();
+            await Host.Until(() => device.Links.Count == 1 && device.Links[0] != firstLink && printer.ConnectionManager.CanSendData, "the reconnection");
+            // Ready, down, ready again (each link reports connected before it can send).
+            lock (states) Assert.Equal(new[] { false, true, false, true }, states.Where((v, i) => i == 0 || v != states[i - 1]));
+            Assert.Equal("TMGO01", await printer.GetModelNameAsync());
+            printer.ConnectionManager.Disconnect(false);
+            AndroidHost.Radio.SimulatedRadio.Unregister(device);
+        }
     }
 }

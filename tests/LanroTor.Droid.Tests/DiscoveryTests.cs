@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading;
 using System.Threading.Tasks;
 using Android.App;
 using AndroidHost.Radio;
@@ -39,10 +40,13 @@ namespace LanroTor.Droid.Tests
             var discovery = new BleDiscoveryManager();
             discovery.DiscoveryPrinter += (s, e) => printers.OnPrinterDiscovered(e.Printer);
 
+            int adverts = 0;
+            BleService.Instance.DeviceDiscovered += (s, e) => { if (e.ScanResult.Device.Address == device.Address) Interlocked.Increment(ref adverts); };
+
             discovery.StartDiscovery();
             await Host.Until(() => printers.FindPrinterByAddress(device.Address) != null, "the printer in the list");
             // Adverts keep coming; the printer stays listed once and the headset never shows.
-            await Task.Delay(5 * SimulatedRadio.AdvertisingIntervalMs);
+            await Host.Until(() => adverts >= 5, "more adverts");
             discovery.StopDiscovery();
 
             var printer = Assert.IsType<LanrotorAndroidBlePrinter>(printers.FindPrinterByAddress(device.Address));
@@ -52,6 +56,50 @@ namespace LanroTor.Droid.Tests
             Assert.Null(printers.FindPrinterByAddress(headset.Address));
             SimulatedRadio.Unregister(device);
             SimulatedRadio.Unregister(headset);
+        }
+            [Theory]
+        [InlineData("TM GO 100", true)]
+        [InlineData("TMGOS 3000", true)]
+        [InlineData("tmgo 3000", false)]
+        [InlineData("My TMGO", false)]
+        public async Task OnlyAdvertisedNamesStartingWithTheSupportedTypes_BecomePrinters(string name, bool found)
+        {
+            var device = Host.Printer(name);
+            var marker = Host.Printer("TMGO marker");
+            var printers = new PrinterManager();
+            var discovery = new BleDiscoveryManager();
+            discovery.DiscoveryPrinter += (s, e) => printers.OnPrinterDiscovered(e.Printer);
+
+            discovery.StartDiscovery();
+            // Each scan round reports the devices in the order they came in range, so once the
+            // marker is listed the other device's advert went through the handlers too.
+            await Host.Until(() => printers.FindPrinterByAddress(marker.Address) != null, "the marker printer");
+            discovery.StopDiscovery();
+
+            Assert.Equal(found, printers.FindPrinterByAddress(device.Address) != null);
+            SimulatedRadio.Unregister(device);
+            SimulatedRadio.Unregister(marker);
+        }
+
+        [Theory]
+        [InlineData(true)]
+        [InlineData(false)]
+        public async Task DiscoveredPrinter_IsRestoredAtTheNextStart_NamedFromStorageWhenOutOfRange(bool inRange)
+        {
+            var device = Host.Printer("TMGO 3000");
+            new PrinterManager().ClearPrinters(true);
+            new PrinterManager().OnPrinterDiscovered(new LanrotorAndroidBlePrinter(new LanrotorAndroidBleModule(device.Address)));
+            var storage = new Valrenia.POVX.Storage.PrinterConnectorsStorage();
+            await Host.Until(() => storage.GetPrintersAsync().Result.Count == 1, "the stored printer");
+            if (!inRange) SimulatedRadio.Unregister(device);
+
+            var printers = new PrinterManager();
+            await printers.RestorePrintersFromStorage();
+            var restored = Assert.IsType<LanrotorAndroidBlePrinter>(printers.FindPrinterByAddress(device.Address));
+            Assert.Equal("TMGO 3000", restored.Name);
+            Assert.Equal(inRange, restored.ConnectionModule is LanrotorAndroidBleModule m && m.Device.Name != null);
+            printers.ClearPrinters(true);
+            SimulatedRadio.Unregister(device);
         }
     }
 }
