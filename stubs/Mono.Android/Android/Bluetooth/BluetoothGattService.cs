@@ -116,8 +116,6 @@ namespace Android.Bluetooth
 
         public static IList<byte> EnableNotificationValue { get; } = new byte[] { 0x01, 0x00 };
 
-        public static IList<byte> DisableNotificationValue { get; } = new byte[] { 0x00, 0x00 };
-
         public UUID Uuid { get; }
 
         public GattPermission Permissions { get; }

@@ -7,10 +7,6 @@ namespace Android.Content
     {
         private readonly Dictionary<string, object> extras = new Dictionary<string, object>();
 
-        public Intent()
-        {
-        }
-
         public Intent(string action)
         {
             Action = action;
@@ -34,16 +30,7 @@ namespace Android.Content
     {
         private readonly List<string> actions = new List<string>();
 
-        public IntentFilter()
-        {
-        }
-
         public IntentFilter(string action)
-        {
-            actions.Add(action);
-        }
-
-        public void AddAction(string action)
         {
             actions.Add(action);
         }

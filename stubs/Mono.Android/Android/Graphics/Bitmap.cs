@@ -1,4 +1,4 @@
-// Stands in for Android.Graphics.Bitmap of Mono.Android: ARGB pixels in an int[], PNG/JPEG encoding through StbImageWriteSharp.
+// Stands in for Android.Graphics.Bitmap of Mono.Android: ARGB pixels in an int[], PNG encoding through StbImageWriteSharp.
 using System;
 using System.IO;
 using StbImageWriteSharp;
@@ -92,7 +92,7 @@ namespace Android.Graphics
         }
 
         /// <summary>
-        /// Writes the bitmap as PNG (quality ignored) or JPEG.
+        /// Writes the bitmap as PNG; the quality does not matter for PNG.
         /// </summary>
         public bool Compress(CompressFormat format, int quality, Stream stream)
         {
@@ -106,15 +106,7 @@ namespace Android.Graphics
                 rgba[i * 4 + 2] = (byte)c;
                 rgba[i * 4 + 3] = (byte)(c >> 24);
             }
-            var writer = new ImageWriter();
-            if (format == CompressFormat.Jpeg)
-            {
-                writer.WriteJpg(rgba, Width, Height, ColorComponents.RedGreenBlueAlpha, stream, quality);
-            }
-            else
-            {
-                writer.WritePng(rgba, Width, Height, ColorComponents.RedGreenBlueAlpha, stream);
-            }
+            new ImageWriter().WritePng(rgba, Width, Height, ColorComponents.RedGreenBlueAlpha, stream);
             return true;
         }
 
@@ -158,8 +150,6 @@ namespace Android.Graphics
             }
 
             public static CompressFormat Png { get; } = new CompressFormat("PNG");
-
-            public static CompressFormat Jpeg { get; } = new CompressFormat("JPEG");
 
             public override string ToString()
             {

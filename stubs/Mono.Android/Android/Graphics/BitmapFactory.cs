@@ -1,4 +1,4 @@
-// Stands in for Android.Graphics.BitmapFactory of Mono.Android: decodes PNG/JPEG/BMP bytes through StbImageSharp.
+// Stands in for Android.Graphics.BitmapFactory of Mono.Android: decodes PNG (and JPEG, BMP) bytes through StbImageSharp.
 using System;
 using StbImageSharp;
 
