@@ -45,12 +45,12 @@ namespace LanroTor.Droid.Tests
             client.UpdateFailedHandler += (s, c) => failed = true;
             client.UpdateProgressHandler += (s, p) => progress.Add(p);
 
+            var appLink = device.Links.Single();
             await client.StartUpdateAsync();
             Assert.True(toBoot);
             Assert.True(device.BootMode);
             // The printer restarts in boot mode and the link comes back.
-            await Host.Until(() => device.Links.Count == 0, "the restart");
-            await Host.Until(() => printer.ConnectionModule.CanSendData, "the reconnection");
+            await Host.Until(() => device.Links.Count == 1 && device.Links[0] != appLink && printer.ConnectionModule.CanSendData, "the reconnection");
 
             await client.StartUpdateAsync();
             Assert.False(failed);
