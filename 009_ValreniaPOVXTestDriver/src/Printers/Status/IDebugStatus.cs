@@ -19,7 +19,7 @@ namespace Valrenia.POVX.TestDriver.Printers.Status {
 
     void SetKnownIds(ICollection<string> keys);
 
-    void SetValueUpdatedHandler<T>(string id, ValueUpdatedHandler<T> handler, bool? notifiable);
+    void SetValueUpdatedHandler<T>(string id, ValueUpdatedHandler<T> handler, bool? notifiable = null);
 
     void SetPublishChangesHandler(PublishChangesHandler handler);
 
