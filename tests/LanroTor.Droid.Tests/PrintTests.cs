@@ -77,6 +77,50 @@ namespace LanroTor.Droid.Tests
             printer.ConnectionManager.Disconnect(false);
             AndroidHost.Radio.SimulatedRadio.Unregister(device);
         }
+        [Theory]
+        [InlineData(null, 0)]
+        [InlineData(SplitLineEnum.Solid, 192)]
+        [InlineData(SplitLineEnum.Dashed, 48)]
+        public async Task TwoPagesWithDefaultSolidOrDashedDivider_CompleteThroughPrintManager(SplitLineEnum? divider, int separatorDots)
+        {
+            var device = Host.Printer();
+            var printer = Host.AppPrinter(device);
+            await Host.Connect(printer, device);
+            var manager = printer.GetPrintManager();
+            int before = device.Frames.Count;
+            var id = PrintJobID.NewId();
+            var done = new TaskCompletionSource<bool>(TaskCreationOptions.RunContinuationsAsynchronously);
+            manager.QueueStatusChanged += (s, e) =>
+            {
+                if (device.Frames.Count > before && manager.GetJobStatus(id) == null) done.TrySetResult(true);
+            };
+            var config = divider == null ? PrintConfig.New().SetPagesCount(2) : PrintConfig.New().SetPagesCount(2, divider.Value);
+            manager.InitPrintJob(id, config.Build());
+            manager.AddRasterPage(id, 0, new PatternImageSource(192, 64, (x, y) => x < 16 ? unchecked((int)0xFF000000) : -1));
+            manager.AddRasterPage(id, 1, new PatternImageSource(192, 64, (x, y) => x < 16 ? unchecked((int)0xFF000000) : -1));
+            Assert.Same(done.Task, await Task.WhenAny(done.Task, Task.Delay(20000)));
+
+            // Both pages, and the separator column between them: all 192 dots for Solid, every fourth for Dashed.
+            Assert.Equal(2 * 16 * 64 + separatorDots, device.Frames.Skip(before).Sum(f => f.DarkDots));
+            printer.ConnectionManager.Disconnect(false);
+            AndroidHost.Radio.SimulatedRadio.Unregister(device);
+        }
+
+        [Fact]
+        public async Task BitmapNinetyDotsHigh_PrintsWithMargin()
+        {
+            var device = Host.Printer();
+            var printer = Host.AppPrinter(device);
+            await Host.Connect(printer, device);
+
+            await printer.Print(new AbstractBitmap[] { Label(200, 90, 20, 60) }, 0, 0, 2f, SplitLineEnum.CutLine, 1,
+                SplitLineEnum.CutLine, false, false, false, true, null, false);
+
+            Assert.Equal(40 * 74, device.Frames.Sum(f => f.DarkDots));
+            printer.ConnectionManager.Disconnect(false);
+            AndroidHost.Radio.SimulatedRadio.Unregister(device);
+        }
+
         [Fact]
         public async Task SgAnswersLost_PrintGivesUpAfterFiveResends()
         {

@@ -51,8 +51,8 @@ namespace Valrenia.POVX.Printers.Print
         case SplitLineEnum.Cut: return new SizedCut(divWidth);
         // Each byte pattern repeats across the divider, so a dotted line uses sparse bits and a
         // solid line sets every bit.
-        case SplitLineEnum.DottedLine: return new Divider(new Data.ImageBitmask(new byte[] { 0x11 }, divWidth, divLength));
-        case SplitLineEnum.SolidLine: return new Divider(new Data.ImageBitmask(new byte[] { 0xff }, divWidth, divLength));
+        case SplitLineEnum.DottedLine: return new Divider(new Data.ImageBitmask(new byte[] { 0x11 }, divWidth, divLength, isPattern: true));
+        case SplitLineEnum.SolidLine: return new Divider(new Data.ImageBitmask(new byte[] { 0xff }, divWidth, divLength, isPattern: true));
       }
 
       // Empty dividers, and any other type not matched above, become a blank gap.

@@ -60,14 +60,14 @@ namespace LanroTor.Core.Labels
 					{
 						case SplitLineEnum.DotLine:
 							// 17 is 00010001, which sets every fourth bit down the column. NoLine
-							// fills every bit and SolideLine clears them all.
+							// clears every bit and SolideLine fills them all.
 							lineBytesArray[i] = 17;
 							break;
 						case SplitLineEnum.NoLine:
-							lineBytesArray[i] = 255;
+							lineBytesArray[i] = 0;
 							break;
 						case SplitLineEnum.SolideLine:
-							lineBytesArray[i] = 0;
+							lineBytesArray[i] = 255;
 							break;
 						default:
 							lineBytesArray[i] = 0;

@@ -660,14 +660,14 @@ namespace LanroTor.Core.Printers
                 List<SingleLabel> labelsSub = new List<SingleLabel>();
                 for (int i = 0; i < bitmaps.Length; i++)
                 {
-                    // Offsets are applied to the caller's bitmaps in place, before the margin
-                    // label reads their height.
+                    // Offsets and the height revision are applied to the caller's bitmaps in
+                    // place, before the margin label reads their height.
                     DataTransferHelper.AddOffset(bitmaps[i], XOffset, YOffset);
                     AbstractBitmap bitmap = bitmaps[i];
+                    bitmap.ReviseHeight();
                     // The margin scales by 8. For example, margin 2.5 gives 20. The same margin
                     // label is placed before and after the bitmap.
                     MarginLabel marginLabel = new MarginLabel(bitmaps[i].Height, (int) (margin * 8));
-                    bitmap.ReviseHeight();
                     SingleLabel bitmapLabel = new BitmapConverter(bitmap, 0, 0).ConvertToSingleLabel();
                     List<IMergeable> mergeables = new List<IMergeable>
                     {

@@ -234,7 +234,7 @@ namespace LanroTor.POVX.Printers.Print
                 if (reuseMaterialLength == 0)
                     preQueue.Add(new MarginLabel(8, div.Height));
             }
-            else
+            else if (div.Width > 0)
                 preQueue.Add(new LineLabel(divType, div.Width));
             var     origLen    = label.Height;
             var     cutOff     = 0;
