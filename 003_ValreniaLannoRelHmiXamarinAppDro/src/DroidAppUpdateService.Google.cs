@@ -26,7 +26,7 @@ namespace Valrenia.LannoRel.HmiXamarinApp.Droid
         /// once, so the returned task completes after the first callback. A failed lookup completes
         /// it with null info, which makes the store version read as 0.
         /// </summary>
-        public override Task Initialize()
+        public override System.Threading.Tasks.Task Initialize()
         {
             taskCompletionSource = new TaskCompletionSource<int>();
             _onCompleteListener = new OnCompleteListener(this);

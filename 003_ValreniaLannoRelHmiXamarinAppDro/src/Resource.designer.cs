@@ -3,10 +3,27 @@
 namespace Valrenia.LannoRel.HmiXamarinApp.Droid {
 	
 	
+    /// <summary>
+    ///  Aapt-Generated class. DO NOT EDIT! 
+    /// </summary>
     [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Xamarin.Android.Build.Tasks", "13.2.2.120")]
     public partial class Resource {
         static Resource() {
             global::Android.Runtime.ResourceIdManager.UpdateIdValues();
         }
+        
+        /// <summary>
+        ///  Style resources 
+        /// </summary>
+        public partial class Style {
+            
+            static Style() {
+                global::Android.Runtime.ResourceIdManager.UpdateIdValues();
+            }
+            
+            private Style() {
+            }
+        }
     }
 }
+#pragma warning restore 1591

@@ -27,9 +27,7 @@ using Valrenia.LannoRel.HmiXamarinApp.Droid.Bindings;
 using MvvmCross.Views;
 using Valrenia.LannoRel.HmiXamarinApp.Core.Helpers;
 using MvvmCross.Plugin;
-using Valrenia.POVX.Logs.Interfaces;
 using Valrenia.LannoRel.HmiXamarinApp.Droid.Services;
-using Valrenia.PrintersStore;
 using AndroidX.Core.View;
 using Microsoft.AppCenter;
 using Microsoft.AppCenter.Analytics;
@@ -38,7 +36,6 @@ using SQLitePCL;
 using Valrenia.LannoRel.HmiXamarinApp.Core.Migrations;
 using MvvmCross.Platforms.Android.Views;
 using MvvmCross.Binding.Bindings.Target;
-using MaterialCatalog.Models;
 using Android.Graphics.Drawables;
 using AndroidX.CoordinatorLayout.Widget;
 using AndroidX.AppCompat.Graphics.Drawable;
@@ -64,7 +61,7 @@ namespace Valrenia.LannoRel.HmiXamarinApp.Droid
     {
         IMvxIoCProvider _container;
 
-        private static Activity _context => CrossCurrentActivity.Current.Activity;
+        private static Android.App.Activity _context => CrossCurrentActivity.Current.Activity;
 
         /// <summary>
         /// Because this is async void, the code after the first await runs after the caller has
@@ -82,6 +79,7 @@ namespace Valrenia.LannoRel.HmiXamarinApp.Droid
             // base.InitializeFirstChance runs.
             _container = Mvx.IoCProvider.Resolve<IMvxIoCProvider>();
             _container.RegisterSingleton<AbsEmailSender>(new DroidEmailSender());
+            _container.RegisterSingleton(new IOHelperDroid() as IOHelper);
 
             InitializeLifetimeMonitor();
             InitializeAndroidCurrentTopActivity();

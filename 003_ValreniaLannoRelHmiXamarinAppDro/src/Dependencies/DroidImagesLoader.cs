@@ -118,11 +118,11 @@ namespace Valrenia.LannoRel.HmiXamarinApp.Droid.Dependencies
                 }
 
                 currentRequestParameters.PictureAvailable(namesList);
+                wasFinished = true;
             }
             finally
             {
-                // wasFinished is never set to true, so AssumeCancelled runs after every result,
-                // even a successful one.
+                // AssumeCancelled runs only when no pictures were handed on.
                 if (!wasFinished)
                 {
                     currentRequestParameters.AssumeCancelled();

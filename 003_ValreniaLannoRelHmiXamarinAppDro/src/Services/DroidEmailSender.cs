@@ -27,9 +27,9 @@ namespace Valrenia.LannoRel.HmiXamarinApp.Droid.Services
 				// The source file is looked up by name in the app's personal folder.
 				string stringPath = System.IO.Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal), fileName);
 
-				if (!Directory.Exists(stringPath))
+				if (!Directory.Exists(Path.GetDirectoryName(stringPath)))
 				{
-					Directory.CreateDirectory(stringPath);
+					Directory.CreateDirectory(Path.GetDirectoryName(stringPath));
 				}
 
                 //Copy to cache

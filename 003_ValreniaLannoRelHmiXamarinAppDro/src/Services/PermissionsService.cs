@@ -32,7 +32,7 @@ namespace Valrenia.LannoRel.HmiXamarinApp.Droid.Services
             => await IsPermissionAccessible<LocationWhenInUse>(askUser);
 
         public async Task<bool> IsBluetoothAllowed(bool askUser)
-            => Build.VERSION.SdkInt < BuildVersionCodes.S || await IsPermissionAccessible<Bluetooth>(true);
+            => Build.VERSION.SdkInt < BuildVersionCodes.S || await IsPermissionAccessible<Bluetooth>(askUser);
 
         public async Task<bool> IsCameraAccessible()
             => await IsPermissionAccessible<Camera>(true);

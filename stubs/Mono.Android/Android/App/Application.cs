@@ -1,10 +1,12 @@
-// Stands in for Android.App.Application of Mono.Android: the process-wide application context.
+// Stands in for Android.App.Application of Mono.Android: the process-wide application context, its callbacks and the main thread's context.
 using System.Threading;
 using Android.Content;
+using Android.OS;
+using AndroidHost.Ui;
 
 namespace Android.App
 {
-    public partial class Application : ContextWrapper
+    public partial class Application : ContextWrapper, IComponentCallbacks2
     {
         private static Context context;
         private static SynchronizationContext synchronizationContext;
@@ -26,6 +28,108 @@ namespace Android.App
         {
             get { return synchronizationContext ??= new SynchronizationContext(); }
             set { synchronizationContext = value; }
+        }
+
+        public virtual void OnCreate()
+        {
+        }
+
+        public virtual void OnTrimMemory(TrimMemory level)
+        {
+        }
+
+        public virtual void OnLowMemory()
+        {
+        }
+
+        public virtual void OnConfigurationChanged(Android.Content.Res.Configuration newConfig)
+        {
+        }
+
+        public void RegisterActivityLifecycleCallbacks(IActivityLifecycleCallbacks callback)
+        {
+            ActivityManager.AddLifecycleCallbacks(callback);
+        }
+
+        public void UnregisterActivityLifecycleCallbacks(IActivityLifecycleCallbacks callback)
+        {
+            ActivityManager.RemoveLifecycleCallbacks(callback);
+        }
+
+        /// <summary>
+        /// Told of every activity's lifecycle steps; the Pre and Post steps have empty defaults.
+        /// </summary>
+        public partial interface IActivityLifecycleCallbacks
+        {
+            void OnActivityCreated(Activity activity, Bundle savedInstanceState);
+
+            void OnActivityStarted(Activity activity);
+
+            void OnActivityResumed(Activity activity);
+
+            void OnActivityPaused(Activity activity);
+
+            void OnActivityStopped(Activity activity);
+
+            void OnActivitySaveInstanceState(Activity activity, Bundle outState);
+
+            void OnActivityDestroyed(Activity activity);
+
+            void OnActivityPreCreated(Activity activity, Bundle savedInstanceState)
+            {
+            }
+
+            void OnActivityPostCreated(Activity activity, Bundle savedInstanceState)
+            {
+            }
+
+            void OnActivityPreStarted(Activity activity)
+            {
+            }
+
+            void OnActivityPostStarted(Activity activity)
+            {
+            }
+
+            void OnActivityPreResumed(Activity activity)
+            {
+            }
+
+            void OnActivityPostResumed(Activity activity)
+            {
+            }
+
+            void OnActivityPrePaused(Activity activity)
+            {
+            }
+
+            void OnActivityPostPaused(Activity activity)
+            {
+            }
+
+            void OnActivityPreStopped(Activity activity)
+            {
+            }
+
+            void OnActivityPostStopped(Activity activity)
+            {
+            }
+
+            void OnActivityPreSaveInstanceState(Activity activity, Bundle outState)
+            {
+            }
+
+            void OnActivityPostSaveInstanceState(Activity activity, Bundle outState)
+            {
+            }
+
+            void OnActivityPreDestroyed(Activity activity)
+            {
+            }
+
+            void OnActivityPostDestroyed(Activity activity)
+            {
+            }
         }
     }
 }

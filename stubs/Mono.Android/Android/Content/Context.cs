@@ -8,6 +8,8 @@ namespace Android.Content
     public partial class Context : Java.Lang.Object
     {
         public const string BluetoothService = "bluetooth";
+        public const string LocationService = "location";
+        public const string InputMethodService = "input_method";
 
         private static readonly Dictionary<string, object> systemServices = new Dictionary<string, object>();
         private static readonly List<KeyValuePair<BroadcastReceiver, IntentFilter>> receivers =
@@ -32,12 +34,27 @@ namespace Android.Content
                 {
                     systemServices[BluetoothService] = new BluetoothManager();
                 }
+                if (!systemServices.ContainsKey(LocationService))
+                {
+                    systemServices[LocationService] = new Android.Locations.LocationManager();
+                }
+                if (!systemServices.ContainsKey(InputMethodService))
+                {
+                    systemServices[InputMethodService] = new Android.Views.InputMethods.InputMethodManager();
+                }
                 return systemServices.TryGetValue(name, out var service) ? service : null;
             }
         }
 
+        /// <summary>
+        /// A null receiver registers nothing (Android then only returns a sticky broadcast; none are kept here).
+        /// </summary>
         public virtual Intent RegisterReceiver(BroadcastReceiver receiver, IntentFilter filter)
         {
+            if (receiver == null)
+            {
+                return null;
+            }
             lock (receivers)
             {
                 receivers.Add(new KeyValuePair<BroadcastReceiver, IntentFilter>(receiver, filter));
@@ -54,7 +71,8 @@ namespace Android.Content
         }
 
         /// <summary>
-        /// Delivers the intent to every registered receiver whose filter holds its action.
+        /// Delivers the intent to every registered receiver whose filter holds its action: on the UI thread
+        /// once the host started the main looper (as Android does), else at once on the caller's thread.
         /// </summary>
         public virtual void SendBroadcast(Intent intent)
         {
@@ -65,7 +83,14 @@ namespace Android.Content
             }
             foreach (var receiver in targets)
             {
-                receiver.OnReceive(this, intent);
+                if (AndroidHost.Ui.Looper.Main != null)
+                {
+                    AndroidHost.Ui.Looper.Main.Post(() => receiver.OnReceive(this, intent));
+                }
+                else
+                {
+                    receiver.OnReceive(this, intent);
+                }
             }
         }
     }

@@ -23,6 +23,11 @@ namespace Android.Graphics
 
         public Config BitmapConfig { get; }
 
+        public Config GetConfig()
+        {
+            return BitmapConfig;
+        }
+
         public bool IsRecycled => pixels == null;
 
         /// <summary>
@@ -133,6 +138,11 @@ namespace Android.Graphics
             }
 
             public static Config Argb8888 { get; } = new Config("ARGB_8888");
+
+            /// <summary>
+            /// Opaque, 5 bits of red and blue and 6 of green.
+            /// </summary>
+            public static Config Rgb565 { get; } = new Config("RGB_565");
 
             public override string ToString()
             {

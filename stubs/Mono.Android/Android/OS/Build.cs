@@ -3,6 +3,8 @@ namespace Android.OS
 {
     public enum BuildVersionCodes
     {
+        Gingerbread = 9,
+        N = 24,
         O = 26,
         OMr1 = 27,
         P = 28,

@@ -20,6 +20,26 @@ namespace Android.Util
             return WriteLine(LogPriority.Verbose, tag, msg);
         }
 
+        public static int Debug(string tag, string msg)
+        {
+            return WriteLine(LogPriority.Debug, tag, msg);
+        }
+
+        public static int Info(string tag, string msg)
+        {
+            return WriteLine(LogPriority.Info, tag, msg);
+        }
+
+        public static int Warn(string tag, string msg)
+        {
+            return WriteLine(LogPriority.Warn, tag, msg);
+        }
+
+        public static int Error(string tag, string msg)
+        {
+            return WriteLine(LogPriority.Error, tag, msg);
+        }
+
         public static int WriteLine(LogPriority priority, string tag, string msg)
         {
             Trace.WriteLine($"{priority.ToString()[0]}/{tag}: {msg}");

@@ -1,10 +1,18 @@
-// Stands in for Java.Lang.Object of Mono.Android: the base of the wrapped Java objects.
+// Stands in for Java.Lang.Object of Mono.Android: the base of the wrapped Java objects, with the conversions the callers use.
 using System;
 
 namespace Java.Lang
 {
     public partial class Object : IDisposable
     {
+        public Object()
+        {
+        }
+
+        protected Object(IntPtr handle, Android.Runtime.JniHandleOwnership transfer)
+        {
+        }
+
         public bool IsDisposed { get; private set; }
 
         public void Dispose()
@@ -16,6 +24,116 @@ namespace Java.Lang
         protected virtual void Dispose(bool disposing)
         {
             IsDisposed = true;
+        }
+
+        public static implicit operator Object(string value)
+        {
+            return value == null ? null : new String(value);
+        }
+
+        public static implicit operator Object(int value)
+        {
+            return new Integer(value);
+        }
+
+        /// <summary>
+        /// A Java array, as handed to IValueCallback.OnReceiveValue (e.g. Android.Net.Uri[]).
+        /// </summary>
+        public static implicit operator Object(Object[] value)
+        {
+            return value == null ? null : new JavaArray(value);
+        }
+
+        public static explicit operator int(Object value)
+        {
+            if (value is Integer integer)
+            {
+                return integer.IntValue();
+            }
+            throw new InvalidCastException($"{value?.GetType().FullName ?? "null"} cannot be cast to java.lang.Integer");
+        }
+
+        public static explicit operator string(Object value)
+        {
+            return value?.ToString();
+        }
+    }
+
+    /// <summary>
+    /// A Java array of objects.
+    /// </summary>
+    public sealed partial class JavaArray : Object
+    {
+        public JavaArray(Object[] items)
+        {
+            Items = items;
+        }
+
+        public Object[] Items { get; }
+    }
+
+    public partial interface ICharSequence
+    {
+        int Length();
+    }
+
+    public sealed partial class String : Object, ICharSequence
+    {
+        private readonly string value;
+
+        public String(string value)
+        {
+            this.value = value ?? string.Empty;
+        }
+
+        public int Length()
+        {
+            return value.Length;
+        }
+
+        public override string ToString()
+        {
+            return value;
+        }
+
+        public override bool Equals(object obj)
+        {
+            return obj is String other && other.value == value;
+        }
+
+        public override int GetHashCode()
+        {
+            return value.GetHashCode();
+        }
+    }
+
+    public sealed partial class Integer : Object
+    {
+        private readonly int value;
+
+        public Integer(int value)
+        {
+            this.value = value;
+        }
+
+        public int IntValue()
+        {
+            return value;
+        }
+
+        public override string ToString()
+        {
+            return value.ToString(System.Globalization.CultureInfo.InvariantCulture);
+        }
+
+        public override bool Equals(object obj)
+        {
+            return obj is Integer other && other.value == value;
+        }
+
+        public override int GetHashCode()
+        {
+            return value;
         }
     }
 }

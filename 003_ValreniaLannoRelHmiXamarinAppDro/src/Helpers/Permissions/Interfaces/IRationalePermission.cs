@@ -3,7 +3,6 @@ using MvvmCross;
 using MvvmCross.Localization;
 using MvvmCross.Navigation;
 using Valrenia.LannoRel.HmiXamarinApp.Core.ViewModels.Dialogs;
-using Valrenia.LannoRel.HmiXamarinApp.Droid.Views.UserDialogs;
 
 namespace Valrenia.LannoRel.HmiXamarinApp.Droid.Helpers.Permissions.Interfaces
 {

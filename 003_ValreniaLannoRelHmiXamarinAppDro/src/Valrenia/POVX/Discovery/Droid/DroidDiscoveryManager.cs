@@ -1,18 +1,23 @@
 using Android.Bluetooth;
 using Android.Content;
 using Connectivity.Droid.Discovery;
-using Connectivity.Plugin.Discovery;
-using Valrenia.POVX.Common;
-using Valrenia.POVX.Common.Interfaces;
 using Valrenia.POVX.Discovery;
 using MvvmCross;
 using ThermomarkOld.Droid.Discovery.BluetoothClassic;
 using Application = Android.App.Application;
+using Valrenia.LannoRel.HmiXamarinApp.Core.Services;
 
 namespace Valrenia.POVX.Discovery.Droid
 {
-    public class DroidDiscoveryManager : DiscoveryManager
+    public class DroidDiscoveryManager : DiscoveryManager, ICommonDiscoveryManager
     {
+        /// <summary>
+        /// How often the running timer looks again at the bonded devices.
+        /// </summary>
+        private const int SysTimerPeriodMs = 5000;
+
+        private System.Threading.Timer sysTimer;
+
         public BleDiscovery BleDiscoveryMethod { get; }
         public BleServicesStep BleServicesStep { get; }
         public BtClassicPassiveDiscovery BtDiscoveryMethod { get; }
@@ -42,6 +47,25 @@ namespace Valrenia.POVX.Discovery.Droid
                 AddDiscoveryMethod(BtDiscoveryMethod);
             }
             AddDiscoveryMethod(new DummyDiscovery(this, Application.SynchronizationContext));
+        }
+
+        /// <summary>
+        /// The passive Bluetooth classic discovery reads the bonded devices once per start, so
+        /// while an activity is resumed the timer starts it again and printers bonded meanwhile
+        /// are found.
+        /// </summary>
+        public void StartSysTimer()
+        {
+            sysTimer?.Dispose();
+            sysTimer = BtDiscoveryMethod == null
+                ? null
+                : new System.Threading.Timer(_ => BtDiscoveryMethod.Start(), null, SysTimerPeriodMs, SysTimerPeriodMs);
+        }
+
+        public void StopSysTimer()
+        {
+            sysTimer?.Dispose();
+            sysTimer = null;
         }
     }
 }

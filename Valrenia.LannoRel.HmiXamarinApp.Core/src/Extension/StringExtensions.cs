@@ -1,0 +1,10 @@
+namespace Valrenia.LannoRel.HmiXamarinApp.Core.Extension
+{
+    public static class StringExtensions
+    {
+        public static bool IsNullOrEmpty(this string value)
+        {
+            return string.IsNullOrEmpty(value);
+        }
+    }
+}

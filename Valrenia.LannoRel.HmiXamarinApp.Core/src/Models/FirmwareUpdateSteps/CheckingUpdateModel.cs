@@ -1,0 +1,9 @@
+namespace Valrenia.LannoRel.HmiXamarinApp.Core.Models.FirmwareUpdateSteps
+{
+    /// <summary>
+    /// Printer firmware update step: looking for a newer firmware.
+    /// </summary>
+    public class CheckingUpdateModel
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace Valrenia.LannoRel.HmiXamarinApp.Core.Models.Projects
+{
+    /// <summary>
+    /// The folder of the projects marked as favourites.
+    /// </summary>
+    public class FavouriteFolderCell : FolderCell
+    {
+    }
+}

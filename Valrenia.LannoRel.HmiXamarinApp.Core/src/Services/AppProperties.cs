@@ -1,0 +1,6 @@
+namespace Valrenia.LannoRel.HmiXamarinApp.Core.Services
+{
+    public class AppProperties : IAppProperties
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace Valrenia.LannoRel.HmiXamarinApp.Core.ViewModels
+{
+    /// <summary>
+    /// A list of information entries.
+    /// </summary>
+    public class InformationListViewModel : BaseViewModel
+    {
+    }
+}

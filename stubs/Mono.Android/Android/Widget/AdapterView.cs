@@ -1,0 +1,403 @@
+// Stands in for Android.Widget.AdapterView, AbsSpinner, Spinner, the adapter interfaces and BaseAdapter of Mono.Android: a spinner shows its selected item's view and reports selections.
+using System;
+using System.Collections.Generic;
+using Android.Content;
+using Android.Database;
+using Android.Runtime;
+using Android.Util;
+using Android.Views;
+using AndroidHost.Ui;
+
+namespace Android.Widget
+{
+    public partial interface IAdapter
+    {
+        int Count { get; }
+
+        bool HasStableIds { get; }
+
+        bool IsEmpty { get; }
+
+        int ViewTypeCount { get; }
+
+        Java.Lang.Object GetItem(int position);
+
+        long GetItemId(int position);
+
+        int GetItemViewType(int position);
+
+        View GetView(int position, View convertView, ViewGroup parent);
+
+        void RegisterDataSetObserver(DataSetObserver observer);
+
+        void UnregisterDataSetObserver(DataSetObserver observer);
+    }
+
+    public partial interface IListAdapter : IAdapter
+    {
+        bool AreAllItemsEnabled();
+
+        bool IsEnabled(int position);
+    }
+
+    public partial interface ISpinnerAdapter : IAdapter
+    {
+        View GetDropDownView(int position, View convertView, ViewGroup parent);
+    }
+
+    public abstract partial class BaseAdapter : Java.Lang.Object, IListAdapter, ISpinnerAdapter
+    {
+        private readonly List<DataSetObserver> observers = new List<DataSetObserver>();
+
+        protected BaseAdapter()
+        {
+        }
+
+        protected BaseAdapter(IntPtr javaReference, JniHandleOwnership transfer)
+            : base(javaReference, transfer)
+        {
+        }
+
+        public abstract int Count { get; }
+
+        public virtual bool HasStableIds => false;
+
+        public virtual bool IsEmpty => Count == 0;
+
+        public virtual int ViewTypeCount => 1;
+
+        public abstract Java.Lang.Object GetItem(int position);
+
+        public abstract long GetItemId(int position);
+
+        public virtual int GetItemViewType(int position)
+        {
+            return 0;
+        }
+
+        public abstract View GetView(int position, View convertView, ViewGroup parent);
+
+        public virtual View GetDropDownView(int position, View convertView, ViewGroup parent)
+        {
+            return GetView(position, convertView, parent);
+        }
+
+        public virtual bool AreAllItemsEnabled()
+        {
+            return true;
+        }
+
+        public virtual bool IsEnabled(int position)
+        {
+            return true;
+        }
+
+        public virtual void RegisterDataSetObserver(DataSetObserver observer)
+        {
+            observers.Add(observer);
+        }
+
+        public virtual void UnregisterDataSetObserver(DataSetObserver observer)
+        {
+            observers.Remove(observer);
+        }
+
+        public virtual void NotifyDataSetChanged()
+        {
+            foreach (var observer in observers.ToArray())
+            {
+                observer.OnChanged();
+            }
+        }
+
+        public virtual void NotifyDataSetInvalidated()
+        {
+            foreach (var observer in observers.ToArray())
+            {
+                observer.OnInvalidated();
+            }
+        }
+    }
+
+    public abstract partial class AdapterView : ViewGroup
+    {
+        public const int InvalidPosition = -1;
+
+        protected AdapterView(Context context)
+            : base(context)
+        {
+        }
+
+        protected AdapterView(Context context, IAttributeSet attrs)
+            : base(context, attrs)
+        {
+        }
+
+        protected AdapterView(IntPtr javaReference, JniHandleOwnership transfer)
+            : base(javaReference, transfer)
+        {
+        }
+
+        public event EventHandler<ItemSelectedEventArgs> ItemSelected;
+
+        public event EventHandler<NothingSelectedEventArgs> NothingSelected;
+
+        public event EventHandler<ItemClickEventArgs> ItemClick;
+
+        public virtual int SelectedItemPosition { get; protected set; } = InvalidPosition;
+
+        public abstract int Count { get; }
+
+        internal abstract IAdapter RawAdapter { get; }
+
+        public Java.Lang.Object SelectedItem => SelectedItemPosition >= 0 ? GetItemAtPosition(SelectedItemPosition) : null;
+
+        public long SelectedItemId => SelectedItemPosition >= 0 ? RawAdapter?.GetItemId(SelectedItemPosition) ?? long.MinValue : long.MinValue;
+
+        public abstract void SetSelection(int position);
+
+        public Java.Lang.Object GetItemAtPosition(int position)
+        {
+            var adapter = RawAdapter;
+            return adapter == null || position < 0 || position >= adapter.Count ? null : adapter.GetItem(position);
+        }
+
+        public bool PerformItemClick(View view, int position, long id)
+        {
+            var handler = ItemClick;
+            if (handler == null)
+            {
+                return false;
+            }
+            handler(this, new ItemClickEventArgs(this, view, position, id));
+            return true;
+        }
+
+        protected void RaiseItemSelected(View view, int position, long id)
+        {
+            ItemSelected?.Invoke(this, new ItemSelectedEventArgs(this, view, position, id));
+        }
+
+        protected void RaiseNothingSelected()
+        {
+            NothingSelected?.Invoke(this, new NothingSelectedEventArgs(this));
+        }
+
+        public partial class ItemSelectedEventArgs : EventArgs
+        {
+            public ItemSelectedEventArgs(AdapterView parent, View view, int position, long id)
+            {
+                Parent = parent;
+                View = view;
+                Position = position;
+                Id = id;
+            }
+
+            public AdapterView Parent { get; }
+
+            public View View { get; }
+
+            public int Position { get; }
+
+            public long Id { get; }
+        }
+
+        public partial class NothingSelectedEventArgs : EventArgs
+        {
+            public NothingSelectedEventArgs(AdapterView parent)
+            {
+                Parent = parent;
+            }
+
+            public AdapterView Parent { get; }
+        }
+
+        public partial class ItemClickEventArgs : EventArgs
+        {
+            public ItemClickEventArgs(AdapterView parent, View view, int position, long id)
+            {
+                Parent = parent;
+                View = view;
+                Position = position;
+                Id = id;
+            }
+
+            public AdapterView Parent { get; }
+
+            public View View { get; }
+
+            public int Position { get; }
+
+            public long Id { get; }
+        }
+    }
+
+    public abstract partial class AdapterView<T> : AdapterView
+        where T : class, IAdapter
+    {
+        protected AdapterView(Context context)
+            : base(context)
+        {
+        }
+
+        protected AdapterView(Context context, IAttributeSet attrs)
+            : base(context, attrs)
+        {
+        }
+
+        protected AdapterView(IntPtr javaReference, JniHandleOwnership transfer)
+            : base(javaReference, transfer)
+        {
+        }
+
+        public abstract T Adapter { get; set; }
+
+        internal override IAdapter RawAdapter => Adapter;
+    }
+
+    /// <summary>
+    /// Shows the selected item's view as its only child. After a change of adapter, data or selection it lays
+    /// out on the UI thread: with items and no selection the first is selected, and a changed selection raises
+    /// ItemSelected (NothingSelected for none), as Android does.
+    /// </summary>
+    public abstract partial class AbsSpinner : AdapterView<ISpinnerAdapter>
+    {
+        private ISpinnerAdapter adapter;
+        private readonly Observer observer;
+        private int notifiedPosition = InvalidPosition;
+        private bool layoutPending;
+
+        protected AbsSpinner(Context context)
+            : base(context)
+        {
+            observer = new Observer(this);
+        }
+
+        protected AbsSpinner(Context context, IAttributeSet attrs)
+            : base(context, attrs)
+        {
+            observer = new Observer(this);
+        }
+
+        protected AbsSpinner(IntPtr javaReference, JniHandleOwnership transfer)
+            : base(javaReference, transfer)
+        {
+            observer = new Observer(this);
+        }
+
+        public override ISpinnerAdapter Adapter
+        {
+            get { return adapter; }
+            set
+            {
+                adapter?.UnregisterDataSetObserver(observer);
+                adapter = value;
+                adapter?.RegisterDataSetObserver(observer);
+                SelectedItemPosition = InvalidPosition;
+                ScheduleLayout();
+            }
+        }
+
+        public override int Count => adapter?.Count ?? 0;
+
+        public override void SetSelection(int position)
+        {
+            SelectedItemPosition = position;
+            ScheduleLayout();
+        }
+
+        public void SetSelection(int position, bool animate)
+        {
+            SetSelection(position);
+        }
+
+        private void ScheduleLayout()
+        {
+            if (layoutPending)
+            {
+                return;
+            }
+            layoutPending = true;
+            Looper.PostToMain(Layout);
+        }
+
+        private void Layout()
+        {
+            layoutPending = false;
+            var count = Count;
+            if (SelectedItemPosition >= count)
+            {
+                SelectedItemPosition = count - 1;
+            }
+            if (SelectedItemPosition < 0 && count > 0)
+            {
+                SelectedItemPosition = 0;
+            }
+            var current = ChildCount > 0 ? GetChildAt(0) : null;
+            RemoveAllViews();
+            View shown = null;
+            if (SelectedItemPosition >= 0)
+            {
+                shown = adapter.GetView(SelectedItemPosition, current, this);
+                if (shown != null)
+                {
+                    (shown.Parent as ViewGroup)?.RemoveView(shown);
+                    AddView(shown);
+                }
+            }
+            if (SelectedItemPosition != notifiedPosition)
+            {
+                notifiedPosition = SelectedItemPosition;
+                if (SelectedItemPosition >= 0)
+                {
+                    RaiseItemSelected(shown, SelectedItemPosition, adapter.GetItemId(SelectedItemPosition));
+                }
+                else
+                {
+                    RaiseNothingSelected();
+                }
+            }
+        }
+
+        private sealed class Observer : DataSetObserver
+        {
+            private readonly AbsSpinner spinner;
+
+            public Observer(AbsSpinner spinner)
+            {
+                this.spinner = spinner;
+            }
+
+            public override void OnChanged()
+            {
+                spinner.ScheduleLayout();
+            }
+
+            public override void OnInvalidated()
+            {
+                spinner.ScheduleLayout();
+            }
+        }
+    }
+
+    public partial class Spinner : AbsSpinner
+    {
+        public Spinner(Context context)
+            : base(context)
+        {
+            Clickable = true;
+        }
+
+        public Spinner(Context context, IAttributeSet attrs)
+            : base(context, attrs)
+        {
+            Clickable = true;
+        }
+
+        protected Spinner(IntPtr javaReference, JniHandleOwnership transfer)
+            : base(javaReference, transfer)
+        {
+            Clickable = true;
+        }
+    }
+}

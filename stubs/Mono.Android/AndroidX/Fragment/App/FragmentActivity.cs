@@ -1,0 +1,40 @@
+// Stands in for AndroidX.Fragment.App.FragmentActivity of Xamarin.AndroidX.Fragment: an activity whose fragments follow its lifecycle.
+using System;
+using Android.App;
+using Android.Runtime;
+
+namespace AndroidX.Fragment.App
+{
+    public partial class FragmentActivity : Activity
+    {
+        private FragmentManager fragmentManager;
+
+        public FragmentActivity()
+        {
+        }
+
+        protected FragmentActivity(IntPtr javaReference, JniHandleOwnership transfer)
+            : base(javaReference, transfer)
+        {
+        }
+
+        public FragmentManager SupportFragmentManager => fragmentManager ??= new FragmentManager(this);
+
+        /// <summary>
+        /// Pops the fragment back stack first; with none, the activity finishes.
+        /// </summary>
+        public override void OnBackPressed()
+        {
+            if (fragmentManager != null && fragmentManager.PopBackStackImmediate())
+            {
+                return;
+            }
+            base.OnBackPressed();
+        }
+
+        internal override void DispatchFragmentState(LifeState state)
+        {
+            fragmentManager?.DispatchHostState(state);
+        }
+    }
+}

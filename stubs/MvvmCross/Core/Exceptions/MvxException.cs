@@ -1,0 +1,16 @@
+// Stands in for MvvmCross.Exceptions.MvxException of MvvmCross: the framework's error type.
+using System;
+
+namespace MvvmCross.Exceptions
+{
+    public class MvxException : Exception
+    {
+        public MvxException(string message) : base(message)
+        {
+        }
+
+        public MvxException(string message, Exception innerException) : base(message, innerException)
+        {
+        }
+    }
+}
