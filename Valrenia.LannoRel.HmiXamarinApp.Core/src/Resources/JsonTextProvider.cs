@@ -6,23 +6,41 @@ using Newtonsoft.Json;
 namespace Valrenia.LannoRel.HmiXamarinApp.Core.Resources
 {
     /// <summary>
-    /// The app's texts, from the English text file that ships in the assembly: an object per type
-    /// key, holding the texts by name. The app has one set of texts, so the namespace key is not
-    /// used.
+    /// The app's texts, from the English text files that ship in the assembly (Resources/*.json):
+    /// an object per type key, holding the texts by name. The app has one set of texts, so the
+    /// namespace key is not used.
     /// </summary>
     public class JsonTextProvider : IMvxTextProvider
     {
-        private const string TextsResource = "Resources/EnglishTexts.json";
+        private const string TextsFolder = "Resources/";
 
-        private readonly Dictionary<string, Dictionary<string, string>> texts;
+        private readonly Dictionary<string, Dictionary<string, string>> texts = new Dictionary<string, Dictionary<string, string>>();
 
         public JsonTextProvider()
         {
-            using (var stream = typeof(JsonTextProvider).Assembly.GetManifestResourceStream(TextsResource))
-            using (var reader = new StreamReader(stream))
+            var assembly = typeof(JsonTextProvider).Assembly;
+            foreach (var name in assembly.GetManifestResourceNames())
             {
-                texts = JsonConvert.DeserializeObject<Dictionary<string, Dictionary<string, string>>>(reader.ReadToEnd())
-                    ?? new Dictionary<string, Dictionary<string, string>>();
+                if (!name.StartsWith(TextsFolder) || !name.EndsWith(".json"))
+                {
+                    continue;
+                }
+
+                using (var reader = new StreamReader(assembly.GetManifestResourceStream(name)))
+                {
+                    var fileTexts = JsonConvert.DeserializeObject<Dictionary<string, Dictionary<string, string>>>(reader.ReadToEnd());
+                    foreach (var typeTexts in fileTexts ?? new Dictionary<string, Dictionary<string, string>>())
+                    {
+                        if (!texts.TryGetValue(typeTexts.Key, out var known))
+                        {
+                            texts[typeTexts.Key] = known = new Dictionary<string, string>();
+                        }
+                        foreach (var text in typeTexts.Value)
+                        {
+                            known[text.Key] = text.Value;
+                        }
+                    }
+                }
             }
         }
 
