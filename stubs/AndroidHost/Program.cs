@@ -16,7 +16,8 @@ namespace AndroidHost
     /// app's data; kept between runs), --view FILE (started by opening a .mproj file).
     /// Commands, one a line: tap ID[#N], type ID TEXT, back, home, return, page JSON (a message the page sends
     /// through the JS bridge), link URL (a link tapped in the page), filechooser, pick FILE..., cancel, allow,
-    /// deny, bluetooth on|off, open FILE, screen, quit.
+    /// deny, bluetooth on|off, printer on|off ADDRESS (a printer switched on, or off / out of range), open FILE,
+    /// screen, quit.
     /// </summary>
     public static class Program
     {
@@ -168,6 +169,9 @@ namespace AndroidHost
                 case "bluetooth":
                     SimulatedRadio.SetEnabled(argument == "on");
                     break;
+                case "printer":
+                    SwitchPrinter(argument);
+                    break;
                 case "open":
                     var app = typeof(Valrenia.LannoRel.HmiXamarinApp.Droid.Resource).Assembly;
                     var intent = ViewIntent(app, Path.GetFullPath(argument));
@@ -213,6 +217,27 @@ namespace AndroidHost
             intent.SetAction(Intent.ActionView);
             intent.SetData(ContentFiles.Publish(path));
             return intent;
+        }
+
+        private static readonly Dictionary<string, SimulatedDevice> switchedOff = new Dictionary<string, SimulatedDevice>();
+
+        /// <summary>
+        /// "off ADDRESS": the printer is switched off or carried out of range, its links drop; "on ADDRESS": it
+        /// is back.
+        /// </summary>
+        private static void SwitchPrinter(string argument)
+        {
+            var parts = argument.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+            var address = parts.Length == 2 ? parts[1] : throw new ArgumentException("printer on|off ADDRESS");
+            if (parts[0] == "off" && SimulatedRadio.Find(address) is { } device)
+            {
+                switchedOff[address] = device;
+                SimulatedRadio.Unregister(device);
+            }
+            else if (parts[0] == "on" && switchedOff.Remove(address, out var back))
+            {
+                SimulatedRadio.Register(back);
+            }
         }
 
         private static (string address, string name) Device(string option)

@@ -51,6 +51,19 @@ namespace Google.Android.Material.Tabs
 
         internal IReadOnlyList<Tab> Tabs => tabs.ToList();
 
+        /// <summary>
+        /// A TabItem of the layout becomes a tab; other children are views as usual.
+        /// </summary>
+        public override void AddView(global::Android.Views.View child, int index, LayoutParams @params)
+        {
+            if (child is TabItem item)
+            {
+                AddTab(NewTab().SetText(item.Text));
+                return;
+            }
+            base.AddView(child, index, @params);
+        }
+
         public Tab NewTab()
         {
             return new Tab(this);
