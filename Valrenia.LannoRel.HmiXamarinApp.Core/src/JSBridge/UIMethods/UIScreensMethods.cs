@@ -61,6 +61,12 @@ namespace Valrenia.LannoRel.HmiXamarinApp.Core.JSBridge.UIMethods
             }
         }
 
+        [JSBridgeMethod("ws/app/information")]
+        public Task ShowInformation()
+        {
+            return navigationService.Navigate<InformationListViewModel>();
+        }
+
         private IPrinter Choose(string address)
         {
             var printers = Printers;
