@@ -9,7 +9,7 @@ namespace HmiXamarinApp.Tests
     public class StartTests
     {
         [Fact]
-        public void FirstStart_ExtractsData_OpensThePageWithTheCatalog_AndFindsThePrinter()
+        public async Task FirstStart_ExtractsData_OpensThePageWithTheCatalog_AndFindsThePrinter()
         {
             using var app = AppRun.Start("--grant", "all", "--lanrotor", "C0:FF:EE:00:00:01");
 
@@ -18,10 +18,11 @@ namespace HmiXamarinApp.Tests
             Assert.Contains("/webcontent//index.html", app.Screen);
             Assert.Contains("\"key\":\"material_type\"", app.Screen);
             Assert.Contains("Default data: extracting", app.Logcat);
+            Assert.Contains("Migration 1 ", app.Logcat);
             Assert.True(Directory.Exists(Path.Combine(app.DataFolder, "home", "Documents", "MarkingProjects")));
             for (var i = 0; i < 100 && !app.Logcat.Contains("Discovered new printer: C0:FF:EE:00:00:01"); i++)
             {
-                Task.Delay(100).Wait();
+                await Task.Delay(100);
             }
             Assert.Contains("Discovered new printer: C0:FF:EE:00:00:01", app.Logcat);
         }
@@ -38,15 +39,16 @@ namespace HmiXamarinApp.Tests
 
             second.WaitFor("Polyester label white 25 mm");
             Assert.Single(Regex.Matches(second.Logcat, "Default data: extracting"));
+            Assert.Single(Regex.Matches(second.Logcat, "Migration 1 .* applied"));
         }
 
         [Fact]
-        public void WithoutBluetoothPermission_DiscoveryWaits()
+        public async Task WithoutBluetoothPermission_DiscoveryWaits()
         {
             using var app = AppRun.Start("--lanrotor", "C0:FF:EE:00:00:02");
 
             app.WaitFor("Polyester label white 25 mm");
-            Task.Delay(1500).Wait();
+            await Task.Delay(1500);
             Assert.DoesNotContain("Discovered new printer: C0:FF:EE:00:00:02", app.Logcat);
         }
     }
