@@ -13,13 +13,16 @@ namespace AndroidHost
     /// <summary>
     /// Options: --tablet / --phone, --lanrotor ADDRESS[=NAME] and --thermomark ADDRESS[=NAME] (simulated
     /// printers in range), --grant PERMISSION|all (granted before the start), --sdk LEVEL, --data FOLDER (the
-    /// app's data; kept between runs), --view FILE (started by opening a .mproj file).
+    /// app's data; kept between runs), --view FILE (started by opening a .mproj file), --data-server FOLDER (a data-update
+    /// server serving that folder; its address goes to the app's setting DATA_SERVER_URL).
     /// Commands, one a line: tap ID[#N], type ID TEXT, back, home, return, page JSON (a message the page sends
     /// through the JS bridge), link URL (a link tapped in the page), filechooser, pick FILE..., cancel, allow,
     /// deny, bluetooth on|off, open FILE, screen, quit.
     /// </summary>
     public static class Program
     {
+        private static global::DataServer.DataServer dataServer;
+
         public static int Main(string[] args)
         {
             Start(args);
@@ -87,6 +90,10 @@ namespace AndroidHost
                         break;
                     case "--view":
                         view = Path.GetFullPath(options.Dequeue());
+                        break;
+                    case "--data-server":
+                        dataServer = global::DataServer.DataServer.Start(options.Dequeue());
+                        Environment.SetEnvironmentVariable("DATA_SERVER_URL", dataServer.Url.ToString());
                         break;
                     default:
                         throw new ArgumentException("Unknown option " + option);
