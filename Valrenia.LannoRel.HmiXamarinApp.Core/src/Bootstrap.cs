@@ -49,10 +49,15 @@ namespace Valrenia.LannoRel.HmiXamarinApp.Core
             engine.RegisterRouteHandler(Container.Resolve<UICommonMethods>());
         }
 
+        /// <summary>
+        /// Back in the foreground, a data synchronisation paused in the background carries on.
+        /// </summary>
         public Task Resume()
         {
             LannorelLogger.Instance.Debug("Bootstrap: app resumed");
-            return Task.CompletedTask;
+            return Container.TryResolve<IDataSynchronizationService>(out var dataSynchronizationService)
+                ? dataSynchronizationService.SynchResume()
+                : Task.CompletedTask;
         }
 
         public Task Pause()

@@ -20,7 +20,14 @@ namespace Valrenia.LannoRel.HmiXamarinApp.Core.Services
         string InstalledDataVersion { get; }
 
         /// <summary>
-        /// The progress dialog of a running synchronisation; null when none runs.
+        /// The newest data version the data server offered at the last look; null when none was
+        /// found.
+        /// </summary>
+        string AvailableDataVersion { get; }
+
+        /// <summary>
+        /// The progress dialog of the running or the last synchronisation (the main view closes it
+        /// when the synchronisation ends); null before any.
         /// </summary>
         IMvxViewModel ProgressViewModel { get; }
 
@@ -29,10 +36,20 @@ namespace Valrenia.LannoRel.HmiXamarinApp.Core.Services
         /// </summary>
         Task ExtractData();
 
+        /// <summary>
+        /// True when the data server offers a version newer than the installed one.
+        /// </summary>
         Task<bool> IsNewVersionAvailable();
 
+        /// <summary>
+        /// Downloads and installs the server's data, publishing DataSynchModel statuses: SyncStarted,
+        /// Pause while the app is in the background, then Completed or Error.
+        /// </summary>
         Task SynchStart();
 
+        /// <summary>
+        /// Lets a paused synchronisation carry on.
+        /// </summary>
         Task SynchResume();
     }
 }

@@ -23,16 +23,18 @@ namespace Valrenia.LannoRel.HmiXamarinApp.Core.JSBridge.UIMethods
         }
 
         /// <summary>
-        /// Sends the page the installed data version and whether a newer one is available; the
-        /// page asks for it on "ws/app/versions-status".
+        /// Sends the page the installed data version, the server's version and whether it is newer;
+        /// the page asks for it on "ws/app/versions-status".
         /// </summary>
         [JSBridgeMethod("ws/app/versions-status")]
         public async Task SendVersionsStatus()
         {
+            var newDataVersionAvailable = await dataSynchronizationService.IsNewVersionAvailable();
             var status = new JObject
             {
                 ["installedDataVersion"] = dataSynchronizationService.InstalledDataVersion,
-                ["newDataVersionAvailable"] = await dataSynchronizationService.IsNewVersionAvailable(),
+                ["availableDataVersion"] = dataSynchronizationService.AvailableDataVersion,
+                ["newDataVersionAvailable"] = newDataVersionAvailable,
             };
             await engine.PushToUI(JSBridgeContainer.Create(VersionsStatusRoute, status));
         }
