@@ -172,10 +172,7 @@ namespace Valrenia.LannoRel.HmiXamarinApp.Core.Services
                 Publish(DataSynchStatus.SyncStarted);
                 var progress = new SyncDataProgressViewModel();
                 ProgressViewModel = progress;
-                if (Mvx.IoCProvider.TryResolve<IMvxNavigationService>(out var navigationService))
-                {
-                    await navigationService.Navigate(progress);
-                }
+                await Mvx.IoCProvider.Resolve<IMvxNavigationService>().Navigate(progress);
 
                 var status = DataSynchStatus.Completed;
                 try
@@ -270,7 +267,7 @@ namespace Valrenia.LannoRel.HmiXamarinApp.Core.Services
         /// </summary>
         private async Task PauseInBackground()
         {
-            if (!Mvx.IoCProvider.TryResolve<IApplication>(out var application) || !application.IsInBackground)
+            if (!Mvx.IoCProvider.Resolve<IApplication>().IsInBackground)
             {
                 return;
             }
