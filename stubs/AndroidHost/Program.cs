@@ -13,8 +13,8 @@ namespace AndroidHost
     /// <summary>
     /// Options: --tablet / --phone, --lanrotor ADDRESS[=NAME] and --thermomark ADDRESS[=NAME] (simulated
     /// printers in range), --grant PERMISSION|all (granted before the start), --sdk LEVEL, --data FOLDER (the
-    /// app's data; kept between runs), --view FILE (started by opening a .mproj file), --data-server FOLDER (a data-update
-    /// server serving that folder; its address goes to the app's setting DATA_SERVER_URL).
+    /// app's data; kept between runs), --view FILE (started by opening a .mproj file), --data-server FOLDER
+    /// (a data-update server serving that folder; its address goes to the app's setting DATA_SERVER_URL).
     /// Commands, one a line: tap ID[#N], type ID TEXT, back, home, return, page JSON (a message the page sends
     /// through the JS bridge), link URL (a link tapped in the page), filechooser, pick FILE..., cancel, allow,
     /// deny, bluetooth on|off, open FILE, screen, quit.
