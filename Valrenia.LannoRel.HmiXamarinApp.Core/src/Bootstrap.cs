@@ -50,10 +50,15 @@ namespace Valrenia.LannoRel.HmiXamarinApp.Core
             engine.RegisterRouteHandler(Container.IoCConstruct<UIScreensMethods>());
         }
 
+        /// <summary>
+        /// Back in the foreground, a data synchronisation paused in the background carries on.
+        /// </summary>
         public Task Resume()
         {
             LannorelLogger.Instance.Debug("Bootstrap: app resumed");
-            return Task.CompletedTask;
+            return Container.TryResolve<IDataSynchronizationService>(out var dataSynchronizationService)
+                ? dataSynchronizationService.SynchResume()
+                : Task.CompletedTask;
         }
 
         public Task Pause()
