@@ -1,4 +1,5 @@
 using System.Threading.Tasks;
+using LanroTor.Core.Printers;
 using MvvmCross;
 using MvvmCross.Navigation;
 using Newtonsoft.Json.Linq;
@@ -9,6 +10,7 @@ using Valrenia.LannoRel.HmiXamarinApp.Core.Services;
 using Valrenia.LannoRel.HmiXamarinApp.Core.Services.Printing;
 using Valrenia.LannoRel.HmiXamarinApp.Core.Utils;
 using Valrenia.LannoRel.HmiXamarinApp.Core.ViewModels;
+using Valrenia.LannoRel.HmiXamarinApp.Core.ViewModels.PrinterUpdate;
 using Valrenia.POVX.Printers;
 using Valrenia.POVX.Printers.Print;
 
@@ -16,11 +18,12 @@ namespace Valrenia.LannoRel.HmiXamarinApp.Core.JSBridge.UIMethods
 {
     /// <summary>
     /// The page's requests that open the printing, printer firmware update and information
-    /// screens. A request the app cannot serve is answered on "/print-error" with the reason.
+    /// screens. A request the app cannot serve is answered on "/request-refused" with its route and
+    /// the reason.
     /// </summary>
     public class UIScreensMethods
     {
-        public const string PrintErrorRoute = "/print-error";
+        public const string RefusedRoute = "/request-refused";
 
         private readonly IMvxNavigationService navigationService;
         private readonly JSBridgeEngine engine;
@@ -46,7 +49,7 @@ namespace Valrenia.LannoRel.HmiXamarinApp.Core.JSBridge.UIMethods
             var printer = Choose(request?.Printer);
             if (printer == null || request.Images.Count == 0)
             {
-                return Refuse(printer == null ? "PrinterNotFound" : "NoLabels");
+                return Refuse("ws/print/labels", printer == null ? "PrinterNotFound" : "NoLabels");
             }
 
             request.Target = printer;
@@ -57,8 +60,20 @@ namespace Valrenia.LannoRel.HmiXamarinApp.Core.JSBridge.UIMethods
                 case IThermomarkPrinter _:
                     return navigationService.Navigate<PrintThermomarkViewModel, PrintRequest>(request);
                 default:
-                    return Refuse("PrinterNotSupported");
+                    return Refuse("ws/print/labels", "PrinterNotSupported");
             }
+        }
+
+        /// <summary>
+        /// Opens the firmware update of the page's LanroTor printer (data: {"printer": address}).
+        /// </summary>
+        [JSBridgeMethod("ws/printer/firmware-update")]
+        public Task UpdateFirmware(JObject data)
+        {
+            var printer = Choose(data?.Value<string>("printer"));
+            return printer is LanrotorAbstractPrinter lanroTor
+                ? navigationService.Navigate<PrinterFirmwareUpdateViewModel, LanrotorAbstractPrinter>(lanroTor)
+                : Refuse("ws/printer/firmware-update", printer == null ? "PrinterNotFound" : "PrinterNotSupported");
         }
 
         [JSBridgeMethod("ws/app/information")]
@@ -84,10 +99,10 @@ namespace Valrenia.LannoRel.HmiXamarinApp.Core.JSBridge.UIMethods
             return printer;
         }
 
-        private Task Refuse(string reason)
+        private Task Refuse(string route, string reason)
         {
-            LannorelLogger.Instance.Error("Screen request refused: " + reason);
-            return engine.PushToUI(JSBridgeContainer.Create(PrintErrorRoute, new JObject { ["error"] = reason }));
+            LannorelLogger.Instance.Error($"Request {route} refused: {reason}");
+            return engine.PushToUI(JSBridgeContainer.Create(RefusedRoute, new JObject { ["route"] = route, ["error"] = reason }));
         }
     }
 }

@@ -5,5 +5,11 @@ namespace Valrenia.LannoRel.HmiXamarinApp.Core.Models.FirmwareUpdateSteps
     /// </summary>
     public class CheckingUpdateModel
     {
+        public CheckingUpdateModel(string message)
+        {
+            Message = message;
+        }
+
+        public string Message { get; }
     }
 }

@@ -17,6 +17,8 @@ namespace Valrenia.LannoRel.HmiXamarinApp.Core.Services.Printing
         private readonly PrintConfig config;
         private readonly IReadOnlyList<IRasterImageSource> pages;
         private readonly PrintJobID id = PrintJobID.NewId();
+        private volatile bool printing;
+        private volatile bool stoppedTaskRunning;
 
         public PovxPrintRun(IPrinter printer, string materialName, PrintConfig config, IReadOnlyList<IRasterImageSource> pages)
             : base(printer, materialName, config.PagesCount, config.CopiesCount)
@@ -46,9 +48,14 @@ namespace Valrenia.LannoRel.HmiXamarinApp.Core.Services.Printing
             queue.QueueStatusChanged -= OnQueueStatusChanged;
         }
 
+        /// <summary>
+        /// A print task stopped while it runs ends a while later, and its end holds the job again.
+        /// </summary>
         protected override void Pause()
         {
+            var running = printing;
             queue.CancelJob(id, inProgress: true, removeFromQueue: false);
+            stoppedTaskRunning = running;
         }
 
         protected override void Resume()
@@ -74,6 +81,19 @@ namespace Valrenia.LannoRel.HmiXamarinApp.Core.Services.Printing
                 }
 
                 return;
+            }
+
+            printing = job.State == PrintJobState.Started;
+            if ((job.State == PrintJobState.Error || job.State == PrintJobState.Canceled) && stoppedTaskRunning)
+            {
+                // The stopped task has ended; when the job was taken up again meanwhile, its end
+                // held the job again (the queue knows the job by its id only), so it goes on.
+                stoppedTaskRunning = false;
+                if (State.Status != EPrintingDialogStatus.Interrupted)
+                {
+                    queue.ResumeFirstPrintJob();
+                    return;
+                }
             }
 
             switch (job.State)

@@ -174,6 +174,12 @@ namespace Valrenia.LannoRel.HmiXamarinApp.Droid.Views.Dialogs.PrintingDialog
       return view;
     }
 
+    public override void OnDestroyView()
+    {
+      ViewModel.PropertyChanged -= OnViewModelPropertyChanged;
+      base.OnDestroyView();
+    }
+
     private void OnViewModelPropertyChanged(object sender, PropertyChangedEventArgs e)
     {
       switch (e.PropertyName)
