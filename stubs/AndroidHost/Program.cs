@@ -16,7 +16,7 @@ namespace AndroidHost
     /// app's data; kept between runs), --view FILE (started by opening a .mproj file).
     /// Commands, one a line: tap ID[#N], type ID TEXT, back, home, return, page JSON (a message the page sends
     /// through the JS bridge), link URL (a link tapped in the page), filechooser, pick FILE..., cancel, allow,
-    /// deny, bluetooth on|off, open FILE, screen, quit.
+    /// deny, bluetooth on|off, open FILE, recreate (a configuration change recreates the top activity), screen, quit.
     /// </summary>
     public static class Program
     {
@@ -172,6 +172,9 @@ namespace AndroidHost
                     var app = typeof(Valrenia.LannoRel.HmiXamarinApp.Droid.Resource).Assembly;
                     var intent = ViewIntent(app, Path.GetFullPath(argument));
                     Looper.Main.Invoke(() => ActivityManager.Launch(intent));
+                    break;
+                case "recreate":
+                    ActivityManager.Recreate();
                     break;
                 case "screen":
                     break;

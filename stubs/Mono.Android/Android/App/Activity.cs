@@ -240,9 +240,17 @@ namespace Android.App
             ActivityManager.DispatchLifecycle(this, LifecycleEvent.PostStopped, null);
         }
 
-        internal void PerformDestroy()
+        internal void PerformSaveInstanceState(Bundle outState)
         {
-            IsFinishing = true;
+            OnSaveInstanceState(outState);
+        }
+
+        /// <summary>
+        /// A recreated activity (a configuration change) is destroyed without finishing.
+        /// </summary>
+        internal void PerformDestroy(bool finishing = true)
+        {
+            IsFinishing = finishing;
             DispatchFragmentState(LifeState.Destroyed);
             ActivityManager.DispatchLifecycle(this, LifecycleEvent.PreDestroyed, null);
             OnDestroy();

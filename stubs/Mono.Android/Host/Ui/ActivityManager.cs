@@ -259,6 +259,44 @@ namespace AndroidHost.Ui
         }
 
         /// <summary>
+        /// A configuration change the top activity does not handle itself (e.g. the system language): it pauses,
+        /// stops, saves its state and is destroyed without finishing (its dialogs go with it); a new instance of its
+        /// class with the same intent is created from the saved state, started and resumed.
+        /// </summary>
+        public static void Recreate()
+        {
+            Looper.OnMain(() =>
+            {
+                var old = TopActivity ?? throw new InvalidOperationException("The app shows no activity");
+                if (InBackground)
+                {
+                    throw new InvalidOperationException("The app is in the background (return first)");
+                }
+                Cover(old);
+                var state = new Android.OS.Bundle();
+                old.PerformSaveInstanceState(state);
+                old.PerformDestroy(false);
+                foreach (var dialog in DialogsOf(old))
+                {
+                    dialog.RemoveLeaked();
+                }
+                var activity = (Activity)Activator.CreateInstance(old.GetType());
+                activity.Intent = old.Intent;
+                activity.Title = old.Title;
+                activity.RequestedOrientation = old.RequestedOrientation;
+                activity.ResultTo = old.ResultTo;
+                activity.RequestCode = old.RequestCode;
+                lock (sync)
+                {
+                    stack[stack.IndexOf(old)] = activity;
+                }
+                activity.PerformCreate(state);
+                activity.PerformStart();
+                activity.PerformResume();
+            });
+        }
+
+        /// <summary>
         /// Answers the latest pending result: the requester gets OnActivityResult, then comes back to the front.
         /// </summary>
         public static void AnswerPendingResult(Result resultCode, Intent data)
