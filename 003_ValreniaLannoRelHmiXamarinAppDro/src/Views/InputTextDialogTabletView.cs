@@ -14,7 +14,7 @@ namespace Valrenia.LannoRel.HmiXamarinApp.Droid.Views
     /// The tablet form of text input, shown as a dialog. The phone form, InputTextDialogView, is a
     /// full activity that uses the same layout.
     /// </summary>
-    [MvxDialogFragmentPresentation(ActivityHostViewModelType = typeof(ProjectManagementView), AddToBackStack = false,
+    [MvxDialogFragmentPresentation(ActivityHostViewModelType = typeof(Core.ViewModels.ProjectManagementViewModel), AddToBackStack = false,
         Cancelable = true, IsCacheableFragment = false)]
     [Android.Runtime.Register("InputTextDialogTabletView")]
     [TabletView]

@@ -31,6 +31,10 @@ namespace Valrenia.LannoRel.HmiXamarinApp.Droid.Views.Projects
         /// to rebuild.
         /// </summary>
         private ProjectManagmentTypeEnum[] projectManagmentTypes;
+        /// <summary>
+        /// The type of each page, by page position.
+        /// </summary>
+        private List<ProjectManagmentTypeEnum> pageTypes = new List<ProjectManagmentTypeEnum>();
         private ViewPager viewPager;
         private View menuButton;
 
@@ -75,9 +79,10 @@ namespace Valrenia.LannoRel.HmiXamarinApp.Droid.Views.Projects
                 var fragmentsInfo = new List<MvxViewPagerFragmentInfo>();
                 // Stored before building so OnStart sees these types as current.
                 this.projectManagmentTypes = projectManagmentTypes;
+                pageTypes = new List<ProjectManagmentTypeEnum>();
 
                 // Tab order follows the array order; types other than the three handled add no
-                // page, which would shift positions relative to ManagmentTypes.
+                // page, so pageTypes keeps the type of each page.
                 foreach (var type in this.projectManagmentTypes)
                 {
                     if (type == ProjectManagmentTypeEnum.INSERTED_MATERIALS)
@@ -99,7 +104,11 @@ namespace Valrenia.LannoRel.HmiXamarinApp.Droid.Views.Projects
                         fragmentsInfo.Add(new MvxViewPagerFragmentInfo(ViewModel.TextSource.GetText("WizardMatchInsertedMaterials"), $"MatchApplicationWizardView",
                         typeof(MatchApplicationWizardView), new MvxViewModelRequest<MatchApplicationWizardViewModel>(null, null)));
                     }
-                       
+
+                    if (fragmentsInfo.Count > pageTypes.Count)
+                    {
+                        pageTypes.Add(type);
+                    }
                 }
 
                 viewPager.Adapter = new MvxCachingFragmentStatePagerAdapter(this, this.SupportFragmentManager, fragmentsInfo);
@@ -114,18 +123,15 @@ namespace Valrenia.LannoRel.HmiXamarinApp.Droid.Views.Projects
                 {
                     HideProjectsActionsView();
                 }
-                // Positions assume one page per type; if the selected type is absent IndexOf
-                // returns -1.
-                viewPager.SetCurrentItem(ViewModel.ManagmentTypes.ToList().IndexOf(ViewModel.SelectedManagmentType), false);
+                // If the selected type has no page, IndexOf returns -1.
+                viewPager.SetCurrentItem(pageTypes.IndexOf(ViewModel.SelectedManagmentType), false);
             }
         }
 
         void OnPageSelected(object sender, ViewPager.PageSelectedEventArgs e)
         {
-            // Indexes ManagmentTypes by page position, so it relies on every type producing a
-            // page.
-            if (ViewModel.ManagmentTypes[e.Position] == ProjectManagmentTypeEnum.WIZARD
-                || ViewModel.ManagmentTypes[e.Position] == ProjectManagmentTypeEnum.WIZARD_INSERTED_MATERIALS  || ViewModel.ManagmentTypes[e.Position] == ProjectManagmentTypeEnum.INSERTED_MATERIALS)
+            if (pageTypes[e.Position] == ProjectManagmentTypeEnum.WIZARD
+                || pageTypes[e.Position] == ProjectManagmentTypeEnum.WIZARD_INSERTED_MATERIALS  || pageTypes[e.Position] == ProjectManagmentTypeEnum.INSERTED_MATERIALS)
             {
                 HideProjectsActionsView();
             }
