@@ -47,6 +47,7 @@ namespace Valrenia.LannoRel.HmiXamarinApp.Core
         {
             var engine = Container.Resolve<JSBridgeEngine>();
             engine.RegisterRouteHandler(Container.Resolve<UICommonMethods>());
+            engine.RegisterRouteHandler(Container.IoCConstruct<ScreenMethods>());
         }
 
         public Task Resume()

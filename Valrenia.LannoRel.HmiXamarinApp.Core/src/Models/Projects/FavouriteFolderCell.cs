@@ -5,5 +5,9 @@ namespace Valrenia.LannoRel.HmiXamarinApp.Core.Models.Projects
     /// </summary>
     public class FavouriteFolderCell : FolderCell
     {
+        public FavouriteFolderCell(string name, string path)
+            : base(name, path)
+        {
+        }
     }
 }
