@@ -49,6 +49,15 @@ namespace Valrenia.LannoRel.HmiXamarinApp.Core.ViewModels.Settings
             FindPrinter();
         }
 
+        /// <summary>
+        /// The printer is looked up again when the screen shows again (e.g. after a rename).
+        /// </summary>
+        public override void ViewAppearing()
+        {
+            base.ViewAppearing();
+            FindPrinter();
+        }
+
         public override void ViewDestroyed(bool viewFinishing = true)
         {
             if (viewFinishing)
