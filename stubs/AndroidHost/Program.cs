@@ -17,7 +17,7 @@ namespace AndroidHost
     /// (a data-update server serving that folder; its address goes to the app's setting DATA_SERVER_URL).
     /// Commands, one a line: tap ID[#N], type ID TEXT, back, home, return, page JSON (a message the page sends
     /// through the JS bridge), link URL (a link tapped in the page), filechooser, pick FILE..., cancel, allow,
-    /// deny, bluetooth on|off, open FILE, screen, quit.
+    /// deny, bluetooth on|off, open FILE, recreate (a configuration change recreates the top activity), screen, quit.
     /// </summary>
     public static class Program
     {
@@ -179,6 +179,9 @@ namespace AndroidHost
                     var app = typeof(Valrenia.LannoRel.HmiXamarinApp.Droid.Resource).Assembly;
                     var intent = ViewIntent(app, Path.GetFullPath(argument));
                     Looper.Main.Invoke(() => ActivityManager.Launch(intent));
+                    break;
+                case "recreate":
+                    ActivityManager.Recreate();
                     break;
                 case "screen":
                     break;
