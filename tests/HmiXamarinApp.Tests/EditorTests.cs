@@ -32,6 +32,7 @@ namespace HmiXamarinApp.Tests
 
             Assert.Contains("MainView [resumed]", app.Send("back"));
             Assert.DoesNotContain(editor, app.Screen);
+            Assert.Contains("\"/versions-status\"", app.Send("page {\"route\":\"ws/app/versions-status\",\"data\":{}}"));
 
             Assert.Contains(wizard + " [resumed]", app.Send("page {\"route\":\"ws/wizard/open\",\"data\":{\"material\":\"M-100\",\"applicationType\":\"cable_marking\"}}"));
             Assert.Contains("wizard_webview url=file://" + Path.Combine(app.DataFolder, "home", "Documents", "webcontent", "wizard.html"), app.Screen);

@@ -183,6 +183,8 @@ namespace Valrenia.LannoRel.HmiXamarinApp.Droid.Views
         protected override void OnResume()
         {
             isActiveActivity = true;
+            // The editor and the wizard take the script runner over while they are shown.
+            _jsExecute.SetWebView(myWebView);
             base.OnResume();
         }
 
