@@ -18,7 +18,7 @@ namespace AndroidHost
     /// Commands, one a line: tap ID[#N], type ID TEXT, back, home, return, page JSON (a message the page sends
     /// through the JS bridge), link URL (a link tapped in the page), filechooser, pick FILE..., cancel, allow,
     /// deny, bluetooth on|off, printer on|off ADDRESS (a printer switched on, or off / out of range), open FILE,
-    /// screen, quit.
+    /// recreate (a configuration change recreates the top activity), screen, quit.
     /// </summary>
     public static class Program
     {
@@ -183,6 +183,9 @@ namespace AndroidHost
                     var app = typeof(Valrenia.LannoRel.HmiXamarinApp.Droid.Resource).Assembly;
                     var intent = ViewIntent(app, Path.GetFullPath(argument));
                     Looper.Main.Invoke(() => ActivityManager.Launch(intent));
+                    break;
+                case "recreate":
+                    ActivityManager.Recreate();
                     break;
                 case "screen":
                     break;

@@ -17,18 +17,17 @@ using Valrenia.POVX.Printers.Print;
 namespace Valrenia.LannoRel.HmiXamarinApp.Core.JSBridge.UIMethods
 {
     /// <summary>
-    /// The page's requests that open the printing, printer firmware update and information
-    /// screens. A request the app cannot serve is answered on "/request-refused" with its route and
-    /// the reason.
+    /// The page's routes to the printing, printer firmware update and information screens. A
+    /// request the app cannot serve is answered on "/request-refused" with its route and the reason.
     /// </summary>
-    public class UIScreensMethods
+    public class PrinterAndInformationMethods
     {
         public const string RefusedRoute = "/request-refused";
 
         private readonly IMvxNavigationService navigationService;
         private readonly JSBridgeEngine engine;
 
-        public UIScreensMethods(IMvxNavigationService navigationService, JSBridgeEngine engine)
+        public PrinterAndInformationMethods(IMvxNavigationService navigationService, JSBridgeEngine engine)
         {
             this.navigationService = navigationService;
             this.engine = engine;
