@@ -2,7 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
-using System.Threading.Tasks;
+using System.Threading;
 using Android.Graphics;
 using Newtonsoft.Json.Linq;
 using Valrenia.LannoRel.HmiXamarinApp.Core.Enums;
@@ -28,7 +28,7 @@ namespace HmiXamarinApp.Tests
             app.WaitFor("Polyester label white 25 mm");
             for (var i = 0; i < 100 && !app.Logcat.Contains("Discovered new printer: " + address); i++)
             {
-                Task.Delay(100).Wait();
+                Thread.Sleep(100);
             }
             return app;
         }
@@ -70,7 +70,7 @@ namespace HmiXamarinApp.Tests
             app.Send("tap dssbPrinting_process_secondary_repeat_button");
             for (var i = 0; i < 100 && Regex.Matches(app.Logcat, "RemoveCompletedJob").Count < 2; i++)
             {
-                Task.Delay(100).Wait();
+                Thread.Sleep(100);
             }
             Assert.Equal(2, Regex.Matches(app.Logcat, "RemoveCompletedJob").Count);
             Assert.Contains("Printing completed", app.WaitFor("Printing completed"));
