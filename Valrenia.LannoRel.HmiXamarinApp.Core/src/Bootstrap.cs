@@ -48,6 +48,7 @@ namespace Valrenia.LannoRel.HmiXamarinApp.Core
             var engine = Container.Resolve<JSBridgeEngine>();
             engine.RegisterRouteHandler(Container.Resolve<UICommonMethods>());
             engine.RegisterRouteHandler(Container.IoCConstruct<ScreenMethods>());
+            engine.RegisterRouteHandler(Container.IoCConstruct<PrinterAndInformationMethods>());
         }
 
         /// <summary>
