@@ -78,7 +78,7 @@ namespace AndroidHost
                         break;
                     case "--thermomark":
                         var (classicAddress, classicName) = Device(options.Dequeue());
-                        SimulatedRadio.Register(new ThermomarkPrinterDevice(classicAddress, classicName ?? "Thermomark " + classicAddress.Replace(":", string.Empty)));
+                        SimulatedRadio.Register(new ThermomarkPrinterDevice(classicAddress, classicName ?? "THERMOMARK ROLL " + classicAddress.Replace(":", string.Empty)));
                         break;
                     case "--grant":
                         grants.Add(options.Dequeue());
