@@ -1,12 +1,9 @@
 using System;
 using System.Linq;
-using MvvmCross.Commands;
 using MvvmCross.Navigation;
-using MvvmCross.ViewModels;
 using Valrenia.LannoRel.HmiXamarinApp.Core.Enums;
 using Valrenia.LannoRel.HmiXamarinApp.Core.Server.Models;
 using Valrenia.LannoRel.HmiXamarinApp.Core.Services.Printing;
-using Valrenia.LannoRel.HmiXamarinApp.Core.ViewModels.Dialogs.PrintingProcess;
 using Valrenia.POVX.Printers.Data;
 using Valrenia.POVX.Printers.Print;
 
@@ -16,20 +13,14 @@ namespace Valrenia.LannoRel.HmiXamarinApp.Core.ViewModels
     /// The print options of a POVX printer: the crop marks between the labels, chosen here, and
     /// the print mode that the page asked for. Printing hands the print to the printing dialog.
     /// </summary>
-    public class PrintPovxViewModel : BaseViewModel, IMvxViewModel<PrintRequest>
+    public class PrintPovxViewModel : PrintViewModel
     {
-        private readonly IMvxNavigationService navigationService;
-        private readonly IAbstractBitmapFactory bitmapFactory;
-        private PrintRequest request = new PrintRequest();
         private CorpmarkEnum cropmark = CorpmarkEnum.Short;
         private PrintModeEnum printMode = PrintModeEnum.ZxP;
 
         public PrintPovxViewModel(IMvxNavigationService navigationService, IAbstractBitmapFactory bitmapFactory)
+            : base(navigationService, bitmapFactory)
         {
-            this.navigationService = navigationService;
-            this.bitmapFactory = bitmapFactory;
-            PrintCommand = new MvxAsyncCommand(Print);
-            CancelCommand = new MvxAsyncCommand(() => navigationService.Close(this));
         }
 
         public CorpmarkEnum Cropmark
@@ -44,23 +35,9 @@ namespace Valrenia.LannoRel.HmiXamarinApp.Core.ViewModels
             set => SetProperty(ref printMode, value);
         }
 
-        public string PrinterName => request.Target?.Name;
-
-        public string MaterialName => request.Material;
-
-        public int Labels => request.Images.Count;
-
-        public int Copies => request.Copies;
-
-        public string Summary => string.Format(TextSource.GetText("Summary") ?? "{0} {1}", Labels, Copies);
-
-        public IMvxCommand PrintCommand { get; }
-
-        public IMvxCommand CancelCommand { get; }
-
-        public void Prepare(PrintRequest parameter)
+        public override void Prepare(PrintRequest parameter)
         {
-            request = parameter;
+            base.Prepare(parameter);
             PrintMode = Enum.TryParse<PrintModeEnum>(parameter.PrintMode, out var mode) ? mode : PrintModeEnum.ZxP;
         }
 
@@ -80,15 +57,13 @@ namespace Valrenia.LannoRel.HmiXamarinApp.Core.ViewModels
                 .Build();
         }
 
-        private async System.Threading.Tasks.Task Print()
+        protected override PrintRun CreateRun()
         {
             var pages = request.Images
                 .Select(image => RasterImageSource.FromAbstractBitmap(bitmapFactory.FromBytes(PrintRequest.ImageBytes(image))))
                 .ToList();
             var config = BuildConfig(pages.Count, Math.Max(1, request.Copies), request.DieCut, Cropmark, PrintMode);
-            var run = new PovxPrintRun(request.Target, request.Material, config, pages);
-            await navigationService.Close(this);
-            await navigationService.Navigate<PrintingProcessDialogViewModel, PrintRun>(run);
+            return new PovxPrintRun(request.Target, request.Material, config, pages);
         }
     }
 }
