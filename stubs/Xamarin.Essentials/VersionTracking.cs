@@ -1,7 +1,7 @@
-// Stand-in for Xamarin.Essentials.VersionTracking: the app's version is the host's entry assembly's; the versions launched are kept in Preferences.
+// Stand-in for Xamarin.Essentials.VersionTracking: the app's version is its package's (the manifest's); the versions launched are kept in Preferences.
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
+using Android.Content.PM;
 
 namespace Xamarin.Essentials
 {
@@ -12,10 +12,11 @@ namespace Xamarin.Essentials
         private static string trackedDir;
         private static bool firstLaunchEver;
 
-        private static AssemblyName App => (Assembly.GetEntryAssembly() ?? typeof(VersionTracking).Assembly).GetName();
+        private static PackageInfo App =>
+            Android.App.Application.Context.PackageManager.GetPackageInfo(Android.App.Application.Context.PackageName, 0);
 
-        public static string CurrentVersion => DeviceInfo.Setting("APP_VERSION", App.Version?.ToString(3));
-        public static string CurrentBuild => DeviceInfo.Setting("APP_BUILD", App.Version?.Revision.ToString());
+        public static string CurrentVersion => DeviceInfo.Setting("APP_VERSION", App.VersionName);
+        public static string CurrentBuild => DeviceInfo.Setting("APP_BUILD", App.VersionCode.ToString());
 
         /// <summary>
         /// True for the whole run in which the app started with no version recorded in its data.

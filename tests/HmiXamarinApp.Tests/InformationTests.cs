@@ -46,7 +46,7 @@ namespace HmiXamarinApp.Tests
             Assert.Contains("InformationListView [resumed]", list);
             Assert.Contains("item_information_title \"Data version\"", list);
             var about = app.Send("tap information_list#0");
-            Assert.Contains("information_dialog_message \"Marking 1.0.0, build 0\"", about);
+            Assert.Contains("information_dialog_message \"Marking 1.0, build 1\"", about);
             Assert.Contains("information_dialog_close_button \"OK\"", about);
             app.Send("tap information_dialog_close_button");
 
