@@ -140,10 +140,6 @@ namespace Android.Widget
 
         public event EventHandler<ItemSelectedEventArgs> ItemSelected;
 
-        public event EventHandler<NothingSelectedEventArgs> NothingSelected;
-
-        public event EventHandler<ItemClickEventArgs> ItemClick;
-
         public virtual int SelectedItemPosition { get; protected set; } = InvalidPosition;
 
         public abstract int Count { get; }
@@ -162,59 +158,14 @@ namespace Android.Widget
             return adapter == null || position < 0 || position >= adapter.Count ? null : adapter.GetItem(position);
         }
 
-        public bool PerformItemClick(View view, int position, long id)
-        {
-            var handler = ItemClick;
-            if (handler == null)
-            {
-                return false;
-            }
-            handler(this, new ItemClickEventArgs(this, view, position, id));
-            return true;
-        }
-
         protected void RaiseItemSelected(View view, int position, long id)
         {
             ItemSelected?.Invoke(this, new ItemSelectedEventArgs(this, view, position, id));
         }
 
-        protected void RaiseNothingSelected()
-        {
-            NothingSelected?.Invoke(this, new NothingSelectedEventArgs(this));
-        }
-
         public partial class ItemSelectedEventArgs : EventArgs
         {
             public ItemSelectedEventArgs(AdapterView parent, View view, int position, long id)
-            {
-                Parent = parent;
-                View = view;
-                Position = position;
-                Id = id;
-            }
-
-            public AdapterView Parent { get; }
-
-            public View View { get; }
-
-            public int Position { get; }
-
-            public long Id { get; }
-        }
-
-        public partial class NothingSelectedEventArgs : EventArgs
-        {
-            public NothingSelectedEventArgs(AdapterView parent)
-            {
-                Parent = parent;
-            }
-
-            public AdapterView Parent { get; }
-        }
-
-        public partial class ItemClickEventArgs : EventArgs
-        {
-            public ItemClickEventArgs(AdapterView parent, View view, int position, long id)
             {
                 Parent = parent;
                 View = view;
@@ -258,7 +209,7 @@ namespace Android.Widget
     /// <summary>
     /// Shows the selected item's view as its only child. After a change of adapter, data or selection it lays
     /// out on the UI thread: with items and no selection the first is selected, and a changed selection raises
-    /// ItemSelected (NothingSelected for none), as Android does.
+    /// ItemSelected, as Android does.
     /// </summary>
     public abstract partial class AbsSpinner : AdapterView<ISpinnerAdapter>
     {
@@ -351,10 +302,6 @@ namespace Android.Widget
                 if (SelectedItemPosition >= 0)
                 {
                     RaiseItemSelected(shown, SelectedItemPosition, adapter.GetItemId(SelectedItemPosition));
-                }
-                else
-                {
-                    RaiseNothingSelected();
                 }
             }
         }
