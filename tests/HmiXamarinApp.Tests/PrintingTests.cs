@@ -36,7 +36,7 @@ namespace HmiXamarinApp.Tests
         /// <summary>
         /// The page's print request: labels 192 dots across, black bars on white, as PNG data URLs.
         /// </summary>
-        private static string PrintRequest(string printer, int labels, int length)
+        private static string PrintRequest(string printer, int labels, int length, int copies = 1)
         {
             var images = Enumerable.Range(0, labels).Select(label =>
             {
@@ -49,7 +49,7 @@ namespace HmiXamarinApp.Tests
                 Bitmap.CreateBitmap(pixels, 192, length, Bitmap.Config.Argb8888).Compress(Bitmap.CompressFormat.Png, 100, png);
                 return "data:image/png;base64," + Convert.ToBase64String(png.ToArray());
             });
-            var data = new JObject { ["images"] = new JArray(images), ["copies"] = 1, ["material"] = "Polyester label white 25 mm", ["printer"] = printer };
+            var data = new JObject { ["images"] = new JArray(images), ["copies"] = copies, ["material"] = "Polyester label white 25 mm", ["printer"] = printer };
             return "page " + new JObject { ["route"] = "ws/print/labels", ["data"] = data }.ToString(Newtonsoft.Json.Formatting.None);
         }
 
@@ -75,6 +75,26 @@ namespace HmiXamarinApp.Tests
             Assert.Equal(2, Regex.Matches(app.Logcat, "RemoveCompletedJob").Count);
             Assert.Contains("Printing completed", app.WaitFor("Printing completed"));
             Assert.DoesNotContain("Dialog of", app.Send("tap dssbPrinting_process_primary_cancel_button"));
+        }
+
+        [Fact]
+        public void PrintModeTapped_IsTheOnePrinted()
+        {
+            using var app = WithPrinter("C0:FF:EE:00:01:03");
+            app.Send(PrintRequest("C0:FF:EE:00:01:03", 2, 64, 2));
+            Assert.Contains("repeat_print_mode [x]", app.Send("tap repeat_print_mode"));
+            app.Send("tap print_povx_print_button");
+
+            app.WaitFor("Printing completed");
+            Assert.Contains("Dividers:[Cut,Dashed,Dashed,Dashed,Cut]", app.Logcat);
+        }
+
+        [Fact]
+        public void NoCopies_ShowsTheOneCopyPrinted()
+        {
+            using var app = WithPrinter("C0:FF:EE:00:01:04");
+
+            Assert.Contains("print_povx_summary_text_view \"2 labels, 1 copies\"", app.Send(PrintRequest("C0:FF:EE:00:01:04", 2, 64, 0)));
         }
 
         [Fact]

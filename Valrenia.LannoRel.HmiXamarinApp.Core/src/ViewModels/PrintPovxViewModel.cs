@@ -35,6 +35,27 @@ namespace Valrenia.LannoRel.HmiXamarinApp.Core.ViewModels
             set => SetProperty(ref printMode, value);
         }
 
+        /// <summary>
+        /// The print mode's radio buttons: the one checked chooses its mode.
+        /// </summary>
+        public bool IsZxP
+        {
+            get => PrintMode == PrintModeEnum.ZxP;
+            set => PrintMode = value ? PrintModeEnum.ZxP : PrintMode;
+        }
+
+        public bool IsAddedRepeat
+        {
+            get => PrintMode == PrintModeEnum.AddedRepeat;
+            set => PrintMode = value ? PrintModeEnum.AddedRepeat : PrintMode;
+        }
+
+        public bool IsSpreadRepeat
+        {
+            get => PrintMode == PrintModeEnum.SpreadRepeat;
+            set => PrintMode = value ? PrintModeEnum.SpreadRepeat : PrintMode;
+        }
+
         public override void Prepare(PrintRequest parameter)
         {
             base.Prepare(parameter);
@@ -62,7 +83,7 @@ namespace Valrenia.LannoRel.HmiXamarinApp.Core.ViewModels
             var pages = request.Images
                 .Select(image => RasterImageSource.FromAbstractBitmap(bitmapFactory.FromBytes(PrintRequest.ImageBytes(image))))
                 .ToList();
-            var config = BuildConfig(pages.Count, Math.Max(1, request.Copies), request.DieCut, Cropmark, PrintMode);
+            var config = BuildConfig(pages.Count, Copies, request.DieCut, Cropmark, PrintMode);
             return new PovxPrintRun(request.Target, request.Material, config, pages);
         }
     }

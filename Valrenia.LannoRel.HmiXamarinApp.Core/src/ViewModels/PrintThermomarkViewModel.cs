@@ -1,4 +1,3 @@
-using System;
 using MvvmCross.Navigation;
 using ThermomarkOld.Core.Driver;
 using Valrenia.LannoRel.HmiXamarinApp.Core.Server.Models;
@@ -25,7 +24,7 @@ namespace Valrenia.LannoRel.HmiXamarinApp.Core.ViewModels
         protected override PrintRun CreateRun()
         {
             var first = bitmapFactory.FromBytes(PrintRequest.ImageBytes(request.Images[0]));
-            return new ThermomarkPrintRun((IThermomarkPrinter)request.Target, request.Material, Math.Max(1, request.Copies),
+            return new ThermomarkPrintRun((IThermomarkPrinter)request.Target, request.Material, Copies,
                 request.Images, first.Width / DotsPerMm, first.Height / DotsPerMm);
         }
     }

@@ -1,3 +1,4 @@
+using System;
 using System.Threading.Tasks;
 using MvvmCross.Commands;
 using MvvmCross.Navigation;
@@ -32,7 +33,10 @@ namespace Valrenia.LannoRel.HmiXamarinApp.Core.ViewModels
 
         public int Labels => request.Images.Count;
 
-        public int Copies => request.Copies;
+        /// <summary>
+        /// The copies printed: at least one.
+        /// </summary>
+        public int Copies => Math.Max(1, request.Copies);
 
         public string Summary => string.Format(TextSource.GetText("Summary") ?? "{0} {1}", Labels, Copies);
 
