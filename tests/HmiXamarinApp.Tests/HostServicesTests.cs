@@ -15,16 +15,21 @@ using Xunit;
 namespace HmiXamarinApp.Tests
 {
     /// <summary>
-    /// The app started in this process by the host, once for the class: the services Setup registers are
-    /// resolved from the container and called as the app's code calls them.
+    /// The app started in this process by the host, once for the test classes of its collection: the services
+    /// Setup registers are resolved from the container and called as the app's code calls them.
     /// </summary>
     public sealed class RunningApp
     {
+        /// <summary>
+        /// A LanroTor printer in range.
+        /// </summary>
+        public const string Printer = "C0:FF:EE:00:02:03";
+
         public RunningApp()
         {
             Environment.SetEnvironmentVariable("PLAY_STORE_VERSION_CODE", "2");
             DataFolder = AppRun.NewDataFolder();
-            AndroidHost.Program.Start(new[] { "--data", DataFolder, "--grant", Android.Manifest.Permission.BluetoothScan, "--grant", Android.Manifest.Permission.BluetoothConnect });
+            AndroidHost.Program.Start(new[] { "--data", DataFolder, "--lanrotor", Printer, "--grant", Android.Manifest.Permission.BluetoothScan, "--grant", Android.Manifest.Permission.BluetoothConnect });
             for (var i = 0; i < 200 && !Screen().Contains("Polyester label white 25 mm"); i++)
             {
                 Task.Delay(100).Wait();
@@ -49,7 +54,13 @@ namespace HmiXamarinApp.Tests
         public T Resolve<T>() where T : class => Call(() => Mvx.IoCProvider.Resolve<T>());
     }
 
-    public class HostServicesTests : IClassFixture<RunningApp>
+    [CollectionDefinition(nameof(RunningApp))]
+    public class RunningAppCollection : ICollectionFixture<RunningApp>
+    {
+    }
+
+    [Collection(nameof(RunningApp))]
+    public class HostServicesTests
     {
         private readonly RunningApp app;
 

@@ -106,7 +106,8 @@ namespace Valrenia.LannoRel.HmiXamarinApp.Core.ViewModels.PrinterUpdate
             firmware = await Download();
             var client = new FWClient(printer.ConnectionModule);
             client.ParseBin(firmware);
-            if (firmware == null || client.FWVerison == 0)
+            // FWClient reads the version of a file whose header does not start 00 01, then drops it.
+            if (firmware == null || client.FWVerison == 0 || firmware[0] != 0x00 || firmware[1] != 0x01)
             {
                 Show(new AlertView(AlertViewIcon.WARNING, Text("NoFirmware"), Text("Close"), CloseCommand));
             }
@@ -139,13 +140,19 @@ namespace Valrenia.LannoRel.HmiXamarinApp.Core.ViewModels.PrinterUpdate
             client.UpdateFailedHandler += (s, c) => failed = true;
             client.UpdateProgressHandler += (s, percent) => MainThread.BeginInvokeOnMainThread(() => progress.Progress = percent);
 
-            var dropped = false;
-            EventHandler<ConnectedEventArgs> onLink = (s, e) => dropped |= !e.IsConnected;
+            // The printer restarts in boot mode: its link drops (the first report still says it can
+            // send data) and comes back.
+            bool dropped = false, back = false;
+            EventHandler<ConnectedEventArgs> onLink = (s, e) =>
+            {
+                dropped |= !e.IsConnected;
+                back |= dropped && e.IsConnected && !e.IsConnectionStateChanging && e.CanSendData;
+            };
             printer.ConnectionStatusChanged += onLink;
             try
             {
                 await Task.Run(client.StartUpdateAsync);
-                if (inBoot && await Until(() => dropped && printer.ConnectionModule.CanSendData))
+                if (inBoot && await Until(() => back))
                 {
                     MainThread.BeginInvokeOnMainThread(() => progress.Message = Text("Installing"));
                     await Task.Run(client.StartUpdateAsync);
