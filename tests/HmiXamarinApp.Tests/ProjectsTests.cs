@@ -52,6 +52,8 @@ namespace HmiXamarinApp.Tests
 
             screen = app.Send("tap tabLayout#1");
             Assert.Contains("TextView \"Wires\"", screen);
+            Assert.Contains("TextView \"Pump\"", screen);
+            Assert.DoesNotContain("TextView \"Motor\"", screen);
             Assert.DoesNotContain("projects_menu_button", screen);
             Assert.Contains("projects_edit_button \"Edit\"", screen);
 
@@ -72,7 +74,7 @@ namespace HmiXamarinApp.Tests
 
             var screen = app.Send("page {\"route\":\"ws/project/save\",\"data\":{\"content\":{\"text\":\"B7\"}}}");
             Assert.Contains("Dialog of SaveProjectTabletView", screen);
-            Assert.Contains("save_project_folder \"All projects\"", screen);
+            Assert.Contains("save_project_folder \"Projects\"", screen);
             Assert.Contains("TextView \"Motor\"", screen);
             Assert.Contains("TextView \"Wires\"", app.Send("tap file_recyclerView#2"));
             app.Send("type save_project_name Terminals");

@@ -42,6 +42,11 @@ namespace Valrenia.LannoRel.HmiXamarinApp.Core.Services
         public bool EditMode { get; set; }
 
         /// <summary>
+        /// Raised when a folder or a project was made, renamed, deleted or saved.
+        /// </summary>
+        public event EventHandler Changed;
+
+        /// <summary>
         /// The projects folder, the favourites, the other subfolders by name and, when asked, the
         /// entry that creates a folder. The folder at selectedPath is marked selected.
         /// </summary>
@@ -107,6 +112,7 @@ namespace Valrenia.LannoRel.HmiXamarinApp.Core.Services
             if (path != null)
             {
                 Directory.CreateDirectory(path);
+                Changed?.Invoke(this, EventArgs.Empty);
             }
 
             return path;
@@ -130,6 +136,7 @@ namespace Valrenia.LannoRel.HmiXamarinApp.Core.Services
                 File.Move(project.Project.ThumbnailPath, Path.ChangeExtension(path, ".png"));
             }
 
+            Changed?.Invoke(this, EventArgs.Empty);
             return path;
         }
 
@@ -137,6 +144,7 @@ namespace Valrenia.LannoRel.HmiXamarinApp.Core.Services
         {
             File.Delete(project.FilePath);
             File.Delete(project.Project.ThumbnailPath);
+            Changed?.Invoke(this, EventArgs.Empty);
         }
 
         /// <summary>
@@ -159,6 +167,7 @@ namespace Valrenia.LannoRel.HmiXamarinApp.Core.Services
                 Content = content,
             };
             project.Write();
+            Changed?.Invoke(this, EventArgs.Empty);
             return project.FilePath;
         }
 

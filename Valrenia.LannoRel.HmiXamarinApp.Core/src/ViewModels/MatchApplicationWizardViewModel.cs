@@ -1,4 +1,4 @@
-using System.Collections.ObjectModel;
+using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using MvvmCross.Commands;
@@ -15,10 +15,9 @@ namespace Valrenia.LannoRel.HmiXamarinApp.Core.ViewModels
     /// material; a tapped one opens in the wizard. A new wizard project starts with the choice of
     /// the wizard's standard for the material.
     /// </summary>
-    public class MatchApplicationWizardViewModel : BaseViewModel
+    public class MatchApplicationWizardViewModel : MatchProjectsViewModel
     {
         private readonly IMvxNavigationService navigationService;
-        private ObservableCollection<ProjectCell> projectList = new ObservableCollection<ProjectCell>();
 
         public MatchApplicationWizardViewModel(IMvxNavigationService navigationService)
         {
@@ -27,22 +26,15 @@ namespace Valrenia.LannoRel.HmiXamarinApp.Core.ViewModels
             NewWizardProjectCommand = new MvxAsyncCommand(NewWizardProject);
         }
 
-        public ObservableCollection<ProjectCell> ProjectList
-        {
-            get => projectList;
-            private set => SetProperty(ref projectList, value);
-        }
-
         public IMvxCommand<ProjectCell> ProjectSelectedCommand { get; }
 
         public IMvxCommand NewWizardProjectCommand { get; }
 
-        public override void ViewAppearing()
+        protected override IEnumerable<ProjectCell> ReadProjects()
         {
-            base.ViewAppearing();
-            ProjectList = new ObservableCollection<ProjectCell>(ProjectsService.Current
+            return ProjectsService.Current
                 .ProjectsOfMaterial(ProjectsService.Current.InsertedMaterial)
-                .Where(project => !string.IsNullOrEmpty(project.Project.ApplicationType)));
+                .Where(project => !string.IsNullOrEmpty(project.Project.ApplicationType));
         }
 
         private async Task NewWizardProject()

@@ -1,4 +1,4 @@
-using System.Collections.ObjectModel;
+using System.Collections.Generic;
 using MvvmCross.Commands;
 using MvvmCross.Navigation;
 using MvvmCross.ViewModels;
@@ -13,10 +13,8 @@ namespace Valrenia.LannoRel.HmiXamarinApp.Core.ViewModels
     /// The projects that match the inserted material (the bundle's "material"), of any folder; a
     /// tapped one opens in the editor.
     /// </summary>
-    public class MatchMaterialProjectsViewModel : BaseViewModel
+    public class MatchMaterialProjectsViewModel : MatchProjectsViewModel
     {
-        private ObservableCollection<ProjectCell> projectList = new ObservableCollection<ProjectCell>();
-
         public MatchMaterialProjectsViewModel(IMvxNavigationService navigationService)
         {
             ProjectSelectedCommand = new MvxAsyncCommand<ProjectCell>(project => navigationService.Navigate<EditorViewModel, EditorViewModelParameter>(
@@ -25,18 +23,11 @@ namespace Valrenia.LannoRel.HmiXamarinApp.Core.ViewModels
 
         public string Material { get; private set; }
 
-        public ObservableCollection<ProjectCell> ProjectList
-        {
-            get => projectList;
-            private set => SetProperty(ref projectList, value);
-        }
-
         public IMvxCommand<ProjectCell> ProjectSelectedCommand { get; }
 
-        public override void ViewAppearing()
+        protected override IEnumerable<ProjectCell> ReadProjects()
         {
-            base.ViewAppearing();
-            ProjectList = new ObservableCollection<ProjectCell>(ProjectsService.Current.ProjectsOfMaterial(Material));
+            return ProjectsService.Current.ProjectsOfMaterial(Material);
         }
 
         protected override void InitFromBundle(IMvxBundle parameters)
