@@ -124,6 +124,14 @@ namespace AndroidHost
                 ActivityManager.CreateApplication();
                 ActivityManager.LaunchMain(app, view == null ? null : ViewIntent(app, view));
             });
+
+            // The launcher's start ends when another activity covers it or the app closes.
+            var launcher = ActivityManager.FindMainLauncher(app);
+            var started = Stopwatch.StartNew();
+            while (launcher.IsInstanceOfType(ActivityManager.TopActivity) && started.Elapsed < TimeSpan.FromMinutes(1))
+            {
+                System.Threading.Thread.Sleep(50);
+            }
         }
 
         /// <summary>
