@@ -59,10 +59,6 @@ namespace Plugin.CurrentActivity
         {
         }
 
-        public void OnActivitySaveInstanceState(Activity activity, Bundle outState)
-        {
-        }
-
         public void OnActivityDestroyed(Activity activity)
         {
         }

@@ -12,7 +12,6 @@ namespace Xamarin.Essentials
 
         public static DevicePlatform Android { get; } = new DevicePlatform("Android");
         public static DevicePlatform iOS { get; } = new DevicePlatform("iOS");
-        public static DevicePlatform Unknown { get; } = new DevicePlatform("Unknown");
 
         public static DevicePlatform Create(string name) => new DevicePlatform(name);
 
@@ -62,7 +61,6 @@ namespace Xamarin.Essentials
             Environment.GetEnvironmentVariable(name) is { Length: > 0 } value ? value : fallback;
 
         public static string Manufacturer => Setting("DEVICE_MANUFACTURER", "Host");
-        public static string Model => Setting("DEVICE_MODEL", "AndroidHost");
         public static string Name => Setting("DEVICE_NAME", Environment.MachineName);
         public static string VersionString => Setting("DEVICE_VERSION", "10");
         public static DevicePlatform Platform => DevicePlatform.Create(Setting("DEVICE_PLATFORM", "Android"));

@@ -35,19 +35,12 @@ namespace Xamarin.Essentials
         public string FullPath { get; }
 
         public string ContentType { get; }
-
-        public string FileName => Path.GetFileName(FullPath);
     }
 
     public class ReadOnlyFile : FileBase
     {
         public ReadOnlyFile(string fullPath)
             : base(fullPath)
-        {
-        }
-
-        public ReadOnlyFile(string fullPath, string contentType)
-            : base(fullPath, contentType)
         {
         }
     }

@@ -8,7 +8,6 @@ namespace Xamarin.Essentials
 {
     public enum PermissionStatus
     {
-        Unknown,
         Denied,
         Granted,
     }

@@ -126,10 +126,6 @@ namespace Xamarin.Essentials
             {
             }
 
-            public void OnActivitySaveInstanceState(Activity activity, Bundle outState)
-            {
-            }
-
             public void OnActivityDestroyed(Activity activity)
             {
             }

@@ -47,11 +47,6 @@ namespace Xamarin.Essentials
                 : defaultValue;
         }
 
-        public static int Get(string key, int defaultValue)
-        {
-            return TryReadNumber(key, out var value) && value.TryGetInt32(out var number) ? number : defaultValue;
-        }
-
         /// <summary>
         /// Setting a null string removes the key, as Android's preference editor does.
         /// </summary>
@@ -67,19 +62,12 @@ namespace Xamarin.Essentials
 
         public static void Set(string key, bool value) => Write(key, JsonSerializer.SerializeToElement(value));
 
-        public static void Set(string key, int value) => Write(key, JsonSerializer.SerializeToElement(value));
-
         private static bool TryRead(string key, out JsonElement value)
         {
             lock (gate)
             {
                 return Values().TryGetValue(key, out value);
             }
-        }
-
-        private static bool TryReadNumber(string key, out JsonElement value)
-        {
-            return TryRead(key, out value) && value.ValueKind == JsonValueKind.Number;
         }
 
         private static void Write(string key, JsonElement value)

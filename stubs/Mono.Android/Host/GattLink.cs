@@ -25,8 +25,6 @@ namespace AndroidHost.Radio
         /// </summary>
         public int Mtu { get; internal set; } = 23;
 
-        public bool IsOpen => open;
-
         public bool IsSubscribed(UUID characteristic)
         {
             lock (subscribed)

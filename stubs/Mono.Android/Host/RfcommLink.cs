@@ -1,4 +1,4 @@
-// Stands in for the air between the phone and a classic device: one RFCOMM connection, a byte stream each way.
+// Stands in for the air between the phone and a classic device: one RFCOMM connection, a byte stream from the phone to the device.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -9,7 +9,6 @@ namespace AndroidHost.Radio
     public sealed class RfcommLink
     {
         private readonly ByteChannel toDevice = new ByteChannel();
-        private readonly ByteChannel toHost = new ByteChannel();
 
         internal RfcommLink(SimulatedClassicDevice device)
         {
@@ -25,20 +24,12 @@ namespace AndroidHost.Radio
         /// </summary>
         public Stream DeviceInput => toDevice;
 
-        /// <summary>
-        /// What the device writes, for the phone to read.
-        /// </summary>
-        public Stream DeviceOutput => toHost;
-
-        internal Stream HostInput => toHost;
-
         internal Stream HostOutput => toDevice;
 
         public void Close()
         {
             IsClosed = true;
             toDevice.Complete();
-            toHost.Complete();
         }
 
         /// <summary>

@@ -140,8 +140,7 @@ namespace AndroidHost.Radio
         public bool InRange { get; set; } = true;
 
         /// <summary>
-        /// Called when the host connects; the device reads link.DeviceInput and writes
-        /// link.DeviceOutput, on a thread of its own.
+        /// Called when the host connects; the device reads link.DeviceInput, on a thread of its own.
         /// </summary>
         protected internal abstract void OnRfcommConnected(RfcommLink link, UUID serviceUuid);
 

@@ -17,10 +17,6 @@ namespace Android.App
         {
         }
 
-        protected Activity(IntPtr javaReference, JniHandleOwnership transfer)
-        {
-        }
-
         public virtual Intent Intent { get; set; }
 
         public Window Window => window ??= new Window(this);
@@ -32,8 +28,6 @@ namespace Android.App
         public Application Application => Application.Context as Application;
 
         public virtual LayoutInflater LayoutInflater => LayoutInflater.From(this);
-
-        public View CurrentFocus => Window.CurrentFocus;
 
         public bool IsFinishing { get; internal set; }
 
@@ -101,17 +95,6 @@ namespace Android.App
         public virtual void StartActivityForResult(Intent intent, int requestCode)
         {
             ActivityManager.StartActivity(this, intent, requestCode);
-        }
-
-        public void SetResult(Result resultCode)
-        {
-            SetResult(resultCode, null);
-        }
-
-        public void SetResult(Result resultCode, Intent data)
-        {
-            ResultCode = resultCode;
-            ResultData = data;
         }
 
         /// <summary>

@@ -38,14 +38,6 @@ namespace Android.App
         {
         }
 
-        public virtual void OnLowMemory()
-        {
-        }
-
-        public virtual void OnConfigurationChanged(Android.Content.Res.Configuration newConfig)
-        {
-        }
-
         public void RegisterActivityLifecycleCallbacks(IActivityLifecycleCallbacks callback)
         {
             ActivityManager.AddLifecycleCallbacks(callback);
@@ -70,8 +62,6 @@ namespace Android.App
             void OnActivityPaused(Activity activity);
 
             void OnActivityStopped(Activity activity);
-
-            void OnActivitySaveInstanceState(Activity activity, Bundle outState);
 
             void OnActivityDestroyed(Activity activity);
 
@@ -112,14 +102,6 @@ namespace Android.App
             }
 
             void OnActivityPostStopped(Activity activity)
-            {
-            }
-
-            void OnActivityPreSaveInstanceState(Activity activity, Bundle outState)
-            {
-            }
-
-            void OnActivityPostSaveInstanceState(Activity activity, Bundle outState)
             {
             }
 

@@ -8,7 +8,6 @@ namespace Android.App
     public enum Result
     {
         Canceled = 0,
-        FirstUser = 1,
         Ok = -1
     }
 
@@ -26,8 +25,6 @@ namespace Android.App
         public bool MainLauncher { get; set; }
 
         public bool NoHistory { get; set; }
-
-        public bool Exported { get; set; }
 
         public bool AlwaysRetainTaskState { get; set; }
 
@@ -60,15 +57,9 @@ namespace Android.App
 
         public string[] DataMimeTypes { get; set; }
 
-        public string DataHost { get; set; }
-
         public string DataPathPattern { get; set; }
 
         public string Icon { get; set; }
-
-        public string Label { get; set; }
-
-        public int Priority { get; set; }
     }
 
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = false, Inherited = false)]
@@ -79,7 +70,5 @@ namespace Android.App
         public bool Enabled { get; set; } = true;
 
         public bool Exported { get; set; }
-
-        public string Label { get; set; }
     }
 }

@@ -65,12 +65,6 @@ namespace Android.App
             return Window.FindViewById(id);
         }
 
-        public T FindViewById<T>(int id)
-            where T : View
-        {
-            return (T)FindViewById(id);
-        }
-
         public virtual void SetTitle(string title)
         {
             Title = title;
@@ -210,41 +204,9 @@ namespace Android.App
         private string[] items;
         private EventHandler<DialogClickEventArgs> itemsHandler;
 
-        protected AlertDialog(Context context)
-            : base(context)
-        {
-        }
-
         protected AlertDialog(Context context, int themeResId)
             : base(context, themeResId)
         {
-        }
-
-        public void SetMessage(string text)
-        {
-            message = text;
-        }
-
-        public void SetView(View view)
-        {
-            customView = view;
-        }
-
-        public void SetButton(int whichButton, string text, EventHandler<DialogClickEventArgs> handler)
-        {
-            buttons[(DialogButtonType)whichButton] = (text, handler);
-        }
-
-        public Button GetButton(int whichButton)
-        {
-            var id = whichButton switch
-            {
-                (int)DialogButtonType.Positive => Android.Resource.Id.Button1,
-                (int)DialogButtonType.Negative => Android.Resource.Id.Button2,
-                (int)DialogButtonType.Neutral => Android.Resource.Id.Button3,
-                _ => 0
-            };
-            return id == 0 ? null : FindViewById<Button>(id);
         }
 
         protected override void OnCreate(Bundle savedInstanceState)
@@ -341,20 +303,10 @@ namespace Android.App
                 return this;
             }
 
-            public Builder SetTitle(int titleId)
-            {
-                return SetTitle(Context.GetString(titleId));
-            }
-
             public Builder SetMessage(string message)
             {
                 this.message = message;
                 return this;
-            }
-
-            public Builder SetMessage(int messageId)
-            {
-                return SetMessage(Context.GetString(messageId));
             }
 
             public Builder SetView(View view)
@@ -382,33 +334,9 @@ namespace Android.App
                 return this;
             }
 
-            public Builder SetNeutralButton(string text, EventHandler<DialogClickEventArgs> handler)
-            {
-                buttons[DialogButtonType.Neutral] = (text, handler);
-                return this;
-            }
-
-            public Builder SetCancelable(bool cancelable)
-            {
-                this.cancelable = cancelable;
-                return this;
-            }
-
             public Builder SetOnDismissListener(IDialogInterfaceOnDismissListener onDismissListener)
             {
                 dismissListener = onDismissListener;
-                return this;
-            }
-
-            public Builder SetOnCancelListener(IDialogInterfaceOnCancelListener onCancelListener)
-            {
-                cancelListener = onCancelListener;
-                return this;
-            }
-
-            public Builder SetOnKeyListener(IDialogInterfaceOnKeyListener onKeyListener)
-            {
-                keyListener = onKeyListener;
                 return this;
             }
 

@@ -18,13 +18,6 @@ namespace Android.Bluetooth
 
         public BluetoothDevice RemoteDevice { get; }
 
-        public bool IsConnected => link != null && !link.IsClosed;
-
-        /// <summary>
-        /// Reads what the device sends.
-        /// </summary>
-        public Stream InputStream => link?.HostInput;
-
         /// <summary>
         /// Writes to the device.
         /// </summary>

@@ -5,16 +5,7 @@ namespace Android.Bluetooth
 {
     public enum GattStatus
     {
-        Success = 0,
-        ReadNotPermitted = 2,
-        WriteNotPermitted = 3,
-        InsufficientAuthentication = 5,
-        RequestNotSupported = 6,
-        InvalidOffset = 7,
-        InvalidAttributeLength = 13,
-        InsufficientEncryption = 15,
-        ConnectionCongested = 143,
-        Failure = 257
+        Success = 0
     }
 
     public enum ProfileState
@@ -28,36 +19,27 @@ namespace Android.Bluetooth
     public enum GattWriteType
     {
         NoResponse = 1,
-        Default = 2,
-        Signed = 4
+        Default = 2
     }
 
     [Flags]
     public enum GattProperty
     {
-        Broadcast = 1,
-        Read = 2,
         WriteNoResponse = 4,
         Write = 8,
-        Notify = 16,
-        Indicate = 32,
-        SignedWrite = 64,
-        ExtendedProps = 128
+        Notify = 16
     }
 
     [Flags]
     public enum GattPermission
     {
         Read = 1,
-        ReadEncrypted = 2,
-        Write = 16,
-        WriteEncrypted = 32
+        Write = 16
     }
 
     public enum GattServiceType
     {
-        Primary = 0,
-        Secondary = 1
+        Primary = 0
     }
 
     public enum BluetoothDeviceType
@@ -70,8 +52,6 @@ namespace Android.Bluetooth
 
     public enum BluetoothTransports
     {
-        Auto = 0,
-        Bredr = 1,
         Le = 2
     }
 
@@ -79,12 +59,10 @@ namespace Android.Bluetooth
     {
         Off = 10,
         TurningOn = 11,
-        On = 12,
-        TurningOff = 13
+        On = 12
     }
 
     public enum DeviceClass
     {
-        ImagingPrinter = 1664
     }
 }

@@ -11,8 +11,6 @@ namespace Android.Content
     public partial class ContentResolver : Java.Lang.Object
     {
         public const string SchemeContent = "content";
-        public const string SchemeFile = "file";
-        public const string SchemeAndroidResource = "android.resource";
 
         internal static readonly ContentResolver Shared = new ContentResolver();
 
@@ -28,17 +26,6 @@ namespace Android.Content
                 throw new FileNotFoundException("No content provider: " + uri, path);
             }
             return new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
-        }
-
-        public Stream OpenOutputStream(Android.Net.Uri uri)
-        {
-            var path = ContentFiles.PathOf(uri) ?? throw new FileNotFoundException("No content provider: " + uri);
-            return new FileStream(path, FileMode.Create, FileAccess.Write);
-        }
-
-        public string GetType(Android.Net.Uri uri)
-        {
-            return ContentFiles.MimeTypeOf(uri);
         }
 
         /// <summary>
@@ -93,28 +80,10 @@ namespace Android.Content
 
             public int Position { get; private set; } = -1;
 
-            public int ColumnCount => columns.Length;
-
-            public bool IsAfterLast => Position >= rows.Count;
-
-            public bool IsClosed { get; private set; }
-
             public bool MoveToFirst()
             {
                 Position = 0;
                 return rows.Count > 0;
-            }
-
-            public bool MoveToNext()
-            {
-                Position++;
-                return Position < rows.Count;
-            }
-
-            public bool MoveToPosition(int position)
-            {
-                Position = position;
-                return position >= 0 && position < rows.Count;
             }
 
             public int GetColumnIndex(string columnName)
@@ -132,11 +101,6 @@ namespace Android.Content
                 return index;
             }
 
-            public string GetColumnName(int columnIndex)
-            {
-                return columns[columnIndex];
-            }
-
             public string GetString(int columnIndex)
             {
                 if (Position < 0 || Position >= rows.Count)
@@ -144,26 +108,6 @@ namespace Android.Content
                     throw new IndexOutOfRangeException("Index " + Position + " requested, with a size of " + rows.Count);
                 }
                 return rows[Position][columnIndex];
-            }
-
-            public long GetLong(int columnIndex)
-            {
-                return long.TryParse(GetString(columnIndex), out var value) ? value : 0;
-            }
-
-            public int GetInt(int columnIndex)
-            {
-                return (int)GetLong(columnIndex);
-            }
-
-            public bool IsNull(int columnIndex)
-            {
-                return GetString(columnIndex) == null;
-            }
-
-            public void Close()
-            {
-                IsClosed = true;
             }
         }
     }

@@ -24,11 +24,6 @@ namespace Android.Content
         /// </summary>
         internal Android.Views.LayoutInflater Inflater => inflater ??= new Android.Views.LayoutInflater(this);
 
-        public string GetString(int resId)
-        {
-            return Resources.GetString(resId);
-        }
-
         /// <summary>
         /// Outside an activity Android wants FLAG_ACTIVITY_NEW_TASK to start one.
         /// </summary>
@@ -51,18 +46,10 @@ namespace Android.Content
         {
             ActivityManager.AddComponentCallbacks(callback);
         }
-
-        public virtual void UnregisterComponentCallbacks(IComponentCallbacks callback)
-        {
-            ActivityManager.RemoveComponentCallbacks(callback);
-        }
     }
 
     public partial interface IComponentCallbacks
     {
-        void OnConfigurationChanged(Configuration newConfig);
-
-        void OnLowMemory();
     }
 
     public partial interface IComponentCallbacks2 : IComponentCallbacks
@@ -72,12 +59,6 @@ namespace Android.Content
 
     public enum TrimMemory
     {
-        RunningModerate = 5,
-        RunningLow = 10,
-        RunningCritical = 15,
-        UiHidden = 20,
-        Background = 40,
-        Moderate = 60,
-        Complete = 80
+        UiHidden = 20
     }
 }

@@ -15,17 +15,6 @@ namespace Android.Content
         private static readonly List<KeyValuePair<BroadcastReceiver, IntentFilter>> receivers =
             new List<KeyValuePair<BroadcastReceiver, IntentFilter>>();
 
-        /// <summary>
-        /// Lets the host put a service behind a name; the Bluetooth manager is there from the start.
-        /// </summary>
-        public static void SetSystemService(string name, object service)
-        {
-            lock (systemServices)
-            {
-                systemServices[name] = service;
-            }
-        }
-
         public virtual object GetSystemService(string name)
         {
             lock (systemServices)

@@ -6,9 +6,6 @@ namespace Android.Content
 {
     public partial interface IDialogInterface
     {
-        void Cancel();
-
-        void Dismiss();
     }
 
     public partial interface IDialogInterfaceOnDismissListener

@@ -1,7 +1,6 @@
 // Stands in for Android.Content.Intent, IntentFilter, ComponentName and ClipData of Mono.Android: an action, data and extras naming what to start or broadcast.
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using Android.OS;
 
 namespace Android.Content
@@ -10,12 +9,8 @@ namespace Android.Content
     public enum ActivityFlags
     {
         GrantReadUriPermission = 0x1,
-        GrantWriteUriPermission = 0x2,
         ClearTask = 0x8000,
         ReorderToFront = 0x20000,
-        NoAnimation = 0x10000,
-        ClearWhenTaskReset = 0x80000,
-        NewDocument = 0x80000,
         ClearTop = 0x4000000,
         NewTask = 0x10000000,
         SingleTop = 0x20000000,
@@ -35,7 +30,6 @@ namespace Android.Content
         public const string CategoryLauncher = "android.intent.category.LAUNCHER";
         public const string CategoryOpenable = "android.intent.category.OPENABLE";
         public const string ExtraSubject = "android.intent.extra.SUBJECT";
-        public const string ExtraText = "android.intent.extra.TEXT";
         public const string ExtraStream = "android.intent.extra.STREAM";
         public const string ExtraEmail = "android.intent.extra.EMAIL";
         public const string ExtraTitle = "android.intent.extra.TITLE";
@@ -69,19 +63,6 @@ namespace Android.Content
             Component = new ComponentName(packageContext?.PackageName, type.FullName);
         }
 
-        public Intent(Intent other)
-        {
-            Action = other.Action;
-            Data = other.Data;
-            Type = other.Type;
-            Flags = other.Flags;
-            Component = other.Component;
-            ActivityType = other.ActivityType;
-            ClipData = other.ClipData;
-            categories.AddRange(other.categories);
-            extras.PutAll(other.extras);
-        }
-
         public string Action { get; set; }
 
         public Android.Net.Uri Data { get; private set; }
@@ -97,14 +78,7 @@ namespace Android.Content
 
         public ComponentName Component { get; private set; }
 
-        public ICollection<string> Categories => categories.Count == 0 ? null : categories.ToList();
-
         public ClipData ClipData { get; set; }
-
-        /// <summary>
-        /// A copy of the extras; null when there are none.
-        /// </summary>
-        public Bundle Extras => extras.IsEmpty ? null : new Bundle(extras);
 
         /// <summary>
         /// The .NET activity class an explicit intent names.
@@ -170,11 +144,6 @@ namespace Android.Content
             return this;
         }
 
-        public bool HasCategory(string category)
-        {
-            return categories.Contains(category);
-        }
-
         public Intent SetComponent(ComponentName component)
         {
             Component = component;
@@ -187,21 +156,11 @@ namespace Android.Content
             return SetComponent(new ComponentName(packageName, className));
         }
 
-        public Intent SetClassName(Context packageContext, string className)
-        {
-            return SetComponent(new ComponentName(packageContext?.PackageName, className));
-        }
-
         public Intent SetClass(Context packageContext, Type type)
         {
             SetComponent(new ComponentName(packageContext?.PackageName, type.FullName));
             ActivityType = type;
             return this;
-        }
-
-        public bool HasExtra(string name)
-        {
-            return extras.ContainsKey(name);
         }
 
         public Intent PutExtra(string name, int value)
@@ -240,20 +199,9 @@ namespace Android.Content
             return this;
         }
 
-        public Intent PutExtras(Bundle values)
-        {
-            extras.PutAll(values);
-            return this;
-        }
-
         public int GetIntExtra(string name, int defaultValue)
         {
             return extras.GetInt(name, defaultValue);
-        }
-
-        public bool GetBooleanExtra(string name, bool defaultValue)
-        {
-            return extras.GetBoolean(name, defaultValue);
         }
 
         public string GetStringExtra(string name)
@@ -261,19 +209,9 @@ namespace Android.Content
             return extras.GetString(name);
         }
 
-        public string[] GetStringArrayExtra(string name)
-        {
-            return extras.GetStringArray(name);
-        }
-
         public Bundle GetBundleExtra(string name)
         {
             return extras.GetBundle(name);
-        }
-
-        public Java.Lang.Object GetParcelableExtra(string name)
-        {
-            return extras.GetParcelable(name);
         }
 
         public override string ToString()
@@ -388,11 +326,6 @@ namespace Android.Content
         private readonly List<string> actions = new List<string>();
 
         public IntentFilter(string action)
-        {
-            actions.Add(action);
-        }
-
-        public void AddAction(string action)
         {
             actions.Add(action);
         }

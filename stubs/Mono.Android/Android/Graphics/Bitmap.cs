@@ -28,8 +28,6 @@ namespace Android.Graphics
             return BitmapConfig;
         }
 
-        public bool IsRecycled => pixels == null;
-
         /// <summary>
         /// A new bitmap is transparent black.
         /// </summary>

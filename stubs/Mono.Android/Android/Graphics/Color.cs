@@ -12,22 +12,9 @@ namespace Android.Graphics
 
         public static Color White => new Color(unchecked((int)0xFFFFFFFF));
 
-        public byte A => (byte)(argb >> 24);
-
-        public byte R => (byte)(argb >> 16);
-
-        public byte G => (byte)(argb >> 8);
-
-        public byte B => (byte)argb;
-
         public int ToArgb()
         {
             return argb;
-        }
-
-        public static implicit operator int(Color color)
-        {
-            return color.argb;
         }
     }
 

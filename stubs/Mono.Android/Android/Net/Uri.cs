@@ -51,8 +51,6 @@ namespace Android.Net
 
         public string Authority { get; }
 
-        public string Host => Authority;
-
         /// <summary>
         /// The decoded path; null for an opaque URI such as "tel:123".
         /// </summary>

@@ -6,12 +6,9 @@ namespace Android.OS
         Gingerbread = 9,
         N = 24,
         O = 26,
-        OMr1 = 27,
         P = 28,
         Q = 29,
-        R = 30,
         S = 31,
-        SV2 = 32,
         Tiramisu = 33
     }
 

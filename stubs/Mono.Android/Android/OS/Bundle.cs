@@ -22,21 +22,6 @@ namespace Android.OS
         {
         }
 
-        public Bundle(Bundle other)
-        {
-            if (other != null)
-            {
-                PutAll(other);
-            }
-        }
-
-        public bool IsEmpty => values.Count == 0;
-
-        public int Size()
-        {
-            return values.Count;
-        }
-
         public ICollection<string> KeySet()
         {
             return new List<string>(values.Keys);
@@ -50,19 +35,6 @@ namespace Android.OS
         public void Remove(string key)
         {
             values.Remove(key);
-        }
-
-        public void Clear()
-        {
-            values.Clear();
-        }
-
-        public void PutAll(Bundle other)
-        {
-            foreach (var pair in other.values)
-            {
-                values[pair.Key] = pair.Value;
-            }
         }
 
         public object Get(string key)
@@ -85,29 +57,14 @@ namespace Android.OS
             return Get(key) as string;
         }
 
-        public string GetString(string key, string defaultValue)
-        {
-            return Get(key) as string ?? defaultValue;
-        }
-
         public void PutStringArray(string key, string[] value)
         {
             values[key] = value;
         }
 
-        public string[] GetStringArray(string key)
-        {
-            return Get(key) as string[];
-        }
-
         public void PutInt(string key, int value)
         {
             values[key] = value;
-        }
-
-        public int GetInt(string key)
-        {
-            return GetInt(key, 0);
         }
 
         public int GetInt(string key, int defaultValue)
@@ -120,24 +77,9 @@ namespace Android.OS
             values[key] = value;
         }
 
-        public bool GetBoolean(string key)
-        {
-            return GetBoolean(key, false);
-        }
-
-        public bool GetBoolean(string key, bool defaultValue)
-        {
-            return Get(key) is bool value ? value : defaultValue;
-        }
-
         public void PutParcelable(string key, IParcelable value)
         {
             values[key] = value;
-        }
-
-        public Java.Lang.Object GetParcelable(string key)
-        {
-            return Get(key) as Java.Lang.Object;
         }
 
         public void PutBundle(string key, Bundle value)

@@ -5,7 +5,6 @@ namespace Android.OS
     {
         public const string DirectoryDocuments = "Documents";
         public const string DirectoryDownloads = "Download";
-        public const string DirectoryPictures = "Pictures";
 
         /// <summary>
         /// The device's shared storage: "external" in the host's data folder.
@@ -24,6 +23,5 @@ namespace Android.OS
 
     public static partial class Debug
     {
-        public static bool IsDebuggerConnected => System.Diagnostics.Debugger.IsAttached;
     }
 }

@@ -7,8 +7,6 @@ namespace Android.Provider
     {
         public const string ActionApplicationDetailsSettings = "android.settings.APPLICATION_DETAILS_SETTINGS";
         public const string ActionBluetoothSettings = "android.settings.BLUETOOTH_SETTINGS";
-        public const string ActionLocationSourceSettings = "android.settings.LOCATION_SOURCE_SETTINGS";
-        public const string ActionSettings = "android.settings.SETTINGS";
 
         private Settings()
         {

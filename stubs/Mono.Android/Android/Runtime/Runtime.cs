@@ -20,20 +20,7 @@ namespace Android.Runtime
             Name = name;
         }
 
-        public RegisterAttribute(string name, string signature, string connector)
-            : this(name)
-        {
-            Signature = signature;
-            Connector = connector;
-        }
-
         public string Name { get; }
-
-        public string Signature { get; set; }
-
-        public string Connector { get; set; }
-
-        public bool DoNotGenerateAcw { get; set; }
     }
 
     /// <summary>
@@ -42,10 +29,6 @@ namespace Android.Runtime
     /// </summary>
     public enum JniHandleOwnership
     {
-        DoNotTransfer = 0,
-        TransferLocalRef = 1,
-        TransferGlobalRef = 2,
-        DoNotRegister = 16
     }
 
     public partial class RaiseThrowableEventArgs : EventArgs

@@ -7,14 +7,6 @@ namespace Android.Util
     public partial class DisplayMetrics : Java.Lang.Object
     {
         public float Density { get; set; } = 1f;
-
-        public int DensityDpi { get; set; } = 160;
-
-        public float ScaledDensity { get; set; } = 1f;
-
-        public int WidthPixels { get; set; } = 1080;
-
-        public int HeightPixels { get; set; } = 1920;
     }
 
     /// <summary>
@@ -22,18 +14,10 @@ namespace Android.Util
     /// </summary>
     public partial interface IAttributeSet
     {
-        int AttributeCount { get; }
-
         /// <summary>
         /// "Binary XML file line #N" of the element, in errors.
         /// </summary>
         string PositionDescription { get; }
-
-        string GetAttributeName(int index);
-
-        string GetAttributeNamespace(int index);
-
-        string GetAttributeValue(int index);
 
         string GetAttributeValue(string namespaceUri, string name);
 
@@ -42,11 +26,7 @@ namespace Android.Util
         /// </summary>
         int GetAttributeResourceValue(string namespaceUri, string attribute, int defaultValue);
 
-        int GetAttributeResourceValue(int index, int defaultValue);
-
         int GetAttributeIntValue(string namespaceUri, string attribute, int defaultValue);
-
-        bool GetAttributeBooleanValue(string namespaceUri, string attribute, bool defaultValue);
 
         float GetAttributeFloatValue(string namespaceUri, string attribute, float defaultValue);
     }

@@ -6,11 +6,9 @@ namespace Android.Util
     public enum LogPriority
     {
         Verbose = 2,
-        Debug = 3,
         Info = 4,
         Warn = 5,
-        Error = 6,
-        Assert = 7
+        Error = 6
     }
 
     public static partial class Log
@@ -18,11 +16,6 @@ namespace Android.Util
         public static int Verbose(string tag, string msg)
         {
             return WriteLine(LogPriority.Verbose, tag, msg);
-        }
-
-        public static int Debug(string tag, string msg)
-        {
-            return WriteLine(LogPriority.Debug, tag, msg);
         }
 
         public static int Info(string tag, string msg)

@@ -16,70 +16,43 @@ namespace Android.Views
         NoGravity = 0,
         CenterHorizontal = 1,
         Left = 3,
-        Right = 5,
-        FillHorizontal = 7,
-        CenterVertical = 16,
-        Center = 17,
         Top = 48,
-        Bottom = 80,
-        FillVertical = 112,
-        Fill = 119,
-        Start = 8388611,
-        End = 8388613
+        Start = 8388611
     }
 
     public enum LayoutDirection
     {
         Ltr = 0,
-        Rtl = 1,
-        Inherit = 2,
-        Locale = 3
+        Rtl = 1
     }
 
     public enum WindowFeatures
     {
-        OptionsPanel = 0,
-        NoTitle = 1,
-        Progress = 2,
-        ActionBar = 8,
-        ActionBarOverlay = 9
+        NoTitle = 1
     }
 
     [Flags]
     public enum WindowManagerFlags
     {
-        KeepScreenOn = 0x80,
-        Fullscreen = 0x400,
-        ForceNotFullscreen = 0x800,
-        Secure = 0x2000,
-        TranslucentStatus = 0x4000000
+        Fullscreen = 0x400
     }
 
     [Flags]
     public enum StatusBarVisibility
     {
-        Visible = 0,
-        Hidden = 1
+        Visible = 0
     }
 
     [Flags]
     public enum SoftInput
     {
-        StateUnspecified = 0,
-        StateHidden = 2,
-        StateAlwaysHidden = 3,
-        StateVisible = 4,
         AdjustResize = 0x10,
-        AdjustPan = 0x20,
         AdjustNothing = 0x30
     }
 
     public enum Keycode
     {
-        Home = 3,
-        Back = 4,
-        Enter = 66,
-        Menu = 82
+        Back = 4
     }
 
     public enum KeyEventActions
@@ -91,15 +64,11 @@ namespace Android.Views
     public enum MotionEventActions
     {
         Down = 0,
-        Up = 1,
-        Move = 2,
-        Cancel = 3
+        Up = 1
     }
 
     public enum MeasureSpecMode
     {
-        Unspecified = 0,
-        Exactly = 1073741824,
         AtMost = -2147483648
     }
 
@@ -127,21 +96,9 @@ namespace Android.Views
 
         public MotionEventActions Action { get; }
 
-        public MotionEventActions ActionMasked => Action;
-
         public float X { get; }
 
         public float Y { get; }
-
-        public float GetX()
-        {
-            return X;
-        }
-
-        public float GetY()
-        {
-            return Y;
-        }
     }
 
     /// <summary>
@@ -152,11 +109,6 @@ namespace Android.Views
         public static int MakeMeasureSpec(int size, MeasureSpecMode mode)
         {
             return (size & 0x3FFFFFFF) | ((int)mode & unchecked((int)0xC0000000));
-        }
-
-        public static MeasureSpecMode GetMode(int measureSpec)
-        {
-            return (MeasureSpecMode)(measureSpec & unchecked((int)0xC0000000));
         }
 
         public static int GetSize(int measureSpec)
@@ -182,19 +134,9 @@ namespace Android.Views
             view.TranslationX = value;
             return this;
         }
-
-        public ViewPropertyAnimator SetDuration(long duration)
-        {
-            return this;
-        }
-
-        public void Start()
-        {
-        }
     }
 
     public partial interface IViewParent
     {
-        IViewParent Parent { get; }
     }
 }

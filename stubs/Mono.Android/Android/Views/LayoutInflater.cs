@@ -70,11 +70,6 @@ namespace Android.Views
             return new LayoutInflater(newContext);
         }
 
-        public View Inflate(int resource, ViewGroup root)
-        {
-            return Inflate(resource, root, root != null);
-        }
-
         /// <summary>
         /// With a root and attachToRoot the view is added to the root and the root is returned; with a root
         /// only, the view gets the root's kind of layout parameters.
@@ -361,24 +356,7 @@ namespace Android.Views
                 line = ((IXmlLineInfo)element).LineNumber;
             }
 
-            public int AttributeCount => attributes.Count;
-
             public string PositionDescription => "Binary XML file line #" + line;
-
-            public string GetAttributeName(int index)
-            {
-                return attributes[index].Name.LocalName;
-            }
-
-            public string GetAttributeNamespace(int index)
-            {
-                return attributes[index].Name.NamespaceName;
-            }
-
-            public string GetAttributeValue(int index)
-            {
-                return attributes[index].Value;
-            }
 
             public string GetAttributeValue(string namespaceUri, string name)
             {
@@ -388,12 +366,6 @@ namespace Android.Views
             public int GetAttributeResourceValue(string namespaceUri, string attribute, int defaultValue)
             {
                 var id = ResourceTable.Resolve(GetAttributeValue(namespaceUri, attribute));
-                return id != 0 ? id : defaultValue;
-            }
-
-            public int GetAttributeResourceValue(int index, int defaultValue)
-            {
-                var id = ResourceTable.Resolve(GetAttributeValue(index));
                 return id != 0 ? id : defaultValue;
             }
 
@@ -407,12 +379,6 @@ namespace Android.Views
                 return value.StartsWith("0x", StringComparison.OrdinalIgnoreCase)
                     ? Convert.ToInt32(value.Substring(2), 16)
                     : int.TryParse(value, System.Globalization.NumberStyles.Integer, System.Globalization.CultureInfo.InvariantCulture, out var number) ? number : defaultValue;
-            }
-
-            public bool GetAttributeBooleanValue(string namespaceUri, string attribute, bool defaultValue)
-            {
-                var value = GetAttributeValue(namespaceUri, attribute);
-                return value == null ? defaultValue : value == "true";
             }
 
             public float GetAttributeFloatValue(string namespaceUri, string attribute, float defaultValue)

@@ -1,6 +1,5 @@
 // Stands in for Android.Views.View of Mono.Android: a plain object with the properties and events of a view; nothing is measured or drawn.
 using System;
-using System.Collections.Generic;
 using Android.Content;
 using Android.Content.Res;
 using Android.Graphics;
@@ -18,8 +17,6 @@ namespace Android.Views
         private static int nextGeneratedId = 1;
 
         private EventHandler click;
-        private EventHandler<LongClickEventArgs> longClick;
-        private Dictionary<int, Java.Lang.Object> keyedTags;
         private ViewGroup.LayoutParams layoutParameters;
 
         public View(Context context)
@@ -64,10 +61,6 @@ namespace Android.Views
 
         public bool Focusable { get; set; }
 
-        public bool Selected { get; set; }
-
-        public virtual Java.Lang.Object Tag { get; set; }
-
         public string ContentDescription { get; set; }
 
         public float TranslationX { get; set; }
@@ -103,30 +96,6 @@ namespace Android.Views
                 return view;
             }
         }
-
-        /// <summary>
-        /// Visible with all its ancestors, in a window.
-        /// </summary>
-        public bool IsShown
-        {
-            get
-            {
-                for (var view = this; view != null; view = view.Parent as View)
-                {
-                    if (view.Visibility != ViewStates.Visible)
-                    {
-                        return false;
-                    }
-                    if (view.Parent == null)
-                    {
-                        return view.OwnerWindow != null;
-                    }
-                }
-                return false;
-            }
-        }
-
-        public bool IsAttachedToWindow => RootView.OwnerWindow != null;
 
         /// <summary>
         /// The token of the window the view is in; null while detached.
@@ -169,12 +138,10 @@ namespace Android.Views
         {
             add
             {
-                longClick += value;
                 LongClickable = true;
             }
             remove
             {
-                longClick -= value;
             }
         }
 
@@ -200,18 +167,6 @@ namespace Android.Views
             return true;
         }
 
-        public virtual bool PerformLongClick()
-        {
-            var handler = longClick;
-            if (handler == null)
-            {
-                return false;
-            }
-            var args = new LongClickEventArgs(true);
-            handler(this, args);
-            return args.Handled;
-        }
-
         public View FindViewById(int id)
         {
             return id == NoId ? null : FindViewTraversal(id);
@@ -228,26 +183,10 @@ namespace Android.Views
             return Id == id ? this : null;
         }
 
-        public Java.Lang.Object GetTag(int key)
-        {
-            return keyedTags != null && keyedTags.TryGetValue(key, out var tag) ? tag : null;
-        }
-
-        public void SetTag(int key, Java.Lang.Object tag)
-        {
-            (keyedTags ??= new Dictionary<int, Java.Lang.Object>())[key] = tag;
-        }
-
         public virtual void SetBackgroundColor(Color color)
         {
             BackgroundColor = color;
             BackgroundResource = 0;
-        }
-
-        public virtual void SetBackgroundResource(int resid)
-        {
-            BackgroundResource = resid;
-            BackgroundColor = null;
         }
 
         public ViewPropertyAnimator Animate()
@@ -269,22 +208,6 @@ namespace Android.Views
             return true;
         }
 
-        public bool IsFocused => RootView.OwnerWindow?.CurrentFocus == this;
-
-        public void ClearFocus()
-        {
-            var window = RootView.OwnerWindow;
-            if (window != null && window.CurrentFocus == this)
-            {
-                window.CurrentFocus = null;
-            }
-        }
-
-        public void Measure(int widthMeasureSpec, int heightMeasureSpec)
-        {
-            OnMeasure(widthMeasureSpec, heightMeasureSpec);
-        }
-
         /// <summary>
         /// Nothing is measured on the host: the view takes the sizes the specs name.
         /// </summary>
@@ -297,26 +220,6 @@ namespace Android.Views
         {
             MeasuredWidth = measuredWidth;
             MeasuredHeight = measuredHeight;
-        }
-
-        public virtual void RequestLayout()
-        {
-        }
-
-        public virtual void Invalidate()
-        {
-        }
-
-        public bool Post(Action action)
-        {
-            AndroidHost.Ui.Looper.PostToMain(action);
-            return true;
-        }
-
-        public bool PostDelayed(Action action, long delayMillis)
-        {
-            AndroidHost.Ui.Looper.PostToMainDelayed(action, (int)delayMillis);
-            return true;
         }
 
         /// <summary>

@@ -45,31 +45,14 @@ namespace Android.Views
 
         public int ChildCount => children.Count;
 
-        IViewParent IViewParent.Parent => Parent;
-
         public View GetChildAt(int index)
         {
             return index >= 0 && index < children.Count ? children[index] : null;
         }
 
-        public int IndexOfChild(View child)
-        {
-            return children.IndexOf(child);
-        }
-
         public void AddView(View child)
         {
             AddView(child, -1, child.LayoutParameters ?? GenerateDefaultLayoutParams());
-        }
-
-        public void AddView(View child, int index)
-        {
-            AddView(child, index, child.LayoutParameters ?? GenerateDefaultLayoutParams());
-        }
-
-        public void AddView(View child, int width, int height)
-        {
-            AddView(child, -1, new LayoutParams(width, height));
         }
 
         public virtual void AddView(View child, LayoutParams @params)
@@ -175,7 +158,6 @@ namespace Android.Views
 
         public partial class LayoutParams : Java.Lang.Object
         {
-            public const int FillParent = -1;
             public const int MatchParent = -1;
             public const int WrapContent = -2;
 
@@ -183,16 +165,6 @@ namespace Android.Views
             {
                 Width = width;
                 Height = height;
-            }
-
-            public LayoutParams(Context context, IAttributeSet attrs)
-                : this(attrs)
-            {
-            }
-
-            public LayoutParams(LayoutParams source)
-                : this(source.Width, source.Height)
-            {
             }
 
             internal LayoutParams(IAttributeSet attrs)
@@ -237,11 +209,6 @@ namespace Android.Views
         {
             public MarginLayoutParams(int width, int height)
                 : base(width, height)
-            {
-            }
-
-            public MarginLayoutParams(LayoutParams source)
-                : base(source)
             {
             }
 

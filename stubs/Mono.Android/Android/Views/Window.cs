@@ -28,8 +28,6 @@ namespace Android.Views
 
         public WindowManagerFlags Flags { get; private set; }
 
-        public SoftInput SoftInputMode { get; private set; }
-
         internal IBinder Token { get; }
 
         /// <summary>
@@ -51,21 +49,6 @@ namespace Android.Views
         public void AddFlags(WindowManagerFlags flags)
         {
             Flags |= flags;
-        }
-
-        public void ClearFlags(WindowManagerFlags flags)
-        {
-            Flags &= ~flags;
-        }
-
-        public void SetFlags(WindowManagerFlags flags, WindowManagerFlags mask)
-        {
-            Flags = (Flags & ~mask) | (flags & mask);
-        }
-
-        public void SetSoftInputMode(SoftInput mode)
-        {
-            SoftInputMode = mode;
         }
 
         public void SetContentView(View view)
@@ -98,13 +81,6 @@ namespace Android.Views
         public ContextThemeWrapper()
         {
         }
-
-        public ContextThemeWrapper(Context baseContext, int themeResId)
-        {
-            ThemeResId = themeResId;
-        }
-
-        internal int ThemeResId { get; set; }
     }
 
     public partial class WindowManagerBadTokenException : Android.Util.AndroidRuntimeException

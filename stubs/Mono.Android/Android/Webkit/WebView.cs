@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using Android.Content;
 using Android.Graphics;
 using Android.OS;
-using Android.Runtime;
 using Android.Util;
 using Android.Views;
 using AndroidHost.Ui;
@@ -27,16 +26,6 @@ namespace Android.Webkit
     public partial interface IWebResourceRequest
     {
         Android.Net.Uri Url { get; }
-
-        string Method { get; }
-
-        bool IsForMainFrame { get; }
-
-        bool IsRedirect { get; }
-
-        IDictionary<string, string> RequestHeaders { get; }
-
-        bool HasGesture();
     }
 
     public partial class ConsoleMessage : Java.Lang.Object
@@ -44,19 +33,16 @@ namespace Android.Webkit
         private readonly string message;
         private readonly string sourceId;
         private readonly int lineNumber;
-        private readonly MessageLevel level;
 
         public ConsoleMessage(string message, string sourceId, int lineNumber, MessageLevel msgLevel)
         {
             this.message = message;
             this.sourceId = sourceId;
             this.lineNumber = lineNumber;
-            level = msgLevel;
         }
 
         public enum MessageLevel
         {
-            Tip,
             Log,
             Warning,
             Error,
@@ -76,11 +62,6 @@ namespace Android.Webkit
         public int LineNumber()
         {
             return lineNumber;
-        }
-
-        public MessageLevel InvokeMessageLevel()
-        {
-            return level;
         }
     }
 
@@ -160,18 +141,7 @@ namespace Android.Webkit
 
         public abstract partial class FileChooserParams : Java.Lang.Object
         {
-            public const int ModeOpen = 0;
-            public const int ModeOpenMultiple = 1;
-
-            public abstract int Mode { get; }
-
-            public abstract bool IsCaptureEnabled { get; }
-
             public abstract string Title { get; }
-
-            public abstract string FilenameHint { get; }
-
-            public abstract string[] GetAcceptTypes();
         }
     }
 
@@ -183,8 +153,6 @@ namespace Android.Webkit
         }
 
         public int Size { get; }
-
-        public int CurrentIndex => Size - 1;
     }
 
     /// <summary>
@@ -213,11 +181,6 @@ namespace Android.Webkit
 
         public WebView(Context context, IAttributeSet attrs, int defStyleAttr)
             : base(context, attrs, defStyleAttr)
-        {
-        }
-
-        protected WebView(IntPtr javaReference, JniHandleOwnership transfer)
-            : base(javaReference, transfer)
         {
         }
 
@@ -254,11 +217,6 @@ namespace Android.Webkit
             interfaces[name] = @object;
         }
 
-        public void RemoveJavascriptInterface(string name)
-        {
-            interfaces.Remove(name);
-        }
-
         /// <summary>
         /// A null URL is ignored.
         /// </summary>
@@ -270,14 +228,6 @@ namespace Android.Webkit
                 return;
             }
             Looper.PostToMain(() => Load(url));
-        }
-
-        public void Reload()
-        {
-            if (Url != null)
-            {
-                LoadUrl(Url);
-            }
         }
 
         /// <summary>
@@ -421,35 +371,11 @@ namespace Android.Webkit
             }
 
             public Android.Net.Uri Url { get; }
-
-            public string Method => "GET";
-
-            public bool IsForMainFrame => true;
-
-            public bool IsRedirect => false;
-
-            public IDictionary<string, string> RequestHeaders { get; } = new Dictionary<string, string>();
-
-            public bool HasGesture()
-            {
-                return false;
-            }
         }
 
         private sealed class ChooserParams : WebChromeClient.FileChooserParams
         {
-            public override int Mode => ModeOpen;
-
-            public override bool IsCaptureEnabled => false;
-
             public override string Title => null;
-
-            public override string FilenameHint => null;
-
-            public override string[] GetAcceptTypes()
-            {
-                return new[] { string.Empty };
-            }
         }
 
         /// <summary>

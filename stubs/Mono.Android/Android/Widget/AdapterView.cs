@@ -14,17 +14,9 @@ namespace Android.Widget
     {
         int Count { get; }
 
-        bool HasStableIds { get; }
-
-        bool IsEmpty { get; }
-
-        int ViewTypeCount { get; }
-
         Java.Lang.Object GetItem(int position);
 
         long GetItemId(int position);
-
-        int GetItemViewType(int position);
 
         View GetView(int position, View convertView, ViewGroup parent);
 
@@ -35,14 +27,10 @@ namespace Android.Widget
 
     public partial interface IListAdapter : IAdapter
     {
-        bool AreAllItemsEnabled();
-
-        bool IsEnabled(int position);
     }
 
     public partial interface ISpinnerAdapter : IAdapter
     {
-        View GetDropDownView(int position, View convertView, ViewGroup parent);
     }
 
     public abstract partial class BaseAdapter : Java.Lang.Object, IListAdapter, ISpinnerAdapter
@@ -53,44 +41,13 @@ namespace Android.Widget
         {
         }
 
-        protected BaseAdapter(IntPtr javaReference, JniHandleOwnership transfer)
-            : base(javaReference, transfer)
-        {
-        }
-
         public abstract int Count { get; }
-
-        public virtual bool HasStableIds => false;
-
-        public virtual bool IsEmpty => Count == 0;
-
-        public virtual int ViewTypeCount => 1;
 
         public abstract Java.Lang.Object GetItem(int position);
 
         public abstract long GetItemId(int position);
 
-        public virtual int GetItemViewType(int position)
-        {
-            return 0;
-        }
-
         public abstract View GetView(int position, View convertView, ViewGroup parent);
-
-        public virtual View GetDropDownView(int position, View convertView, ViewGroup parent)
-        {
-            return GetView(position, convertView, parent);
-        }
-
-        public virtual bool AreAllItemsEnabled()
-        {
-            return true;
-        }
-
-        public virtual bool IsEnabled(int position)
-        {
-            return true;
-        }
 
         public virtual void RegisterDataSetObserver(DataSetObserver observer)
         {
@@ -109,24 +66,11 @@ namespace Android.Widget
                 observer.OnChanged();
             }
         }
-
-        public virtual void NotifyDataSetInvalidated()
-        {
-            foreach (var observer in observers.ToArray())
-            {
-                observer.OnInvalidated();
-            }
-        }
     }
 
     public abstract partial class AdapterView : ViewGroup
     {
         public const int InvalidPosition = -1;
-
-        protected AdapterView(Context context)
-            : base(context)
-        {
-        }
 
         protected AdapterView(Context context, IAttributeSet attrs)
             : base(context, attrs)
@@ -147,8 +91,6 @@ namespace Android.Widget
         internal abstract IAdapter RawAdapter { get; }
 
         public Java.Lang.Object SelectedItem => SelectedItemPosition >= 0 ? GetItemAtPosition(SelectedItemPosition) : null;
-
-        public long SelectedItemId => SelectedItemPosition >= 0 ? RawAdapter?.GetItemId(SelectedItemPosition) ?? long.MinValue : long.MinValue;
 
         public abstract void SetSelection(int position);
 
@@ -186,11 +128,6 @@ namespace Android.Widget
     public abstract partial class AdapterView<T> : AdapterView
         where T : class, IAdapter
     {
-        protected AdapterView(Context context)
-            : base(context)
-        {
-        }
-
         protected AdapterView(Context context, IAttributeSet attrs)
             : base(context, attrs)
         {
@@ -217,12 +154,6 @@ namespace Android.Widget
         private readonly Observer observer;
         private int notifiedPosition = InvalidPosition;
         private bool layoutPending;
-
-        protected AbsSpinner(Context context)
-            : base(context)
-        {
-            observer = new Observer(this);
-        }
 
         protected AbsSpinner(Context context, IAttributeSet attrs)
             : base(context, attrs)
@@ -255,11 +186,6 @@ namespace Android.Widget
         {
             SelectedItemPosition = position;
             ScheduleLayout();
-        }
-
-        public void SetSelection(int position, bool animate)
-        {
-            SetSelection(position);
         }
 
         private void ScheduleLayout()
@@ -319,22 +245,11 @@ namespace Android.Widget
             {
                 spinner.ScheduleLayout();
             }
-
-            public override void OnInvalidated()
-            {
-                spinner.ScheduleLayout();
-            }
         }
     }
 
     public partial class Spinner : AbsSpinner
     {
-        public Spinner(Context context)
-            : base(context)
-        {
-            Clickable = true;
-        }
-
         public Spinner(Context context, IAttributeSet attrs)
             : base(context, attrs)
         {

@@ -168,11 +168,6 @@ namespace Android.Widget
             SetCheckedId(id);
         }
 
-        public void ClearCheck()
-        {
-            Check(NoId);
-        }
-
         public override void OnViewAdded(View child)
         {
             base.OnViewAdded(child);

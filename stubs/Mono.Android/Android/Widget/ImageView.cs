@@ -1,9 +1,7 @@
 // Stands in for Android.Widget.ImageView and ImageButton of Mono.Android: the drawable shown, from a resource, a bitmap or a drawable.
-using System;
 using Android.Content;
 using Android.Graphics;
 using Android.Graphics.Drawables;
-using Android.Runtime;
 using Android.Util;
 using Android.Views;
 
@@ -23,11 +21,6 @@ namespace Android.Widget
 
         public ImageView(Context context, IAttributeSet attrs, int defStyleAttr)
             : base(context, attrs, defStyleAttr)
-        {
-        }
-
-        protected ImageView(IntPtr javaReference, JniHandleOwnership transfer)
-            : base(javaReference, transfer)
         {
         }
 
@@ -74,12 +67,6 @@ namespace Android.Widget
         {
             Clickable = true;
             Focusable = true;
-        }
-
-        protected ImageButton(IntPtr javaReference, JniHandleOwnership transfer)
-            : base(javaReference, transfer)
-        {
-            Clickable = true;
         }
     }
 }

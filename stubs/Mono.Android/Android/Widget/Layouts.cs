@@ -1,4 +1,4 @@
-// Stands in for the Android.Widget layouts of Mono.Android (LinearLayout, FrameLayout, RelativeLayout, ScrollView, ViewAnimator, ViewSwitcher): containers, nothing is laid out.
+// Stands in for the Android.Widget layouts of Mono.Android (LinearLayout, FrameLayout, ScrollView, ViewAnimator, ViewSwitcher): containers, nothing is laid out.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -37,11 +37,6 @@ namespace Android.Widget
         {
         }
 
-        protected LinearLayout(IntPtr javaReference, JniHandleOwnership transfer)
-            : base(javaReference, transfer)
-        {
-        }
-
         public Orientation Orientation { get; set; } = Orientation.Horizontal;
 
         public GravityFlags Gravity { get; private set; } = GravityFlags.Start | GravityFlags.Top;
@@ -63,17 +58,6 @@ namespace Android.Widget
             {
             }
 
-            public LayoutParams(int width, int height, float weight)
-                : base(width, height)
-            {
-                Weight = weight;
-            }
-
-            public LayoutParams(ViewGroup.LayoutParams source)
-                : base(source)
-            {
-            }
-
             internal LayoutParams(IAttributeSet attrs)
                 : base(attrs)
             {
@@ -81,8 +65,6 @@ namespace Android.Widget
             }
 
             public float Weight { get; set; }
-
-            public GravityFlags Gravity { get; set; } = (GravityFlags)(-1);
         }
     }
 
@@ -114,19 +96,6 @@ namespace Android.Widget
         }
     }
 
-    public partial class RelativeLayout : ViewGroup
-    {
-        public RelativeLayout(Context context)
-            : base(context)
-        {
-        }
-
-        public RelativeLayout(Context context, IAttributeSet attrs)
-            : base(context, attrs)
-        {
-        }
-    }
-
     public partial class ScrollView : FrameLayout
     {
         public ScrollView(Context context)
@@ -139,18 +108,8 @@ namespace Android.Widget
         {
         }
 
-        public ScrollView(Context context, IAttributeSet attrs, int defStyleAttr)
-            : base(context, attrs, defStyleAttr)
-        {
-        }
-
         public ScrollView(Context context, IAttributeSet attrs, int defStyleAttr, int defStyleRes)
             : base(context, attrs, defStyleAttr, defStyleRes)
-        {
-        }
-
-        protected ScrollView(IntPtr javaReference, JniHandleOwnership transfer)
-            : base(javaReference, transfer)
         {
         }
     }
@@ -191,18 +150,6 @@ namespace Android.Widget
                 }
                 ShowOnly(whichChild);
             }
-        }
-
-        public View CurrentView => GetChildAt(whichChild);
-
-        public void ShowNext()
-        {
-            DisplayedChild = whichChild + 1;
-        }
-
-        public void ShowPrevious()
-        {
-            DisplayedChild = whichChild - 1;
         }
 
         public override void AddView(View child, int index, ViewGroup.LayoutParams @params)

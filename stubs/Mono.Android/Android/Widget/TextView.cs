@@ -62,8 +62,6 @@ namespace Android.Widget
             }
         }
 
-        public IEditable EditableText => new Editable(text);
-
         public string Hint { get; set; }
 
         public GravityFlags Gravity { get; set; } = GravityFlags.Top | GravityFlags.Start;
@@ -99,11 +97,6 @@ namespace Android.Widget
             MaxLines = singleLine ? 1 : int.MaxValue;
         }
 
-        public void SetTypeface(Typeface tf)
-        {
-            Typeface = tf ?? Typeface.Default;
-        }
-
         public void SetTypeface(Typeface tf, TypefaceStyle style)
         {
             Typeface = Typeface.Create(tf, style);
@@ -135,11 +128,6 @@ namespace Android.Widget
         {
             Focusable = true;
             Clickable = true;
-        }
-
-        protected EditText(IntPtr javaReference, JniHandleOwnership transfer)
-            : base(javaReference, transfer)
-        {
         }
 
         public int SelectionStart { get; private set; }
@@ -216,10 +204,5 @@ namespace Android.Widget
         }
 
         public bool Checked { get; set; }
-
-        public void Toggle()
-        {
-            Checked = !Checked;
-        }
     }
 }

@@ -6,8 +6,7 @@ namespace Android.Widget
 {
     public enum ToastLength
     {
-        Short = 0,
-        Long = 1
+        Short = 0
     }
 
     public partial class Toast : Java.Lang.Object
@@ -27,18 +26,9 @@ namespace Android.Widget
             return new Toast(text, duration);
         }
 
-        public static Toast MakeText(Context context, int resId, ToastLength duration)
-        {
-            return new Toast(context.Resources.GetString(resId), duration);
-        }
-
         public void Show()
         {
             Records.AddToast(Text);
-        }
-
-        public void Cancel()
-        {
         }
     }
 }

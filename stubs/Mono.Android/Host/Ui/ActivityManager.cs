@@ -116,20 +116,6 @@ namespace AndroidHost.Ui
         }
 
         /// <summary>
-        /// The dialogs shown, oldest first.
-        /// </summary>
-        public static IReadOnlyList<Dialog> ShowingDialogs
-        {
-            get
-            {
-                lock (sync)
-                {
-                    return windows.Where(w => w.IsShowing).ToList();
-                }
-            }
-        }
-
-        /// <summary>
         /// Makes the process's Application (the given subclass, else a plain one), sets Application.Context and
         /// calls its OnCreate on the UI thread.
         /// </summary>
@@ -471,14 +457,6 @@ namespace AndroidHost.Ui
             lock (sync)
             {
                 componentCallbacks.Add(callback);
-            }
-        }
-
-        internal static void RemoveComponentCallbacks(IComponentCallbacks callback)
-        {
-            lock (sync)
-            {
-                componentCallbacks.Remove(callback);
             }
         }
 

@@ -73,12 +73,6 @@ namespace AndroidHost.Ui
             }
         }
 
-        internal static string MimeTypeOf(Android.Net.Uri uri)
-        {
-            var path = PathOf(uri);
-            return path == null ? null : MimeTypeOf(path);
-        }
-
         internal static string MimeTypeOf(string path)
         {
             switch (Path.GetExtension(path).ToLowerInvariant())

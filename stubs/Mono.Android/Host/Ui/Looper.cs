@@ -32,8 +32,6 @@ namespace AndroidHost.Ui
         /// </summary>
         public static Looper Main { get; private set; }
 
-        public SynchronizationContext SynchronizationContext => context;
-
         public bool IsCurrentThread => Thread.CurrentThread == thread;
 
         /// <summary>

@@ -10,20 +10,6 @@ namespace AndroidHost.Ui
         private static readonly List<string> toasts = new List<string>();
         private static int toastsPrinted;
 
-        /// <summary>
-        /// Every toast shown, oldest first.
-        /// </summary>
-        public static IReadOnlyList<string> Toasts
-        {
-            get
-            {
-                lock (sync)
-                {
-                    return toasts.ToList();
-                }
-            }
-        }
-
         internal static void AddToast(string text)
         {
             lock (sync)

@@ -93,14 +93,6 @@ namespace AndroidHost.Ui
         }
 
         /// <summary>
-        /// The id of an app resource (type "layout", "id", "string" ...; a name's dots count as underscores), 0 if none.
-        /// </summary>
-        public static int Find(string type, string name)
-        {
-            return FindKey(type + "/" + name.Replace('.', '_'));
-        }
-
-        /// <summary>
         /// The id a reference such as "@string/app_name", "@+id/button" or "@android:id/text1" names; "@+id/x"
         /// gives a new id when the table has none. 0 for a value that is no reference, or an unknown name.
         /// </summary>

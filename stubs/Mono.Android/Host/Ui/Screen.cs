@@ -31,24 +31,6 @@ namespace AndroidHost.Ui
         }
 
         /// <summary>
-        /// The view the input target ("id", "id#n") names in the top window; null when there is none.
-        /// </summary>
-        public static View Find(string target)
-        {
-            return Looper.OnMain(() =>
-            {
-                var root = TopWindowRoot(false);
-                if (root == null)
-                {
-                    return null;
-                }
-                var (name, index) = Input.ParseTarget(target);
-                var matches = FindAll(root, name);
-                return index >= 0 ? matches.ElementAtOrDefault(index) : matches.FirstOrDefault();
-            });
-        }
-
-        /// <summary>
         /// The root view of the window that gets the user's touches: the top dialog of the top activity, else
         /// the activity's window.
         /// </summary>

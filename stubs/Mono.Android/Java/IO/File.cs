@@ -41,11 +41,6 @@ namespace Java.IO
             }
         }
 
-        public bool Exists()
-        {
-            return System.IO.File.Exists(Path) || System.IO.Directory.Exists(Path);
-        }
-
         /// <summary>
         /// The owner may write the file: clears the read-only flag.
         /// </summary>

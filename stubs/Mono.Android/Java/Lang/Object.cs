@@ -26,16 +26,6 @@ namespace Java.Lang
             IsDisposed = true;
         }
 
-        public static implicit operator Object(string value)
-        {
-            return value == null ? null : new String(value);
-        }
-
-        public static implicit operator Object(int value)
-        {
-            return new Integer(value);
-        }
-
         /// <summary>
         /// A Java array, as handed to IValueCallback.OnReceiveValue (e.g. Android.Net.Uri[]).
         /// </summary>
@@ -51,11 +41,6 @@ namespace Java.Lang
                 return integer.IntValue();
             }
             throw new InvalidCastException($"{value?.GetType().FullName ?? "null"} cannot be cast to java.lang.Integer");
-        }
-
-        public static explicit operator string(Object value)
-        {
-            return value?.ToString();
         }
     }
 
@@ -74,7 +59,6 @@ namespace Java.Lang
 
     public partial interface ICharSequence
     {
-        int Length();
     }
 
     public sealed partial class String : Object, ICharSequence
@@ -84,11 +68,6 @@ namespace Java.Lang
         public String(string value)
         {
             this.value = value ?? string.Empty;
-        }
-
-        public int Length()
-        {
-            return value.Length;
         }
 
         public override string ToString()

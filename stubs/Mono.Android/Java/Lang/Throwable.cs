@@ -3,10 +3,6 @@ namespace Java.Lang
 {
     public partial class Throwable : System.Exception
     {
-        public Throwable()
-        {
-        }
-
         public Throwable(string message)
             : base(message)
         {
@@ -20,10 +16,6 @@ namespace Java.Lang
 
     public partial class Exception : Throwable
     {
-        public Exception()
-        {
-        }
-
         public Exception(string message)
             : base(message)
         {

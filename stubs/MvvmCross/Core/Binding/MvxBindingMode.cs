@@ -9,7 +9,6 @@ namespace MvvmCross.Binding
         Default,
         TwoWay,
         OneWay,
-        OneTime,
         OneWayToSource
     }
 }

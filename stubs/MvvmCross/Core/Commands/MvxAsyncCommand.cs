@@ -8,8 +8,7 @@ namespace MvvmCross.Commands
     /// <summary>
     /// Unless concurrent executions are allowed, the command cannot execute while a run is going
     /// on. Execute does not wait; an exception from the task is thrown on the caller's
-    /// SynchronizationContext (the platform's loop reports it). ExecuteAsync hands it to the
-    /// awaiting caller.
+    /// SynchronizationContext (the platform's loop reports it).
     /// </summary>
     public abstract class MvxAsyncCommandBase : MvxCommandBase
     {
@@ -80,11 +79,6 @@ namespace MvvmCross.Commands
         {
             Execute();
         }
-
-        public Task ExecuteAsync(object parameter = null)
-        {
-            return CanExecute() ? Run(_execute) : Task.CompletedTask;
-        }
     }
 
     public class MvxAsyncCommand<T> : MvxAsyncCommandBase, IMvxAsyncCommand<T>
@@ -109,11 +103,6 @@ namespace MvvmCross.Commands
             return CanExecute(ToParameter<T>(parameter));
         }
 
-        public bool CanExecute()
-        {
-            return CanExecute(default(T));
-        }
-
         public void Execute(T parameter)
         {
             if (CanExecute(parameter))
@@ -130,11 +119,6 @@ namespace MvvmCross.Commands
         public void Execute()
         {
             Execute(default(T));
-        }
-
-        public Task ExecuteAsync(T parameter)
-        {
-            return CanExecute(parameter) ? Run(() => _execute(parameter)) : Task.CompletedTask;
         }
     }
 }

@@ -81,11 +81,6 @@ namespace MvvmCross.Commands
             return CanExecute(ToParameter<T>(parameter));
         }
 
-        public bool CanExecute()
-        {
-            return CanExecute(default(T));
-        }
-
         public void Execute(T parameter)
         {
             if (CanExecute(parameter))

@@ -7,15 +7,9 @@ namespace MvvmCross.IoC
     {
         bool CanResolve<T>() where T : class;
 
-        bool CanResolve(Type type);
-
         T Resolve<T>() where T : class;
 
-        object Resolve(Type type);
-
         bool TryResolve<T>(out T resolved) where T : class;
-
-        bool TryResolve(Type type, out object resolved);
 
         /// <summary>Makes a new instance through the public constructor whose parameters all resolve.</summary>
         T IoCConstruct<T>() where T : class;

@@ -1,5 +1,4 @@
 // Stands in for MvvmCross.Navigation.IMvxNavigationService of MvvmCross: navigation between view models.
-using System;
 using System.Threading.Tasks;
 using MvvmCross.ViewModels;
 
@@ -13,17 +12,12 @@ namespace MvvmCross.Navigation
     {
         Task<bool> Navigate(MvxViewModelRequest request, IMvxBundle presentationBundle = null);
 
-        Task<bool> Navigate(Type viewModelType, IMvxBundle presentationBundle = null);
-
         Task<bool> Navigate(IMvxViewModel viewModel, IMvxBundle presentationBundle = null);
 
         Task<bool> Navigate<TViewModel>(IMvxBundle presentationBundle = null) where TViewModel : IMvxViewModel;
 
         Task<bool> Navigate<TViewModel, TParameter>(TParameter param, IMvxBundle presentationBundle = null)
             where TViewModel : IMvxViewModel<TParameter>;
-
-        Task<TResult> Navigate<TViewModel, TResult>(IMvxBundle presentationBundle = null)
-            where TViewModel : IMvxViewModelResult<TResult>;
 
         Task<TResult> Navigate<TViewModel, TParameter, TResult>(TParameter param, IMvxBundle presentationBundle = null)
             where TViewModel : IMvxViewModel<TParameter, TResult>;

@@ -59,13 +59,6 @@ namespace MvvmCross.Navigation
             return Show(ViewModelLoader.LoadViewModel(request, param), request);
         }
 
-        public Task<TResult> Navigate<TViewModel, TResult>(IMvxBundle presentationBundle = null)
-            where TViewModel : IMvxViewModelResult<TResult>
-        {
-            var request = new MvxViewModelRequest(typeof(TViewModel), null, presentationBundle);
-            return ShowForResult<TResult>(ViewModelLoader.LoadViewModel(request), request);
-        }
-
         public Task<TResult> Navigate<TViewModel, TParameter, TResult>(TParameter param, IMvxBundle presentationBundle = null)
             where TViewModel : IMvxViewModel<TParameter, TResult>
         {

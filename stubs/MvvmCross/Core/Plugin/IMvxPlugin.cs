@@ -3,6 +3,5 @@ namespace MvvmCross.Plugin
 {
     public interface IMvxPlugin
     {
-        void Load();
     }
 }

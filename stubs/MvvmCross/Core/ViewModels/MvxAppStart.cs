@@ -9,10 +9,8 @@ namespace MvvmCross.ViewModels
     {
         bool IsStarted { get; }
 
-        /// <summary>Starts once; later calls do nothing until ResetStart.</summary>
+        /// <summary>Starts once; later calls do nothing.</summary>
         Task StartAsync(object hint = null);
-
-        void ResetStart();
     }
 
     public class MvxAppStart<TViewModel> : IMvxAppStart where TViewModel : IMvxViewModel
@@ -38,11 +36,6 @@ namespace MvvmCross.ViewModels
 
             await _application.Startup();
             await _navigationService.Navigate<TViewModel>();
-        }
-
-        public void ResetStart()
-        {
-            Volatile.Write(ref _started, 0);
         }
     }
 }

@@ -31,10 +31,5 @@ namespace MvvmCross.ViewModels
         {
             Mvx.IoCProvider.LazyConstructAndRegisterSingleton<IMvxAppStart, MvxAppStart<TViewModel>>();
         }
-
-        protected void RegisterAppStart(IMvxAppStart appStart)
-        {
-            Mvx.IoCProvider.RegisterSingleton(appStart);
-        }
     }
 }

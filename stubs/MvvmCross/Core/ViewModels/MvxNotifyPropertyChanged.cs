@@ -1,12 +1,9 @@
 // Stands in for MvvmCross.ViewModels.MvxNotifyPropertyChanged of MvvmCross: INotifyPropertyChanged raised on the UI thread.
-using System;
 using System.Collections.Generic;
 using System.ComponentModel;
-using System.Linq.Expressions;
 using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
 using MvvmCross.Base;
-using MvvmCross.Exceptions;
 
 namespace MvvmCross.ViewModels
 {
@@ -32,17 +29,6 @@ namespace MvvmCross.ViewModels
         public Task RaisePropertyChanged([CallerMemberName] string whichProperty = "")
         {
             return RaisePropertyChanged(new PropertyChangedEventArgs(whichProperty));
-        }
-
-        public Task RaisePropertyChanged<T>(Expression<Func<T>> property)
-        {
-            var body = property.Body is UnaryExpression unary ? unary.Operand : property.Body;
-            if (body is not MemberExpression member)
-            {
-                throw new MvxException($"{property} does not name a property");
-            }
-
-            return RaisePropertyChanged(member.Member.Name);
         }
 
         /// <summary>

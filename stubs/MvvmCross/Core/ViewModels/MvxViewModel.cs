@@ -1,4 +1,4 @@
-// Stands in for MvvmCross.ViewModels.MvxViewModel (and MvxViewModel<..>, MvxViewModelResult<..>) of MvvmCross: view model base classes.
+// Stands in for MvvmCross.ViewModels.MvxViewModel (and MvxViewModel<..>) of MvvmCross: view model base classes.
 using System.Threading.Tasks;
 
 namespace MvvmCross.ViewModels
@@ -56,24 +56,6 @@ namespace MvvmCross.ViewModels
     public abstract class MvxViewModel<TParameter> : MvxViewModel, IMvxViewModel<TParameter>
     {
         public abstract void Prepare(TParameter parameter);
-    }
-
-    /// <summary>
-    /// When the view goes away for good without a result, the navigator gets default(TResult).
-    /// </summary>
-    public abstract class MvxViewModelResult<TResult> : MvxViewModel, IMvxViewModelResult<TResult>
-    {
-        public TaskCompletionSource<object> CloseCompletionSource { get; set; }
-
-        public override void ViewDestroyed(bool viewFinishing = true)
-        {
-            if (viewFinishing)
-            {
-                CloseCompletionSource?.TrySetCanceled();
-            }
-
-            base.ViewDestroyed(viewFinishing);
-        }
     }
 
     public abstract class MvxViewModel<TParameter, TResult> : MvxViewModel<TParameter>, IMvxViewModel<TParameter, TResult>

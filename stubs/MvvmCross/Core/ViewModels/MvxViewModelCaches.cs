@@ -6,11 +6,6 @@ namespace MvvmCross.ViewModels
 {
     public interface IMvxSingleViewModelCache
     {
-        /// <summary>Keeps one view model, replacing the one kept before.</summary>
-        void Cache(IMvxViewModel toCache);
-
-        /// <summary>The kept view model (or null); the cache is empty afterwards.</summary>
-        IMvxViewModel GetAndClear();
     }
 
     public interface IMvxMultipleViewModelCache
@@ -18,32 +13,10 @@ namespace MvvmCross.ViewModels
         void Cache(IMvxViewModel toCache, string viewModelTag = "singleInstanceCache");
 
         IMvxViewModel GetAndClear(Type viewModelType, string viewModelTag = "singleInstanceCache");
-
-        T GetAndClear<T>(string viewModelTag = "singleInstanceCache") where T : IMvxViewModel;
     }
 
     public class MvxSingleViewModelCache : IMvxSingleViewModelCache
     {
-        private readonly object _gate = new object();
-        private IMvxViewModel _cached;
-
-        public void Cache(IMvxViewModel toCache)
-        {
-            lock (_gate)
-            {
-                _cached = toCache;
-            }
-        }
-
-        public IMvxViewModel GetAndClear()
-        {
-            lock (_gate)
-            {
-                var cached = _cached;
-                _cached = null;
-                return cached;
-            }
-        }
     }
 
     /// <summary>
@@ -67,11 +40,6 @@ namespace MvvmCross.ViewModels
             {
                 return _cached.Remove((viewModelType, viewModelTag), out var cached) ? cached : null;
             }
-        }
-
-        public T GetAndClear<T>(string viewModelTag = "singleInstanceCache") where T : IMvxViewModel
-        {
-            return (T)GetAndClear(typeof(T), viewModelTag);
         }
     }
 }

@@ -13,6 +13,5 @@ namespace MvvmCross.Views
     /// </summary>
     public interface IMvxView<TViewModel> : IMvxView where TViewModel : class, IMvxViewModel
     {
-        new TViewModel ViewModel { get; set; }
     }
 }

@@ -13,7 +13,7 @@ using AndroidRecyclerView = AndroidX.RecyclerView.Widget.RecyclerView;
 namespace MvvmCross.DroidX.RecyclerView
 {
     /// <summary>
-    /// Items get the layout of the layout's MvxItemTemplate attribute (ItemTemplateId), unless an
+    /// Items get the layout of the layout's MvxItemTemplate attribute, unless an
     /// ItemTemplateSelector chooses per item. Without a layout manager from the layout it lays its
     /// items out in a vertical list.
     /// </summary>
@@ -43,22 +43,6 @@ namespace MvvmCross.DroidX.RecyclerView
             set => _adapter.ItemsSource = value;
         }
 
-        public int ItemTemplateId
-        {
-            get => _adapter.ItemTemplateSelector?.ItemTemplateId ?? 0;
-            set
-            {
-                if (_adapter.ItemTemplateSelector == null)
-                {
-                    _adapter.ItemTemplateSelector = new MvxDefaultTemplateSelector(value);
-                    return;
-                }
-
-                _adapter.ItemTemplateSelector.ItemTemplateId = value;
-                _adapter.NotifyDataSetChanged();
-            }
-        }
-
         public IMvxTemplateSelector ItemTemplateSelector
         {
             get => _adapter.ItemTemplateSelector;
@@ -70,13 +54,6 @@ namespace MvvmCross.DroidX.RecyclerView
         {
             get => _adapter.ItemClick;
             set => _adapter.ItemClick = value;
-        }
-
-        /// <summary>Run with the long-pressed item.</summary>
-        public ICommand ItemLongClick
-        {
-            get => _adapter.ItemLongClick;
-            set => _adapter.ItemLongClick = value;
         }
     }
 }

@@ -96,10 +96,6 @@ namespace MvvmCross.Platforms.Android
         {
         }
 
-        public void OnActivitySaveInstanceState(Activity activity, Bundle outState)
-        {
-        }
-
         public void OnActivityDestroyed(Activity activity)
         {
             lock (_activities)

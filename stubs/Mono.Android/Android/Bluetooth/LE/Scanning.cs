@@ -7,17 +7,12 @@ namespace Android.Bluetooth.LE
 {
     public enum ScanCallbackType
     {
-        AllMatches = 1,
-        FirstMatch = 2,
-        MatchLost = 4
+        AllMatches = 1
     }
 
     public enum ScanFailure
     {
-        AlreadyStarted = 1,
-        ApplicationRegistrationFailed = 2,
-        InternalError = 3,
-        FeatureUnsupported = 4
+        AlreadyStarted = 1
     }
 
     public sealed partial class BluetoothLeScanner : Java.Lang.Object

@@ -13,18 +13,10 @@ namespace Android.Content.PM
     public enum ScreenOrientation
     {
         Unspecified = -1,
-        Landscape = 0,
         Portrait = 1,
-        User = 2,
-        Behind = 3,
         Sensor = 4,
-        Nosensor = 5,
         SensorLandscape = 6,
-        SensorPortrait = 7,
-        ReverseLandscape = 8,
-        ReversePortrait = 9,
-        FullSensor = 10,
-        Locked = 14
+        SensorPortrait = 7
     }
 
     public enum LaunchMode
@@ -38,24 +30,13 @@ namespace Android.Content.PM
     [Flags]
     public enum ConfigChanges
     {
-        Locale = 0x4,
-        Keyboard = 0x10,
-        KeyboardHidden = 0x20,
-        Navigation = 0x40,
         Orientation = 0x80,
-        ScreenLayout = 0x100,
-        UiMode = 0x200,
-        ScreenSize = 0x400,
-        SmallestScreenSize = 0x800,
-        Density = 0x1000
+        ScreenSize = 0x400
     }
 
     [Flags]
     public enum PackageInfoFlags
     {
-        Activities = 0x1,
-        MetaData = 0x80,
-        Permissions = 0x1000
     }
 
     public partial class PackageInfo : Java.Lang.Object

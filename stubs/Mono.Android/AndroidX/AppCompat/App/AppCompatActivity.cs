@@ -1,6 +1,4 @@
 // Stands in for AndroidX.AppCompat.App.AppCompatActivity of Xamarin.AndroidX.AppCompat: the activity base of the app's screens.
-using System;
-using Android.Runtime;
 using AndroidX.Fragment.App;
 
 namespace AndroidX.AppCompat.App
@@ -8,11 +6,6 @@ namespace AndroidX.AppCompat.App
     public partial class AppCompatActivity : FragmentActivity
     {
         public AppCompatActivity()
-        {
-        }
-
-        protected AppCompatActivity(IntPtr javaReference, JniHandleOwnership transfer)
-            : base(javaReference, transfer)
         {
         }
     }

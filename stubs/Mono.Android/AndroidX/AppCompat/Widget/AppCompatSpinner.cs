@@ -9,11 +9,6 @@ namespace AndroidX.AppCompat.Widget
 {
     public partial class AppCompatSpinner : Spinner
     {
-        public AppCompatSpinner(Context context)
-            : base(context)
-        {
-        }
-
         public AppCompatSpinner(Context context, IAttributeSet attrs)
             : base(context, attrs)
         {

@@ -9,18 +9,8 @@ namespace AndroidX.CardView.Widget
 {
     public partial class CardView : FrameLayout
     {
-        public CardView(Context context)
-            : base(context)
-        {
-        }
-
         public CardView(Context context, IAttributeSet attrs)
             : base(context, attrs)
-        {
-        }
-
-        public CardView(Context context, IAttributeSet attrs, int defStyleAttr)
-            : base(context, attrs, defStyleAttr)
         {
         }
 

@@ -1,7 +1,5 @@
 // Stands in for AndroidX.CoordinatorLayout.Widget.CoordinatorLayout of Xamarin.AndroidX.CoordinatorLayout: a container (snackbars show in it).
-using System;
 using Android.Content;
-using Android.Runtime;
 using Android.Util;
 using Android.Views;
 
@@ -16,11 +14,6 @@ namespace AndroidX.CoordinatorLayout.Widget
 
         public CoordinatorLayout(Context context, IAttributeSet attrs)
             : base(context, attrs)
-        {
-        }
-
-        protected CoordinatorLayout(IntPtr javaReference, JniHandleOwnership transfer)
-            : base(javaReference, transfer)
         {
         }
     }

@@ -30,17 +30,5 @@ namespace AndroidX.DocumentFile.Provider
         {
             return new DocumentFile(singleUri);
         }
-
-        public bool Exists()
-        {
-            var path = ContentFiles.PathOf(Uri);
-            return path != null && File.Exists(path);
-        }
-
-        public long Length()
-        {
-            var path = ContentFiles.PathOf(Uri);
-            return path != null && File.Exists(path) ? new FileInfo(path).Length : 0;
-        }
     }
 }

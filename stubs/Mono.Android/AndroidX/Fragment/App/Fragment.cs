@@ -1,10 +1,8 @@
 // Stands in for AndroidX.Fragment.App.Fragment and DialogFragment of Xamarin.AndroidX.Fragment: parts of an activity whose lifecycle the fragment manager moves along with the activity's.
-using System;
 using Android.App;
 using Android.Content;
 using Android.Content.Res;
 using Android.OS;
-using Android.Runtime;
 using Android.Views;
 
 namespace AndroidX.Fragment.App
@@ -21,11 +19,6 @@ namespace AndroidX.Fragment.App
         {
         }
 
-        protected Fragment(IntPtr javaReference, JniHandleOwnership transfer)
-            : base(javaReference, transfer)
-        {
-        }
-
         public FragmentActivity Activity => Host;
 
         public Context Context => Host;
@@ -34,8 +27,6 @@ namespace AndroidX.Fragment.App
         /// Throws while the fragment is not attached, as on Android.
         /// </summary>
         public Resources Resources => (Host ?? throw new Java.Lang.IllegalStateException("Fragment " + this + " not attached to a context.")).Resources;
-
-        public Bundle Arguments { get; set; }
 
         public string Tag { get; internal set; }
 
@@ -48,19 +39,7 @@ namespace AndroidX.Fragment.App
 
         public bool RetainInstance { get; set; }
 
-        public bool IsAdded => Manager != null && Manager.IsAdded(this);
-
         public bool IsRemoving { get; internal set; }
-
-        public bool IsResumed => State == Resumed;
-
-        public bool IsVisible => IsAdded && View != null && View.IsShown;
-
-        public bool IsDetached => Host == null;
-
-        public FragmentManager FragmentManager => Manager;
-
-        public FragmentManager ParentFragmentManager => Manager ?? throw new Java.Lang.IllegalStateException("Fragment " + this + " not associated with a fragment manager.");
 
         internal FragmentActivity Host { get; set; }
 
@@ -78,11 +57,6 @@ namespace AndroidX.Fragment.App
         public Context RequireContext()
         {
             return RequireActivity();
-        }
-
-        public void StartActivity(Intent intent)
-        {
-            RequireActivity().StartActivity(intent);
         }
 
         public virtual void OnAttach(Context context)
@@ -134,10 +108,6 @@ namespace AndroidX.Fragment.App
         {
         }
 
-        public virtual void OnSaveInstanceState(Bundle outState)
-        {
-        }
-
         public override string ToString()
         {
             return GetType().Name + (Tag != null ? " tag=" + Tag : string.Empty);
@@ -175,11 +145,6 @@ namespace AndroidX.Fragment.App
         private int backStackId = -1;
 
         public DialogFragment()
-        {
-        }
-
-        protected DialogFragment(IntPtr javaReference, JniHandleOwnership transfer)
-            : base(javaReference, transfer)
         {
         }
 
@@ -222,18 +187,7 @@ namespace AndroidX.Fragment.App
             return backStackId;
         }
 
-        public virtual void ShowNow(FragmentManager manager, string tag)
-        {
-            dismissed = false;
-            manager.BeginTransaction().Add(this, tag).CommitNow();
-        }
-
         public virtual void Dismiss()
-        {
-            DismissInternal(false);
-        }
-
-        public virtual void DismissAllowingStateLoss()
         {
             DismissInternal(false);
         }

@@ -1,7 +1,5 @@
 // Stands in for AndroidX.Fragment.App.FragmentActivity of Xamarin.AndroidX.Fragment: an activity whose fragments follow its lifecycle.
-using System;
 using Android.App;
-using Android.Runtime;
 
 namespace AndroidX.Fragment.App
 {
@@ -10,11 +8,6 @@ namespace AndroidX.Fragment.App
         private FragmentManager fragmentManager;
 
         public FragmentActivity()
-        {
-        }
-
-        protected FragmentActivity(IntPtr javaReference, JniHandleOwnership transfer)
-            : base(javaReference, transfer)
         {
         }
 

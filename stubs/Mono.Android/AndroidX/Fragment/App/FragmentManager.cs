@@ -36,25 +36,9 @@ namespace AndroidX.Fragment.App
         /// </summary>
         public IList<Fragment> Fragments => added.ToList();
 
-        public int BackStackEntryCount => backStack.Count;
-
-        public bool IsDestroyed => host.IsDestroyed;
-
-        internal FragmentActivity Host => host;
-
         public FragmentTransaction BeginTransaction()
         {
             return new FragmentTransaction(this);
-        }
-
-        public Fragment FindFragmentByTag(string tag)
-        {
-            return tag == null ? null : added.LastOrDefault(f => f.Tag == tag);
-        }
-
-        public Fragment FindFragmentById(int id)
-        {
-            return added.LastOrDefault(f => f.ContainerId == id);
         }
 
         public bool ExecutePendingTransactions()
@@ -107,11 +91,6 @@ namespace AndroidX.Fragment.App
                 }
             }
             return true;
-        }
-
-        internal bool IsAdded(Fragment fragment)
-        {
-            return added.Contains(fragment);
         }
 
         internal int Enqueue(FragmentTransaction transaction)
@@ -328,21 +307,6 @@ namespace AndroidX.Fragment.App
         public FragmentTransaction Add(int containerViewId, Fragment fragment, string tag)
         {
             Ops.Add(new Op(OpKind.Add, fragment, containerViewId, tag));
-            return this;
-        }
-
-        public FragmentTransaction Replace(int containerViewId, Fragment fragment)
-        {
-            return Replace(containerViewId, fragment, null);
-        }
-
-        public FragmentTransaction Replace(int containerViewId, Fragment fragment, string tag)
-        {
-            if (containerViewId == 0)
-            {
-                throw new Java.Lang.IllegalArgumentException("Must use non-zero containerViewId");
-            }
-            Ops.Add(new Op(OpKind.Replace, fragment, containerViewId, tag));
             return this;
         }
 

@@ -1,7 +1,5 @@
 // Stands in for AndroidX.Fragment.App.FragmentStatePagerAdapter of Xamarin.AndroidX.Fragment: pager pages that are fragments, added to the manager with the pager as their container.
-using System;
 using System.Collections.Generic;
-using Android.Runtime;
 using Android.Views;
 using AndroidX.ViewPager.Widget;
 
@@ -10,7 +8,6 @@ namespace AndroidX.Fragment.App
     public abstract partial class FragmentStatePagerAdapter : PagerAdapter
     {
         public const int BehaviorSetUserVisibleHint = 0;
-        public const int BehaviorResumeOnlyCurrentFragment = 1;
 
         private readonly FragmentManager fragmentManager;
         private readonly List<Fragment> fragments = new List<Fragment>();
@@ -24,11 +21,6 @@ namespace AndroidX.Fragment.App
         protected FragmentStatePagerAdapter(FragmentManager fm, int behavior)
         {
             fragmentManager = fm;
-        }
-
-        protected FragmentStatePagerAdapter(IntPtr javaReference, JniHandleOwnership transfer)
-            : base(javaReference, transfer)
-        {
         }
 
         /// <summary>

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Android.Content;
 using Android.Graphics;
-using Android.Runtime;
 using Android.Util;
 using Android.Views;
 using AndroidHost.Ui;
@@ -31,12 +30,6 @@ namespace AndroidX.RecyclerView.Widget
         private LayoutManager layoutManager;
         private bool layoutPending;
 
-        public RecyclerView(Context context)
-            : base(context)
-        {
-            recycler = new Recycler(this);
-        }
-
         public RecyclerView(Context context, IAttributeSet attrs)
             : base(context, attrs)
         {
@@ -60,24 +53,6 @@ namespace AndroidX.RecyclerView.Widget
                     throw new Java.Lang.IllegalStateException("Unable to find layout manager " + manager);
                 }
             }
-        }
-
-        public RecyclerView(Context context, IAttributeSet attrs, int defStyle)
-            : this(context, attrs)
-        {
-        }
-
-        protected RecyclerView(IntPtr javaReference, JniHandleOwnership transfer)
-            : base(javaReference, transfer)
-        {
-            recycler = new Recycler(this);
-        }
-
-        public int ItemDecorationCount => decorations.Count;
-
-        public virtual Adapter GetAdapter()
-        {
-            return adapter;
         }
 
         public virtual void SetAdapter(Adapter newAdapter)
@@ -134,32 +109,12 @@ namespace AndroidX.RecyclerView.Widget
             }
         }
 
-        public ItemDecoration GetItemDecorationAt(int index)
-        {
-            return decorations[index];
-        }
-
         /// <summary>
         /// The adapter position of an item view; NoPosition for any other view.
         /// </summary>
         public int GetChildAdapterPosition(View child)
         {
             return attached.FirstOrDefault(h => h.ItemView == child)?.Position ?? NoPosition;
-        }
-
-        public ViewHolder GetChildViewHolder(View child)
-        {
-            return attached.FirstOrDefault(h => h.ItemView == child);
-        }
-
-        public ViewHolder FindViewHolderForAdapterPosition(int position)
-        {
-            return attached.FirstOrDefault(h => h.Position == position);
-        }
-
-        public override void RequestLayout()
-        {
-            ScheduleLayout();
         }
 
         private void ScheduleLayout()
@@ -239,14 +194,7 @@ namespace AndroidX.RecyclerView.Widget
             {
             }
 
-            protected Adapter(IntPtr javaReference, JniHandleOwnership transfer)
-                : base(javaReference, transfer)
-            {
-            }
-
             public abstract int ItemCount { get; }
-
-            public bool HasStableIds { get; set; }
 
             internal event Action Changed;
 
@@ -259,51 +207,11 @@ namespace AndroidX.RecyclerView.Widget
                 return 0;
             }
 
-            public virtual long GetItemId(int position)
-            {
-                return -1;
-            }
-
             public virtual void OnViewRecycled(Java.Lang.Object holder)
             {
             }
 
             public void NotifyDataSetChanged()
-            {
-                Changed?.Invoke();
-            }
-
-            public void NotifyItemChanged(int position)
-            {
-                Changed?.Invoke();
-            }
-
-            public void NotifyItemRangeChanged(int positionStart, int itemCount)
-            {
-                Changed?.Invoke();
-            }
-
-            public void NotifyItemInserted(int position)
-            {
-                Changed?.Invoke();
-            }
-
-            public void NotifyItemRangeInserted(int positionStart, int itemCount)
-            {
-                Changed?.Invoke();
-            }
-
-            public void NotifyItemRemoved(int position)
-            {
-                Changed?.Invoke();
-            }
-
-            public void NotifyItemRangeRemoved(int positionStart, int itemCount)
-            {
-                Changed?.Invoke();
-            }
-
-            public void NotifyItemMoved(int fromPosition, int toPosition)
             {
                 Changed?.Invoke();
             }
@@ -316,20 +224,9 @@ namespace AndroidX.RecyclerView.Widget
                 ItemView = itemView ?? throw new Java.Lang.IllegalArgumentException("itemView may not be null");
             }
 
-            protected ViewHolder(IntPtr javaReference, JniHandleOwnership transfer)
-                : base(javaReference, transfer)
-            {
-            }
-
             public View ItemView { get; }
 
             public int ItemViewType { get; internal set; }
-
-            public int AdapterPosition => Position;
-
-            public int BindingAdapterPosition => Position;
-
-            public int LayoutPosition => Position;
 
             internal int Position { get; set; } = NoPosition;
         }
@@ -348,15 +245,6 @@ namespace AndroidX.RecyclerView.Widget
         public abstract partial class LayoutManager : Java.Lang.Object
         {
             internal RecyclerView RecyclerView { get; set; }
-
-            public int ChildCount => RecyclerView?.ChildCount ?? 0;
-
-            public int ItemCount => RecyclerView?.adapter?.ItemCount ?? 0;
-
-            public View GetChildAt(int index)
-            {
-                return RecyclerView?.GetChildAt(index);
-            }
 
             public virtual void OnLayoutChildren(Recycler recycler, State state)
             {

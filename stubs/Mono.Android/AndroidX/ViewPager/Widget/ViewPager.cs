@@ -3,7 +3,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Android.Content;
-using Android.Runtime;
 using Android.Util;
 using Android.Views;
 using AndroidHost.Ui;
@@ -16,11 +15,6 @@ namespace AndroidX.ViewPager.Widget
         public const int PositionNone = -2;
 
         protected PagerAdapter()
-        {
-        }
-
-        protected PagerAdapter(IntPtr javaReference, JniHandleOwnership transfer)
-            : base(javaReference, transfer)
         {
         }
 
@@ -95,11 +89,6 @@ namespace AndroidX.ViewPager.Widget
 
         public ViewPager(Context context, IAttributeSet attrs)
             : base(context, attrs)
-        {
-        }
-
-        protected ViewPager(IntPtr javaReference, JniHandleOwnership transfer)
-            : base(javaReference, transfer)
         {
         }
 

@@ -16,16 +16,8 @@ namespace MvvmCross.Binding.BindingContext
     /// </summary>
     public interface IMvxBindingContext : IMvxDataConsumer, IDisposable
     {
-        event EventHandler DataContextChanged;
-
-        /// <summary>Keeps a binding of the target, under an optional clear key.</summary>
-        void RegisterBinding(object target, IMvxUpdateableBinding binding, object clearKey = null);
-
         /// <summary>Makes, registers and starts (on the current DataContext) one binding per description.</summary>
         IReadOnlyList<IMvxUpdateableBinding> AddBindings(object target, IEnumerable<MvxBindingDescription> descriptions, object clearKey = null);
-
-        /// <summary>Same, from binding text ("Text Name; Click SaveCommand", an MvxBind attribute's value).</summary>
-        IReadOnlyList<IMvxUpdateableBinding> AddBindings(object target, string bindingText, object clearKey = null);
 
         /// <summary>Disposes the bindings registered under that clear key, or of that target.</summary>
         void ClearBindings(object clearKeyOrTarget);

@@ -20,10 +20,5 @@ namespace MvvmCross.Binding.BindingContext
         {
             owner.BindingContext.ClearBindings(clearKey);
         }
-
-        public static void ClearAllBindings(this IMvxBindingContextOwner owner)
-        {
-            owner.BindingContext.ClearAllBindings();
-        }
     }
 }

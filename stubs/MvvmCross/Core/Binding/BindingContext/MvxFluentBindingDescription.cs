@@ -123,21 +123,9 @@ namespace MvvmCross.Binding.BindingContext
         {
         }
 
-        public MvxFluentBindingDescription<TTarget> For(string targetPropertyName)
-        {
-            SetTargetName(targetPropertyName);
-            return this;
-        }
-
         public MvxFluentBindingDescription<TTarget> To<TSource>(Expression<Func<TSource, object>> sourcePropertyPath)
         {
             SetSourcePath(sourcePropertyPath);
-            return this;
-        }
-
-        public MvxFluentBindingDescription<TTarget> To(string sourceText)
-        {
-            SetSourceText(sourceText);
             return this;
         }
 

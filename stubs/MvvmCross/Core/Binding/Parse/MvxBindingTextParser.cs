@@ -12,7 +12,7 @@ namespace MvvmCross.Binding.Parse
     /// source    := path | literal | Name '(' [source (',' source)*] ')'
     /// path      := '.' | Identifier ('.' Identifier)*  ('.' is the data context itself)
     /// literal   := 'text' | "text" (\ escapes) | number | true | false | null
-    /// option    := Mode=OneWay|TwoWay|OneTime|OneWayToSource|Default | Converter=Name
+    /// option    := Mode=OneWay|TwoWay|OneWayToSource|Default | Converter=Name
     ///              | ConverterParameter=value | FallbackValue=value  (value: literal or bare word)
     /// Format('{0} of {1}', A, B) formats; any other Name(source[, parameter]) is a value converter.
     /// </summary>

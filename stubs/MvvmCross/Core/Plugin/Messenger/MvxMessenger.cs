@@ -13,10 +13,6 @@ namespace MvvmCross.Plugin.Messenger
         MvxSubscriptionToken Subscribe<TMessage>(Action<TMessage> deliveryAction, MvxReference reference = MvxReference.Weak)
             where TMessage : MvxMessage;
 
-        /// <summary>The action runs on the main thread (at once when published there).</summary>
-        MvxSubscriptionToken SubscribeOnMainThread<TMessage>(Action<TMessage> deliveryAction, MvxReference reference = MvxReference.Weak)
-            where TMessage : MvxMessage;
-
         void Unsubscribe<TMessage>(MvxSubscriptionToken subscriptionId) where TMessage : MvxMessage;
 
         /// <summary>Delivers to the subscribers of the message's type and of its base types.</summary>
@@ -45,12 +41,6 @@ namespace MvvmCross.Plugin.Messenger
             where TMessage : MvxMessage
         {
             return Add(deliveryAction, reference, false);
-        }
-
-        public MvxSubscriptionToken SubscribeOnMainThread<TMessage>(Action<TMessage> deliveryAction, MvxReference reference = MvxReference.Weak)
-            where TMessage : MvxMessage
-        {
-            return Add(deliveryAction, reference, true);
         }
 
         public void Unsubscribe<TMessage>(MvxSubscriptionToken subscriptionId) where TMessage : MvxMessage

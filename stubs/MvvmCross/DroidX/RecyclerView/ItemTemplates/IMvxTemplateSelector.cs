@@ -7,8 +7,6 @@ namespace MvvmCross.DroidX.RecyclerView.ItemTemplates
     /// </summary>
     public interface IMvxTemplateSelector
     {
-        int ItemTemplateId { get; set; }
-
         int GetItemViewType(object forItemObject);
 
         int GetItemLayoutId(int fromViewType);

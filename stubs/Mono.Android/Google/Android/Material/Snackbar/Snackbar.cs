@@ -121,12 +121,6 @@ namespace Google.Android.Material.Snackbar
             return new Snackbar(target, layout, message, button, duration);
         }
 
-        public Snackbar SetText(string message)
-        {
-            text.Text = message;
-            return this;
-        }
-
         public Snackbar SetDuration(int duration)
         {
             Duration = duration;

@@ -3,7 +3,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Android.Content;
-using Android.Runtime;
 using Android.Util;
 using Android.Widget;
 
@@ -34,11 +33,6 @@ namespace Google.Android.Material.Tabs
         {
         }
 
-        protected TabLayout(IntPtr javaReference, JniHandleOwnership transfer)
-            : base(javaReference, transfer)
-        {
-        }
-
         public event EventHandler<TabSelectedEventArgs> TabSelected;
 
         public event EventHandler<TabUnselectedEventArgs> TabUnselected;
@@ -46,8 +40,6 @@ namespace Google.Android.Material.Tabs
         public event EventHandler<TabReselectedEventArgs> TabReselected;
 
         public int TabCount => tabs.Count;
-
-        public int SelectedTabPosition => selected?.Position ?? -1;
 
         internal IReadOnlyList<Tab> Tabs => tabs.ToList();
 
@@ -89,15 +81,6 @@ namespace Google.Android.Material.Tabs
             if (setSelected)
             {
                 tab.Select();
-            }
-        }
-
-        public void RemoveTab(Tab tab)
-        {
-            tabs.Remove(tab);
-            if (selected == tab)
-            {
-                selected = null;
             }
         }
 
@@ -209,11 +192,6 @@ namespace Google.Android.Material.Tabs
             {
                 Text = text;
                 return this;
-            }
-
-            public Tab SetText(int resId)
-            {
-                return SetText(Parent.Context.GetString(resId));
             }
 
             public Tab SetTag(Java.Lang.Object tag)

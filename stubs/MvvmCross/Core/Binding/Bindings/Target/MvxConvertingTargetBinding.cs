@@ -33,8 +33,6 @@ namespace MvvmCross.Binding.Bindings.Target
         {
         }
 
-        protected new TTarget Target => (TTarget)base.Target;
-
         public override System.Type TargetType => typeof(TValue);
 
         protected sealed override void SetValueImpl(object target, object value)

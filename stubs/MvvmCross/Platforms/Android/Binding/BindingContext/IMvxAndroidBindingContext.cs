@@ -16,11 +16,7 @@ namespace MvvmCross.Platforms.Android.Binding.BindingContext
     /// </summary>
     public interface IMvxAndroidBindingContext : IMvxBindingContext
     {
-        IMvxLayoutInflaterHolder LayoutInflaterHolder { get; set; }
-
         View BindingInflate(int resourceId, ViewGroup viewGroup);
-
-        View BindingInflate(int resourceId, ViewGroup viewGroup, bool attachToRoot);
     }
 
     /// <summary>An activity or fragment whose BindingContext is an IMvxAndroidBindingContext.</summary>

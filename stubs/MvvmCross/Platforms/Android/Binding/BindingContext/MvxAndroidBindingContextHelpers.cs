@@ -15,11 +15,6 @@ namespace MvvmCross.Platforms.Android.Binding.BindingContext
             return AndroidBindingContext(owner).BindingInflate(resourceId, viewGroup);
         }
 
-        public static View BindingInflate(this IMvxAndroidBindingContextOwner owner, int resourceId, ViewGroup viewGroup, bool attachToRoot)
-        {
-            return AndroidBindingContext(owner).BindingInflate(resourceId, viewGroup, attachToRoot);
-        }
-
         private static IMvxAndroidBindingContext AndroidBindingContext(IMvxAndroidBindingContextOwner owner)
         {
             return owner.BindingContext as IMvxAndroidBindingContext

@@ -14,10 +14,10 @@ using MvvmCross.Platforms.Android.Binding.BindingContext;
 namespace MvvmCross.Platforms.Android.Binding.Views
 {
     /// <summary>
-    /// GetView inflates the item template (ItemTemplateId, or DropDownItemTemplateId for the
-    /// drop-down list) in a binding context of its own whose DataContext is the item; a view handed
-    /// back for the same template is reused with the new item. A template without any MvxBind
-    /// whose root is a TextView (Android's simple spinner items) shows the item's ToString().
+    /// GetView inflates the item template (ItemTemplateId) in a binding context of its own whose
+    /// DataContext is the item; a view handed back for the same template is reused with the new
+    /// item. A template without any MvxBind whose root is a TextView (Android's simple spinner
+    /// items) shows the item's ToString().
     /// Changes of an INotifyCollectionChanged items source are passed on as NotifyDataSetChanged
     /// on the UI thread.
     /// </summary>
@@ -110,11 +110,6 @@ namespace MvvmCross.Platforms.Android.Binding.Views
         public override View GetView(int position, View convertView, ViewGroup parent)
         {
             return GetView(position, convertView, parent, ItemTemplateId);
-        }
-
-        public override View GetDropDownView(int position, View convertView, ViewGroup parent)
-        {
-            return GetView(position, convertView, parent, DropDownItemTemplateId != 0 ? DropDownItemTemplateId : ItemTemplateId);
         }
 
         /// <summary>The view of the item at the position in the given template; null without a template.</summary>

@@ -10,11 +10,6 @@ namespace Com.Google.Android.Play.Core.Tasks
         void OnSuccess(Java.Lang.Object result);
     }
 
-    public partial interface IOnFailureListener
-    {
-        void OnFailure(Java.Lang.Exception e);
-    }
-
     public partial interface IOnCompleteListener
     {
         void OnComplete(Task task);
@@ -31,11 +26,7 @@ namespace Com.Google.Android.Play.Core.Tasks
 
         public abstract Java.Lang.Exception Exception { get; }
 
-        public abstract Java.Lang.Object Result { get; }
-
         public abstract Task AddOnSuccessListener(IOnSuccessListener listener);
-
-        public abstract Task AddOnFailureListener(IOnFailureListener listener);
 
         public abstract Task AddOnCompleteListener(IOnCompleteListener listener);
     }
@@ -63,16 +54,9 @@ namespace Com.Google.Android.Play.Core.Tasks
 
         public override Java.Lang.Exception Exception => exception;
 
-        public override Java.Lang.Object Result => IsSuccessful ? result : throw new InvalidOperationException("Task is not yet complete or failed");
-
         public void SetResult(Java.Lang.Object value)
         {
             Complete(value, null);
-        }
-
-        public void SetException(Java.Lang.Exception error)
-        {
-            Complete(null, error);
         }
 
         public override Task AddOnSuccessListener(IOnSuccessListener listener)
@@ -82,17 +66,6 @@ namespace Com.Google.Android.Play.Core.Tasks
                 if (exception == null)
                 {
                     listener.OnSuccess(result);
-                }
-            });
-        }
-
-        public override Task AddOnFailureListener(IOnFailureListener listener)
-        {
-            return Listen(() =>
-            {
-                if (exception != null)
-                {
-                    listener.OnFailure(exception);
                 }
             });
         }
@@ -139,10 +112,8 @@ namespace Com.Google.Android.Play.Core.Install.Model
 {
     public static partial class UpdateAvailability
     {
-        public const int Unknown = 0;
         public const int UpdateNotAvailable = 1;
         public const int UpdateAvailable = 2;
-        public const int DeveloperTriggeredUpdateInProgress = 3;
     }
 }
 
@@ -187,32 +158,16 @@ namespace Com.Google.Android.Play.Core.Appupdate
 
     public partial class AppUpdateInfo : Java.Lang.Object
     {
-        private readonly string packageName;
         private readonly int availableVersionCode;
-        private readonly int updateAvailability;
 
         internal AppUpdateInfo(string packageName, int availableVersionCode, int installedVersionCode)
         {
-            this.packageName = packageName;
             this.availableVersionCode = availableVersionCode;
-            updateAvailability = availableVersionCode > installedVersionCode
-                ? Install.Model.UpdateAvailability.UpdateAvailable
-                : Install.Model.UpdateAvailability.UpdateNotAvailable;
-        }
-
-        public string PackageName()
-        {
-            return packageName;
         }
 
         public int AvailableVersionCode()
         {
             return availableVersionCode;
-        }
-
-        public int UpdateAvailability()
-        {
-            return updateAvailability;
         }
     }
 }
