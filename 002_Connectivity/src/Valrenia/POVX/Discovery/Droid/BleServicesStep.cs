@@ -123,6 +123,7 @@ namespace Valrenia.POVX.Discovery.Droid
                         // Each disconnect, including one after success, uses up a retry until the
                         // count reaches zero.
                         if (--retryCount > 0) gatt.Connect();
+                        else gatt.Close();
                         break;
                     case ProfileState.Disconnecting:
                         break;
