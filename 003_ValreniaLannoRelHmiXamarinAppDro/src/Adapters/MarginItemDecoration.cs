@@ -62,9 +62,9 @@ namespace Valrenia.LannoRel.HmiXamarinApp.Droid.Adapters
             {
                 var index = parent.GetChildAdapterPosition(view);
            
-                // With _spanCount 2, even positions get the full right margin and odd ones half;
-                // for example, a size of 10 gives 10 and 5.
-                if (index % _spanCount == 0)
+                // With _spanCount 2, odd positions get the full right margin and even ones half;
+                // for example, a size of 10 gives 5 and 10.
+                if (index % _spanCount == _spanCount - 1)
                 {
                     outRect.Right = _dividerSize;
                 }else
