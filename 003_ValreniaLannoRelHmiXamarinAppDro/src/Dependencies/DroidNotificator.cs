@@ -25,7 +25,7 @@ namespace Valrenia.LannoRel.HmiXamarinApp.Droid.Dependencies
         /// </summary>
         private Activity TopActivity => Mvx.IoCProvider.Resolve<IMvxAndroidCurrentTopActivity>().Activity;
         public void ShowAlert(string message)
-            => TopActivity.RunOnUiThread(() => UserDialogs.Instance.Alert(message));
+            => TopActivity?.RunOnUiThread(() => UserDialogs.Instance.Alert(message));
 
         /// <summary>
         /// Empty or null title, message or button labels are skipped, so a dialog with no buttons
