@@ -32,8 +32,9 @@ namespace Valrenia.LannoRel.HmiXamarinApp.Droid
             _onCompleteListener = new OnCompleteListener(this);
             
             _appUpdateManager = AppUpdateManagerFactory.Create(Application.Context);
-            _appUpdateManager.AppUpdateInfo.AddOnSuccessListener(_onCompleteListener);
-            _appUpdateManager.AppUpdateInfo.AddOnCompleteListener(_onCompleteListener);
+            var appUpdateInfoTask = _appUpdateManager.AppUpdateInfo;
+            appUpdateInfoTask.AddOnSuccessListener(_onCompleteListener);
+            appUpdateInfoTask.AddOnCompleteListener(_onCompleteListener);
 
 
             return taskCompletionSource.Task;
