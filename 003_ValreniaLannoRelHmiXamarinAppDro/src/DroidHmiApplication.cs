@@ -67,9 +67,8 @@ namespace Valrenia.LannoRel.HmiXamarinApp.Droid
 
             LocationService = (LocationManager) Android.App.Application.Context.GetSystemService(Context.LocationService);
             var bluetoothReceiver = new BluetoothBroadcastReceiver(OnBluetoothStateChange);
-            // Registration only happens if an activity already exists; with none, state changes
-            // are not received.
-            TopActivity?.RegisterReceiver(bluetoothReceiver, new IntentFilter("android.bluetooth.adapter.action.STATE_CHANGED"));
+            // Registered with the application context so that it outlives any single activity.
+            Android.App.Application.Context.RegisterReceiver(bluetoothReceiver, new IntentFilter("android.bluetooth.adapter.action.STATE_CHANGED"));
         }
 
         public System.Threading.Tasks.Task<bool> IsBluetoothEnabled()
@@ -95,7 +94,7 @@ namespace Valrenia.LannoRel.HmiXamarinApp.Droid
         /// <summary>
         /// Checked in this order before Android P; the first enabled provider is enough.
         /// </summary>
-        private static readonly string[] providers = { "passive", "network", "gps" };
+        private static readonly string[] providers = { "network", "gps" };
 
         public bool IsLocationServicesEnabled()
         {
