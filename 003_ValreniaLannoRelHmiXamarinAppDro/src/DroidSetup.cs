@@ -113,11 +113,18 @@ namespace Valrenia.LannoRel.HmiXamarinApp.Droid
 	        _container.RegisterType<IImagesLoader>(() => new DroidImagesLoader());
 	        _container.RegisterSingleton<IHMIApplication>(() => new DroidHmiApplication());
 
-            // The method is async void, so base.InitializePlatformServices runs only after Start
-            // completes, and exceptions from Start are not returned to the caller.
-            await app.Start();
-	        
+            // Base platform services are set up before Start is awaited, because this async void
+            // method returns to the caller at the first await; exceptions from Start are recorded.
             base.InitializePlatformServices();
+            try
+            {
+                await app.Start();
+            }
+            catch (Exception ex)
+            {
+                Crashes.TrackError(ex);
+            }
+	        
         }
 
 	    protected override IMvxApplication CreateApp()
