@@ -29,10 +29,10 @@ namespace Valrenia.LannoRel.HmiXamarinApp.Droid.JSBridge.JSInterfaces
             catch (Exception e)
             {
                 LannorelLogger.Instance.Fatal(e);
-                // The page is told the request was bad before the exception is rethrown.
+                // The page is told the request was bad.
                 await Mvx.IoCProvider
                     .Resolve<JSBridgeEngine>().PushToUI(Core.JSBridge.DTO.JSBridgeContainer.BedRequest);
-                throw;
+                return;
             }
             
             await Mvx.IoCProvider
