@@ -65,7 +65,8 @@ namespace Valrenia.LannoRel.HmiXamarinApp.Droid
 
         /// <summary>
         /// Because this is async void, the code after the first await runs after the caller has
-        /// returned, and any exception it throws is not seen by the caller.
+        /// returned, so the base setup runs before it and exceptions from the awaited tasks are
+        /// recorded.
         /// </summary>
         protected override async void InitializeFirstChance()
         {
@@ -122,20 +123,24 @@ namespace Valrenia.LannoRel.HmiXamarinApp.Droid
             // This is a factory, so the HMI application is created on first resolve, not during
             // setup.
             _container.RegisterSingleton<IHMIApplication>(() => new DroidHmiApplication());
-            
-            await applicationService.Start();
-            
-            // The update service is optional, and it is only initialised when some registration
-            // provides one.
-            if (Mvx.IoCProvider.TryResolve<IAppUpdateService>(out var svc))
-            {
-                await svc.Initialize();
-            }
-            
 
-            // Because of the awaits above, the base setup may run after InitializeFirstChance has
-            // already returned.
             base.InitializeFirstChance();
+
+            try
+            {
+                await applicationService.Start();
+
+                // The update service is optional, and it is only initialised when some registration
+                // provides one.
+                if (Mvx.IoCProvider.TryResolve<IAppUpdateService>(out var svc))
+                {
+                    await svc.Initialize();
+                }
+            }
+            catch (Exception ex)
+            {
+                Crashes.TrackError(ex);
+            }
         }
 
         protected override void InitializeAndroidCurrentTopActivity()
