@@ -60,6 +60,7 @@ namespace Valrenia.LannoRel.HmiXamarinApp.Droid
 
             var actionType = Intent.Action;
             var type = Intent.Type;
+            Task openTask = null;
 
             // Intent.Action is assumed non-null here; a launch intent with no action would throw
             // on Equals.
@@ -72,7 +73,7 @@ namespace Valrenia.LannoRel.HmiXamarinApp.Droid
                     MvvmCross.Mvx.IoCProvider.TryResolve<ICurrentObjectsService>(out _))
                 {
                     ImportData(Intent.Data);
-                    await RecivedDataContext.Current.OpenRecivedProject(); 
+                    openTask = RecivedDataContext.Current.OpenRecivedProject(); 
                     
                 }
                 else
@@ -114,9 +115,13 @@ namespace Valrenia.LannoRel.HmiXamarinApp.Droid
             this.Window.AddFlags(WindowManagerFlags.Fullscreen);
             CrossCurrentActivity.Current.Init(this, bundle);
             InitFirebaseLogger(bundle);
+#if DEBUG
             global::Android.Webkit.WebView.SetWebContentsDebuggingEnabled(true);
+#endif
             
             Valrenia.POVX.Logs.PLog.SetLogger(new Valrenia.LannoRel.HmiXamarinApp.Droid.AndroidLogger());
+            if (openTask != null)
+                await openTask;
         }
       
         private void InitFirebaseLogger(Bundle bundle)
@@ -141,11 +146,14 @@ namespace Valrenia.LannoRel.HmiXamarinApp.Droid
                         {
                             if (inStream.CanRead)
                             {
-                                // The buffer is sized from the stream Length and filled with one
-                                // Read call, so the whole file is held in memory.
-                                var bytes = new byte[inStream.Length];
-                                inStream.Read(bytes);
-                                RecivedDataContext.Current.SetData(bytes, name);
+                                // The stream is copied to its end into a memory buffer, so the
+                                // whole file is held in memory.
+                                using (var memStream = new MemoryStream())
+                                {
+                                    inStream.CopyTo(memStream);
+                                    var bytes = memStream.ToArray();
+                                    RecivedDataContext.Current.SetData(bytes, name);
+                                }
                             }
                         }
                     }
