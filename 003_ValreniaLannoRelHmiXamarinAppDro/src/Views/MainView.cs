@@ -291,9 +291,9 @@ namespace Valrenia.LannoRel.HmiXamarinApp.Droid.Views
         }
 
         /// <summary>
-        /// Turns the WebView's JS callback into a Task. CompletionTask completes only if the JS
-        /// result parses as "true" or "false"; any other value, including null, leaves it pending
-        /// forever.
+        /// Turns the WebView's JS callback into a Task. CompletionTask completes with the parsed
+        /// value if the JS result is "true" or "false"; any other value, including null, completes
+        /// it with false.
         /// </summary>
         public class JavascriptResult : Java.Lang.Object, IValueCallback
         {
@@ -313,6 +313,10 @@ namespace Valrenia.LannoRel.HmiXamarinApp.Droid.Views
                 {
                     this.Result = val;
                     this.jsCompletionSource.SetResult(val);
+                }
+                else
+                {
+                    this.jsCompletionSource.TrySetResult(false);
                 }
             }
         }
@@ -338,8 +342,8 @@ namespace Valrenia.LannoRel.HmiXamarinApp.Droid.Views
 
             myWebView.EvaluateJavascript("window.canAppHistoryBack();", result);
 
-            // If canAppHistoryBack returns something that is not a boolean, this await never
-            // completes and Back does nothing.
+            // If canAppHistoryBack returns something that is not a boolean, this await yields
+            // false and the system default Back runs.
             var backResult = await result.CompletionTask; //ожидаем ответ от JS
 
             if (backResult && result.Result)
@@ -440,8 +444,10 @@ namespace Valrenia.LannoRel.HmiXamarinApp.Droid.Views
             myWebView.Settings.AllowContentAccess = true;
             myWebView.Settings.AllowFileAccess = true;
 
-            // Remote debugging of WebView contents is turned on for every build.
+            // Remote debugging of WebView contents is turned on only for debug builds.
+#if DEBUG
             global::Android.Webkit.WebView.SetWebContentsDebuggingEnabled(true);
+#endif
         }
 
         /// <summary>
