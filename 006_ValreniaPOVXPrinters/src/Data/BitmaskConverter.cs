@@ -119,8 +119,8 @@ namespace Valrenia.POVX.Printers.Data
                 if (pixelsAdded)
                 {
 
-                    // Content rows are counted in output rows, which include the left margin.
-                    var bitI = y + config.LeftMargin;
+                    // Content rows are counted in output rows, which include the left margin and y offset.
+                    var bitI = y + config.LeftMargin + yo;
                     bitmap_top = Math.Min(bitmap_top, bitI);
                     bitmap_bottom = Math.Max(bitmap_bottom, bitI);
                 }
