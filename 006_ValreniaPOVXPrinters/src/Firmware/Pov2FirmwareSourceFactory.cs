@@ -12,9 +12,8 @@ namespace Valrenia.POVX.Printers.Firmware
         {
             var buf = new byte[HeaderLength];
 
-            // A single ReadAsync may return fewer bytes than requested before the end of the
-            // stream, which is also reported as too short.
-            if (HeaderLength != await stream.ReadAsync(buf, 0, HeaderLength))
+            // A stream that ends before the whole header is reported as too short.
+            if (HeaderLength != await ReadFullyAsync(stream, buf, HeaderLength))
             {
                 throw new EndOfStreamException("POV2 firmware file is too short: " + stream.Length);
             }
@@ -43,11 +42,26 @@ namespace Valrenia.POVX.Printers.Firmware
                 if (offset > HeaderLength)
                 {
                     var toSkip = offset - HeaderLength;
-                    await stream.ReadAsync(new byte[toSkip], 0, toSkip);
+                    await ReadFullyAsync(stream, new byte[toSkip], toSkip);
                 }
             }
 
             return new Pov2FirmwareSource(stream, version, offset, contentLength);
+        }
+
+        /// <summary>
+        /// Reads until count bytes are read or the stream ends, since one ReadAsync may return
+        /// fewer bytes than asked for; returns the number of bytes read.
+        /// </summary>
+        private static async Task<int> ReadFullyAsync(Stream stream, byte[] buf, int count)
+        {
+            var total = 0;
+            int read;
+            while (total < count && (read = await stream.ReadAsync(buf, total, count - total)) > 0)
+            {
+                total += read;
+            }
+            return total;
         }
 
         private static short ToInt16(byte[] buf, int i)
