@@ -42,6 +42,8 @@ namespace Valrenia.POVX.Printers.Print
 
     private readonly ConcurrentDictionary<int, IRasterImageSource> imageSourcesDictionary;
 
+    private readonly ConcurrentDictionary<int, Tuple<bool, string>> pageOptionsDictionary;
+
     public readonly CancellationTokenSource cancelTokenSource;
 
     private readonly object _lock = new object();
@@ -82,6 +84,8 @@ namespace Valrenia.POVX.Printers.Print
       {
         this.imageSourcesDictionary =
           new ConcurrentDictionary<int, IRasterImageSource>(1, TotalPagesCount);
+        this.pageOptionsDictionary =
+          new ConcurrentDictionary<int, Tuple<bool, string>>(1, TotalPagesCount);
       }
       pageTasksDictionary
         = new ConcurrentDictionary<int, Task<PrintJobPage>>(1, TotalPagesCount);
@@ -135,6 +139,7 @@ namespace Valrenia.POVX.Printers.Print
             return new PageAddResult(false, -1);
           }
 
+          pageOptionsDictionary[pageIndex] = Tuple.Create(autoDispose, metadata);
           addedPagesCount++;
         }
         long expectedCompletionMs = -1;
@@ -236,15 +241,16 @@ namespace Valrenia.POVX.Printers.Print
       }
       lock (_lock)
       {
-        // A second call in delayed mode tries to add the same indices again and throws
-        // ArgumentException.
-        if (!processImmediately)
+        // A second call in delayed mode finds the tasks already started and does not start them
+        // again.
+        if (!processImmediately && pageTasksDictionary.IsEmpty)
         {
           PLog.VTM("Starting delayed preprocess tasks...");
           for (int i = 0; i < TotalPagesCount; i++)
           {
             var success = pageTasksDictionary.TryAdd(i,
-              Task.Run(GetPageConverter(i, imageSourcesDictionary[i]),
+              Task.Run(GetPageConverter(i, imageSourcesDictionary[i],
+                pageOptionsDictionary[i].Item1, pageOptionsDictionary[i].Item2),
                 cancelTokenSource.Token));
             if (!success)
             {
@@ -298,11 +304,10 @@ namespace Valrenia.POVX.Printers.Print
 
       var pages = new PrintJobPage[TotalPagesCount];
       int i = 0;
-      // Pages are placed in dictionary enumeration order, which is not guaranteed to follow page
-      // index.
-      foreach (var task in pageTasksDictionary.Values)
+      // Pages are placed by page index.
+      for (i = 0; i < TotalPagesCount; i++)
       {
-        pages[i++] = await task;
+        pages[i] = await pageTasksDictionary[i];
       }
 
       return new PrintJob(new PrintJobContent(Id, Config, pages), cancelTokenSource);
