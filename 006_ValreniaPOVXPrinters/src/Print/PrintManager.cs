@@ -491,6 +491,12 @@ namespace Valrenia.POVX.Printers.Print
                         }
                     }
 
+                    if (pt != printTask)
+                    {
+                        PLog.VTM("Finished task is no longer the current printTask");
+                        return;
+                    }
+
                     PLog.VTM("Assigning printTask=null");
                     printTask = null;
                     var job = GetNextPrintJob();
