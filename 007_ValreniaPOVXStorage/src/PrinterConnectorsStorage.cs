@@ -97,7 +97,7 @@ namespace Valrenia.POVX.Storage
 
         /// <summary>
         /// Removes the connection row and then any printers_data rows for the same uid. The cache
-        /// entry is not removed here.
+        /// entry is removed when the connection row is deleted.
         /// </summary>
         public async Task<bool> DeletePrinter(string uid)
         {
@@ -111,6 +111,7 @@ namespace Valrenia.POVX.Storage
                     // This runs only when the connection row was actually deleted, so a failed
                     // delete keeps the printer's stored data.
                     _printerdataRepository.RemovePrinterData(uid);
+                    _cachedPrinters.TryRemove(uid, out _);
                     Logs.PLog.V($"PrintersManager: delete printer by uid '{uid}' - success");
                 }
                 else
