@@ -675,6 +675,7 @@ public abstract class StatusNodeBuilder
     if (this.isRemoved == isRemoved) return this;
 
     this.isRemoved = isRemoved;
+    hasChanges = true;
     return this;
   }
 }
