@@ -142,7 +142,13 @@ namespace ThermomarkOld.Tests
             var name = one.Guid + "-1";
             Assert.True(File.Exists(Path.Combine(dir, name + ".bmp")));
             Assert.True(File.Exists(Path.Combine(dir, name + ".ras")));
-            Assert.Equal(File.ReadAllBytes(Path.Combine(dir, name + ".prn")), await Received(device, 1));
+            var printed = await Received(device, 1);
+            Assert.Equal(File.ReadAllBytes(Path.Combine(dir, name + ".prn")), printed);
+            // The page's dark top half is printed in the first rows (5 bytes a row).
+            var file = Encoding.ASCII.GetString(printed);
+            var bits = file.IndexOf('\n', file.IndexOf("IMAGE 1")) + 1;
+            Assert.Equal(0xFF, printed[bits]);
+            Assert.Equal(0x00, printed[bits + 23 * 5]);
             Assert.Equal(new[] { PrintJobState.Started, PrintJobState.Completed }, states);
             Assert.Empty(queue.GetQueueStatus().Queue);
             Assert.Equal(one, queue.GetQueueStatus().LastPrintJob.Id);

@@ -235,11 +235,11 @@ namespace ThermomarkOld.Droid.Driver
                     }
                 }
 
-                // Rows are written top row first into a positive-height BMP, which readers take as
-                // bottom-up, so the file is stored vertically flipped relative to the source.
+                // Rows are written bottom row first, since a positive-height BMP is read as
+                // bottom-up, so the file keeps the orientation of the source.
                 for (int y = 0; y < info.Height; y++)
                 {
-                    bmp.GetPixels(row, 0, width, 0, y, width, 1);
+                    bmp.GetPixels(row, 0, width, 0, height - 1 - y, width, 1);
 
                     var mask = 0x00000000;
                     var pos = 0;
