@@ -172,9 +172,10 @@ namespace LanroTor.Core.Tests
         [Theory]
         [InlineData("00000000000000000000000000000000000000000000000000", "AA557F49")]
         [InlineData("FFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFC000000000000", "AA55FF9732")]
+        [InlineData("000000000000000000000000000000000000000000000000000000000000000000000000000000000000000000000000", "AA557F7F7F03")]
         public void Rle_LongRunsTakeTwoBytes(string column, string expected)
         {
-            Assert.Equal(expected, Convert.ToHexString(new RLECompressor(200, 1, Convert.FromHexString(column)).Compress()));
+            Assert.Equal(expected, Convert.ToHexString(new RLECompressor(column.Length * 4, 1, Convert.FromHexString(column)).Compress()));
         }
         [Theory]
         [InlineData(0xE6, 0xE6, 0xE6, false)]

@@ -213,12 +213,23 @@ namespace LanroTor.Core.Commands.Compress
                 throw new LanrotorException("Data error, not permit values except 0 and 1");
             }
 
-            // For example, a run of 300 zeros gives 0x7F followed by 173. A result above 255 wraps
-            // when cast to byte.
+            // For example, a run of 200 zeros gives 0x7F followed by 73. The second byte carries the
+            // value in its top bit like the first, so runs longer than 254 are split into several
+            // codes.
             var length = End - Start;
+            var max = 127 + 127;
+            if (length > max)
+            {
+                var head = new Segment(Value, Start, Start + max).Compress();
+                var tail = new Segment(Value, Start + max, End).Compress();
+                var joined = new byte[head.Length + tail.Length];
+                head.CopyTo(joined, 0);
+                tail.CopyTo(joined, head.Length);
+                return joined;
+            }
 
             //正整数
-            if (length > 127)
+            if (length >= 127)
             {
                 var data = new byte[2];
                 if (Value == 0)
