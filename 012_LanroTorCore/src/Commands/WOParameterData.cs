@@ -23,9 +23,8 @@ namespace LanroTor.Core.Commands
 
         public string GetHumanAppRev()
         {
-            // Multiplies by 255 and then joins the low byte as text rather than adding it, so H=1,
-            // L=5 gives "2555".
-            return (APP_REVH * 255).ToString() + APP_REVL.ToString();
+            // Combines the high and low bytes as H*256+L, so H=1, L=5 gives "261".
+            return (APP_REVH * 256 + APP_REVL).ToString();
         }
     }
 }
