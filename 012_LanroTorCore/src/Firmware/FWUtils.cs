@@ -75,10 +75,11 @@ namespace LanroTor.Core.Firmware
         {
             string source = Encoding.UTF8.GetString(resHandShake.ucSourceData);
             int findIndex=0;
-            if (  (findIndex = source.IndexOf("GT3000")) > -1 || (findIndex = source.IndexOf("GT100")) > -1||
+            int markerLength = 6;
+            if (  (findIndex = source.IndexOf("GT3000")) > -1 || ((findIndex = source.IndexOf("GT100")) > -1 && (markerLength = 5) > 0)||
                 (findIndex= source.IndexOf("BOOT1V")) > -1 || (findIndex = source.IndexOf("BOOT2V")) > -1)
             {
-                return DataTransferHelper.SubArray(resHandShake.ucSourceData, findIndex+6,findIndex+6+12);
+                return DataTransferHelper.SubArray(resHandShake.ucSourceData, findIndex+markerLength,findIndex+markerLength+12);
             }
             else
             {
