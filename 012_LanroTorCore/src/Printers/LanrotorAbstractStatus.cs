@@ -643,7 +643,7 @@ namespace LanroTor.Core.Printers
                     List<string> supportedConnections = await Printer.GetSupportedConnectionsAsync();
                     supportedConnections = await RequestAndUpdateAsync<List<string>>(supportedConnections, null, tryRequestTimes, leafNode, "SupportedConnections", Printer.GetSupportedConnectionsAsync);
 
-                    PLog.I("Request Supported Connections of " + Printer.Name + "," + Printer.Address + " is " + supportedConnections.ToString());
+                    PLog.I("Request Supported Connections of " + Printer.Name + "," + Printer.Address + " is " + supportedConnections?.ToString());
                     break;
                 case IdStatus + "." + IdFirmwareVersion:
                     string firmwareVersion = await Printer.GetFirmwareVersionAsync();
@@ -655,7 +655,7 @@ namespace LanroTor.Core.Printers
                     List<string> currentConnections = await Printer.GetCurrentConnectionsAsync();
                     currentConnections = await RequestAndUpdateAsync<List<string>>(currentConnections, null, tryRequestTimes, leafNode, "CurrentConnections", Printer.GetCurrentConnectionsAsync);
 
-                    PLog.I("Request Current Connections of " + Printer.Name + "," + Printer.Address + " is " + currentConnections.ToString());
+                    PLog.I("Request Current Connections of " + Printer.Name + "," + Printer.Address + " is " + currentConnections?.ToString());
                     break;
             }
 
@@ -678,7 +678,7 @@ namespace LanroTor.Core.Printers
         private async Task<T> RequestAndUpdateAsync<T>(T requestResult, T invalidResult, int tryRequestTimes, StatusNodeBuilder leafNode, string actionName, RequestApiDelegate<Task<T>> requestMethod)
         {
             // If request value equals the invalid value, try requesting again
-            while (requestResult != null && requestResult.Equals(invalidResult))
+            while (EqualityComparer<T>.Default.Equals(requestResult, invalidResult))
             {
                 PLog.I("Get " + actionName + " timeout, Try count left:" + tryRequestTimes.ToString());
                 if (tryRequestTimes == 0)
