@@ -162,6 +162,7 @@ namespace LanroTor.Droid.Printers
             SetBusyStatus(true);
 
             PLog.VTM($"{LogId}: connectedState={ConnectedState}, initiating new connection.");
+            ConnectedState = ProfileState.Connecting;
             // autoConnect is false so Android tries once; reconnection is driven by advertisements
             // in the connection manager.
             Device.ConnectGatt(Application.Context, false, callback.SetBleMoudle(this), BluetoothTransports.Le);
@@ -394,6 +395,10 @@ namespace LanroTor.Droid.Printers
             
             ConnectedState = ProfileState.Disconnected;
 
+            // Stops a pending notification setup on this gatt so it cannot publish a connection on
+            // it.
+            callback.StopNotificationTimer(gatt);
+
             lock (_connLock)
             {
                 // Only the connection built on this gatt is released, so a late disconnect from an
@@ -402,6 +407,10 @@ namespace LanroTor.Droid.Printers
                 {
                     connection?.Close();
                     connection = null;
+                }
+                else
+                {
+                    gatt?.Close();
                 }
             }
 
@@ -540,12 +549,17 @@ namespace LanroTor.Droid.Printers
                 _bleModule = ble;
             }
 
-            public void StopNotificationTimer()
+            /// <summary>
+            /// With a gatt given, only a setup pending on that gatt is stopped.
+            /// </summary>
+            public void StopNotificationTimer(BluetoothGatt gatt = null)
             {
                 lock (builderLock)
                 {
+                    if (gatt != null && connectionBuilder?.gatt != gatt) return;
                     notificationTimer?.Dispose();
                     notificationTimer = null;
+                    connectionBuilder = null;
                 }
             }
  
@@ -660,10 +674,15 @@ namespace LanroTor.Droid.Printers
                     }
 
                     // If the service or characteristics are missing, these lookups return null and
-                    // the later calls fail.
+                    // the setup stops here.
                     BluetoothGattService service = gatt.GetService(Java.Util.UUID.FromString("569a1101-b87f-490c-92cb-11ba5ea5167c"));
-                    BluetoothGattCharacteristic write = service.GetCharacteristic(Java.Util.UUID.FromString("569a2001-b87f-490c-92cb-11ba5ea5167c"));
-                    BluetoothGattCharacteristic notify = service.GetCharacteristic(Java.Util.UUID.FromString("569a2000-b87f-490c-92cb-11ba5ea5167c"));
+                    BluetoothGattCharacteristic write = service?.GetCharacteristic(Java.Util.UUID.FromString("569a2001-b87f-490c-92cb-11ba5ea5167c"));
+                    BluetoothGattCharacteristic notify = service?.GetCharacteristic(Java.Util.UUID.FromString("569a2000-b87f-490c-92cb-11ba5ea5167c"));
+                    if (write == null || notify == null)
+                    {
+                        PLog.VTM(_bleModule.LogId + ": Expected service or characteristics not found for: " + gatt?.Device?.Address);
+                        return;
+                    }
 
                     lock (builderLock)
                     {
