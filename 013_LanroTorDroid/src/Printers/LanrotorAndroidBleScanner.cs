@@ -50,6 +50,7 @@ namespace LanroTor.Droid.Printers
         public override void StartScan()
         {
             Scanning = true;
+            BleService.Instance.DeviceDiscovered -= OnDeviceDiscovered;
             BleService.Instance.DeviceDiscovered += OnDeviceDiscovered;
             BleService.Instance.StartScan(token);
             PLog.VT("Start Status BLE Scan for " + address);
