@@ -11,9 +11,9 @@ namespace Valrenia.LannoRel.HmiXamarinApp.Droid.Converters
     /// </summary>
     public class PrinterUpdateAlertIconConverter : MvxValueConverter<int, int>
     {
-        private const int WarningDrawableId = 2131165298;
-        private const int ErrorDrawableId = 2131165293;
-        private const int CorrectDrawableId = 2131165498;
+        private const int WarningDrawableId = Resource.Drawable.ic_alert_warning;
+        private const int ErrorDrawableId = Resource.Drawable.ic_alert_error;
+        private const int CorrectDrawableId = Resource.Drawable.ic_alert_correct;
 
         protected override int Convert(int value, Type targetType, object parameter, CultureInfo culture)
         {

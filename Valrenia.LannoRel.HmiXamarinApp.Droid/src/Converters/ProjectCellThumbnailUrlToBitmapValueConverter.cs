@@ -11,7 +11,7 @@ namespace Valrenia.LannoRel.HmiXamarinApp.Droid.Converters
     /// </summary>
     public class ProjectCellThumbnailUrlToBitmapValueConverter : MvxValueConverter<string, Bitmap>
     {
-        private const int PlaceholderDrawableId = 2131165524;
+        private const int PlaceholderDrawableId = Resource.Drawable.project_placeholder;
 
         protected override Bitmap Convert(string value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {

@@ -47,25 +47,25 @@ namespace Valrenia.LannoRel.HmiXamarinApp.Droid.Views
 
             // The view is inflated with a null parent, so layout parameters from the container are
             // not applied to its root.
-            var view = this.BindingInflate (2131427381, null);
-            var lstFolderList = view.FindViewById<MvxRecyclerView>(2131230738);
+            var view = this.BindingInflate (Resource.Layout.all_projects_view, null);
+            var lstFolderList = view.FindViewById<MvxRecyclerView>(Resource.Id.lstFolders);
             lstFolderList.ItemTemplateSelector = new FolderTemplateSelector ();
-            lstProjectList = view.FindViewById<MvxRecyclerView>(2131230739);
+            lstProjectList = view.FindViewById<MvxRecyclerView>(Resource.Id.lstProjects);
             // Folders stack vertically, and each row gets a bottom margin only.
-            lstFolderList.AddItemDecoration(new MarginItemDecoration((int) Resources.GetDimension(2131099820), DecorationMargin.Bottom));
+            lstFolderList.AddItemDecoration(new MarginItemDecoration((int) Resources.GetDimension(Resource.Dimension.item_margin_small), DecorationMargin.Bottom));
             
             // The slide-out menu views and the activity's menu button are looked up only on
             // phones. On other idioms these fields stay null.
             if (DeviceInfo.Idiom == DeviceIdiom.Phone)
             {
-                flyOutContainer = view.FindViewById<FlyOutContainer>(2131230729);
-                flyOutMenu = view.FindViewById<LinearLayout>(2131230731);
+                flyOutContainer = view.FindViewById<FlyOutContainer>(Resource.Id.flyOutContainer);
+                flyOutMenu = view.FindViewById<LinearLayout>(Resource.Id.MenuView);
                 // The menu button lives in the host activity's layout, not in this fragment's
                 // view, so it is searched on Activity.
-                flyOutMenuButton = Activity.FindViewById<ImageButton>(2131230743);
+                flyOutMenuButton = Activity.FindViewById<ImageButton>(Resource.Id.projects_menu_button);
                 
-                linearMarginDecor = new MarginItemDecoration((int) Resources.GetDimension(2131099816));
-                gridMarginDecor = new GridMarginItemDecoration((int) Resources.GetDimension(2131099820));
+                linearMarginDecor = new MarginItemDecoration((int) Resources.GetDimension(Resource.Dimension.item_margin));
+                gridMarginDecor = new GridMarginItemDecoration((int) Resources.GetDimension(Resource.Dimension.item_margin_small));
 
                 lstProjectList.SetLayoutManager(new MyGridLayoutManager(Activity, 2));
                 // The linear decoration is never added at this point. Removing it first keeps a
@@ -75,8 +75,8 @@ namespace Valrenia.LannoRel.HmiXamarinApp.Droid.Views
             }
             else
             {
-                linearMarginDecor = new MarginItemDecoration((int) Resources.GetDimension(2131099817));
-                gridMarginDecor = new GridMarginItemDecoration((int) Resources.GetDimension(2131099816));
+                linearMarginDecor = new MarginItemDecoration((int) Resources.GetDimension(Resource.Dimension.item_margin_large));
+                gridMarginDecor = new GridMarginItemDecoration((int) Resources.GetDimension(Resource.Dimension.item_margin));
 
                 lstProjectList.SetLayoutManager(new MyGridLayoutManager(Activity, 3));
                 lstProjectList.RemoveItemDecoration(linearMarginDecor);
@@ -141,12 +141,12 @@ namespace Valrenia.LannoRel.HmiXamarinApp.Droid.Views
             if (flyOutContainer.AnimatedOpened)
             {
                 flyOutContainer.SetOpened(false, true);
-                flyOutMenuButton.SetImageResource(2131165510);
+                flyOutMenuButton.SetImageResource(Resource.Drawable.ic_menu);
             }
             else
             {
                 flyOutContainer.SetOpened(true, true);
-                flyOutMenuButton.SetImageResource(2131165511);
+                flyOutMenuButton.SetImageResource(Resource.Drawable.ic_menu_close);
             }
         }
     }

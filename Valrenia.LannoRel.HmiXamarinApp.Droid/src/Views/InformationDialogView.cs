@@ -24,9 +24,9 @@ namespace Valrenia.LannoRel.HmiXamarinApp.Droid.Views
         {
             base.OnCreateView(inflater, container, savedInstanceState);
             
-            var view = this.BindingInflate(2131427385, null);
+            var view = this.BindingInflate(Resource.Layout.information_dialog_view, null);
             
-            var cancelButton = view.FindViewById<Button>(2131230843);
+            var cancelButton = view.FindViewById<Button>(Resource.Id.information_dialog_close_button);
             
             void SetButtonsBackgroundColor(int colorId)
             {
@@ -35,18 +35,18 @@ namespace Valrenia.LannoRel.HmiXamarinApp.Droid.Views
                 cancelButton.SetBackgroundColor(backgroundColor);
             }
 
-            var message = view.FindViewById<TextView>(2131231223);
+            var message = view.FindViewById<TextView>(Resource.Id.information_dialog_message);
 
             // Only the two known styles are supported. Any other value throws while the view is
             // being created.
             switch (ViewModel.DialogButtonsStyle)
             {
                 case EDialogButtonsStyle.OneButton:
-                    SetButtonsBackgroundColor(2131034344);
+                    SetButtonsBackgroundColor(Resource.Color.dialog_button_green);
                     break;
 
                 case EDialogButtonsStyle.MultiButton:
-                    SetButtonsBackgroundColor(2131034169);
+                    SetButtonsBackgroundColor(Resource.Color.dialog_button_blue);
                     // Only multi-button dialogs honour LeftAlignment; one-button dialogs keep the
                     // layout's gravity.
                     message.Gravity = ViewModel.LeftAlignment ? GravityFlags.Left : GravityFlags.CenterHorizontal;

@@ -23,7 +23,7 @@ namespace Valrenia.LannoRel.HmiXamarinApp.Droid.Views
         public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
         {
             base.OnCreateView(inflater, container, savedInstanceState);
-            var view = this.BindingInflate(2131427386, null);
+            var view = this.BindingInflate(Resource.Layout.input_text_dialog_view, null);
             return view;
         }
     }

@@ -22,7 +22,7 @@ namespace Valrenia.LannoRel.HmiXamarinApp.Droid.Views
         protected override void OnCreate(Bundle bundle)
         {
             base.OnCreate(bundle);
-            SetContentView(2131427386);
+            SetContentView(Resource.Layout.input_text_dialog_view);
         }
     }
 }

@@ -27,21 +27,21 @@ namespace Valrenia.LannoRel.HmiXamarinApp.Droid.Views
         {
             base.OnCreateView(inflater, container, savedInstanceState);
 
-            var view = this.BindingInflate(2131427382, null);
-            var lstProjectList = view.FindViewById<MvxRecyclerView>(2131230737);
+            var view = this.BindingInflate(Resource.Layout.match_application_wizard_view, null);
+            var lstProjectList = view.FindViewById<MvxRecyclerView>(Resource.Id.lstWizardProjects);
             
             // Each branch adds its decoration exactly once. Phones use a different spacing
             // dimension from other idioms.
             if (DeviceInfo.Idiom == DeviceIdiom.Phone)
             {
                 lstProjectList.SetLayoutManager(new MyGridLayoutManager(Activity, 2));
-                var gridMarginDecor = new GridMarginItemDecoration((int)Resources.GetDimension(2131099820));
+                var gridMarginDecor = new GridMarginItemDecoration((int)Resources.GetDimension(Resource.Dimension.item_margin_small));
                 lstProjectList.AddItemDecoration(gridMarginDecor);
             }
             else
             {
                 lstProjectList.SetLayoutManager(new MyGridLayoutManager(Activity, 3));
-                var gridMarginDecor = new GridMarginItemDecoration((int)Resources.GetDimension(2131099816));
+                var gridMarginDecor = new GridMarginItemDecoration((int)Resources.GetDimension(Resource.Dimension.item_margin));
                 lstProjectList.AddItemDecoration(gridMarginDecor);
             }
             return view;

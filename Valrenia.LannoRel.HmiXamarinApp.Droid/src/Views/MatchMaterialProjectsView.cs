@@ -24,8 +24,8 @@ namespace Valrenia.LannoRel.HmiXamarinApp.Droid.Views
         {
             base.OnCreateView(inflater, container, savedInstanceState);
 
-            var view = this.BindingInflate (2131427401, null);
-            var lstProjectList = view.FindViewById<MvxRecyclerView>(2131230739);
+            var view = this.BindingInflate (Resource.Layout.match_material_projects_view, null);
+            var lstProjectList = view.FindViewById<MvxRecyclerView>(Resource.Id.lstProjects);
             
             if (DeviceInfo.Idiom == DeviceIdiom.Phone)
             {
@@ -38,7 +38,7 @@ namespace Valrenia.LannoRel.HmiXamarinApp.Droid.Views
             
             // The same grid spacing is applied on both idioms. It is added only once here, because
             // a new view and list are built on each call.
-            var gridMarginDecor = new GridMarginItemDecoration((int)Resources.GetDimension(2131099816));
+            var gridMarginDecor = new GridMarginItemDecoration((int)Resources.GetDimension(Resource.Dimension.item_margin));
             lstProjectList.AddItemDecoration(gridMarginDecor);
 
             return view;

@@ -20,7 +20,7 @@ namespace Valrenia.LannoRel.HmiXamarinApp.Droid.Views
         {
             base.OnCreateView (inflater, container, savedInstanceState);
 
-            var view = this.BindingInflate (2131427389, null);
+            var view = this.BindingInflate (Resource.Layout.print_thermomark_view, null);
             return view;
         }
     }

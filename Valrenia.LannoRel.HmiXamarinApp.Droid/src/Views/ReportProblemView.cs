@@ -19,7 +19,7 @@ namespace Valrenia.LannoRel.HmiXamarinApp.Droid.Views
         {
             base.OnCreateView (inflater, container, savedInstanceState);
 
-            var view = this.BindingInflate (2131427392, null);
+            var view = this.BindingInflate (Resource.Layout.report_problem_view, null);
             return view;
         }
     }

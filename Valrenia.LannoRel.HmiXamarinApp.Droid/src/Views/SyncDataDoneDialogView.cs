@@ -20,7 +20,7 @@ namespace Valrenia.LannoRel.HmiXamarinApp.Droid.Views
         public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
         {
             base.OnCreateView(inflater, container, savedInstanceState);
-            var view = this.BindingInflate(2131427396, null);
+            var view = this.BindingInflate(Resource.Layout.sync_data_done_dialog_view, null);
             return view;
         }
     }

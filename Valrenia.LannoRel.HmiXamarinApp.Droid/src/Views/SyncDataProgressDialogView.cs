@@ -18,7 +18,7 @@ namespace Valrenia.LannoRel.HmiXamarinApp.Droid.Views
         public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
         {
             base.OnCreateView(inflater, container, savedInstanceState);
-            var view = this.BindingInflate(2131427398, null);
+            var view = this.BindingInflate(Resource.Layout.sync_data_progress_dialog_view, null);
             return view;
         }
     }

@@ -41,13 +41,13 @@ namespace Valrenia.LannoRel.HmiXamarinApp.Droid.Views
 
             base.OnCreate(bundle);
 
-            SetContentView(2131427361);
+            SetContentView(Resource.Layout.wizard_view);
 
             // Registers this activity as the dialog host for Acr.UserDialogs, so dialogs appear
             // over the wizard.
             UserDialogs.Init(() => this);
             
-            webView = FindViewById<WebView>(2131230946);
+            webView = FindViewById<WebView>(Resource.Id.wizard_webview);
             // The script executor needs this web view before the page loads, so native-to-page
             // calls have a target.
             MvvmCross.Mvx.IoCProvider.Resolve<IJSExecute>().SetWebView(webView);

@@ -8,8 +8,8 @@ namespace Valrenia.LannoRel.HmiXamarinApp.Droid.Extensions.Enums
         /// These are compiled Android resource IDs, and they must change whenever the generated
         /// resources change.
         /// </summary>
-        private const int ErrorImageId = 2131165287;
-        private const int WarningImageId = 2131165606;
+        private const int ErrorImageId = Resource.Drawable.ic_printing_error;
+        private const int WarningImageId = Resource.Drawable.ic_printing_warning;
 
         /// <summary>
         /// Unlisted and future error values fall back to the error icon.
