@@ -303,9 +303,8 @@ namespace Valrenia.POVX.Printers.Print
       await FinishPreprocessing();
 
       var pages = new PrintJobPage[TotalPagesCount];
-      int i = 0;
       // Pages are placed by page index.
-      for (i = 0; i < TotalPagesCount; i++)
+      for (int i = 0; i < TotalPagesCount; i++)
       {
         pages[i] = await pageTasksDictionary[i];
       }
