@@ -52,7 +52,7 @@ namespace Valrenia.LannoRel.HmiXamarinApp.Droid
         private void ShowSnackbar(string text, Action action = null, string actionName = null)
         {
             // View work must run on the UI thread, because callers may be on any thread.
-            TopActivity.RunOnUiThread(() =>
+            TopActivity?.RunOnUiThread(() =>
             {
 
                 CoordinatorLayout coordinatorLayout = TopActivity.FindViewById<CoordinatorLayout>(Resource.Id.coordinatorLayout1);
