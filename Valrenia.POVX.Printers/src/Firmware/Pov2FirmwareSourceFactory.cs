@@ -13,7 +13,7 @@ namespace Valrenia.POVX.Printers.Firmware
             var buf = new byte[HeaderLength];
 
             // A stream that ends before the whole header is reported as too short.
-            if (HeaderLength != await ReadFullyAsync(stream, buf, HeaderLength))
+            if (HeaderLength != await stream.ReadAtLeastAsync(buf, HeaderLength, throwOnEndOfStream: false))
             {
                 throw new EndOfStreamException("POV2 firmware file is too short: " + stream.Length);
             }
@@ -42,26 +42,11 @@ namespace Valrenia.POVX.Printers.Firmware
                 if (offset > HeaderLength)
                 {
                     var toSkip = offset - HeaderLength;
-                    await ReadFullyAsync(stream, new byte[toSkip], toSkip);
+                    await stream.ReadAtLeastAsync(new byte[toSkip], toSkip, throwOnEndOfStream: false);
                 }
             }
 
             return new Pov2FirmwareSource(stream, version, offset, contentLength);
-        }
-
-        /// <summary>
-        /// Reads until count bytes are read or the stream ends, since one ReadAsync may return
-        /// fewer bytes than asked for; returns the number of bytes read.
-        /// </summary>
-        private static async Task<int> ReadFullyAsync(Stream stream, byte[] buf, int count)
-        {
-            var total = 0;
-            int read;
-            while (total < count && (read = await stream.ReadAsync(buf, total, count - total)) > 0)
-            {
-                total += read;
-            }
-            return total;
         }
 
         private static short ToInt16(byte[] buf, int i)
