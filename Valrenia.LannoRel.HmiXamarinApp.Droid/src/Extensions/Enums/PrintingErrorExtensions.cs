@@ -5,8 +5,7 @@ namespace Valrenia.LannoRel.HmiXamarinApp.Droid.Extensions.Enums
     public static class PrintingErrorExtensions
     {
         /// <summary>
-        /// These are compiled Android resource IDs, and they must change whenever the generated
-        /// resources change.
+        /// The drawable resource ids of the error and warning icons.
         /// </summary>
         private const int ErrorImageId = Resource.Drawable.ic_printing_error;
         private const int WarningImageId = Resource.Drawable.ic_printing_warning;
