@@ -121,6 +121,29 @@ namespace LanroTor.Core.Tests
             Assert.Equal(new[] { "WO", "SG:0064", "WO", "SG:0060", "XT", "SG:0004", "WO" }, sent);
         }
 
+        [Fact]
+        public async Task PrintManagerJob_PrinterFaultBlocksTheJobInsteadOfRetrying()
+        {
+            var module = new SimModule { TypeCode = 0x07 };
+            var manager = new SimPrinter(module).GetPrintManager();
+            var id = PrintJobID.NewId();
+            var blocked = new TaskCompletionSource<QueueStatus>(TaskCreationOptions.RunContinuationsAsynchronously);
+            manager.QueueStatusChanged += (s, e) =>
+            {
+                if (e.QueueStatus.Queue.Any(j => j.ErrorState != null))
+                    blocked.TrySetResult(e.QueueStatus);
+            };
+
+            manager.InitPrintJob(id, PrintConfig.New().SetPagesCount(1, SplitLineEnum.Cut).Build());
+            manager.AddRasterPage(id, 0, PatternImageSource.TopBottomEdges(192, 64));
+
+            Assert.Same(blocked.Task, await Task.WhenAny(blocked.Task, Task.Delay(10000)));
+            Assert.Equal((id, "UnknownError"), blocked.Task.Result.Queue.Select(j => (j.Id, j.ErrorState.ErrorId)).Single());
+            var sends = module.Names.Count();
+            await Task.Delay(1500);
+            Assert.Equal(sends, module.Names.Count());
+        }
+
         [Theory]
         [InlineData(0x00, 2, 0, 0x02, false, null, 3)]
         [InlineData(0x00, 6, 0, 0x02, false, "BadConnection", 6)]

@@ -460,8 +460,8 @@ namespace Valrenia.POVX.Printers.Print
                     PLog.VT($"pt.Status={pt?.Status} ?={pt == printTask}");
                     PLog.VT($"pt.Exception={pt?.Exception}");
 
-                    // Only a PrintJobException that names the current first job blocks that job;
-                    // any other fault is logged and the next job is tried.
+                    // A fault blocks the current first job, unless it is a PrintJobException that
+                    // names another job.
                     if (pt?.IsFaulted ?? false)
                     {
                         var ae = pt.Exception;
@@ -469,22 +469,22 @@ namespace Valrenia.POVX.Printers.Print
                         var pe = ae?.InnerException as PrintJobException;
 
 
-                        if (pe != null)
+                        if (ae?.InnerException != null)
                         {
                             lock (_queueLock)
                             {
                                 var j = queue.GetFirstJob();
-                                if (j == null || j.Id != pe.JobId)
+                                if (j == null || (pe != null && j.Id != pe.JobId))
                                 {
-                                    PLog.VTM($"FIXME! Received print error not for first job: {j?.Id}!={pe.JobId}");
+                                    PLog.VTM($"FIXME! Received print error not for first job: {j?.Id}!={pe?.JobId}");
                                 }
                                 else
                                 {
-                                    PLog.VTM($"Blocking job {pe.JobId} until retry from user");
+                                    PLog.VTM($"Blocking job {j.Id} until retry from user");
                                     // Paused and blocked, so RunPrintTask skips the job until
                                     // ResumeFirstPrintJob clears both.
                                     j.IsPaused = true;
-                                    j.BlockedBy = pe;
+                                    j.BlockedBy = ae.InnerException;
                                     status = queue.GetStatus();
                                 }
                             }
