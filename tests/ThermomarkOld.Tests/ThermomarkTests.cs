@@ -216,6 +216,13 @@ namespace ThermomarkOld.Tests
             queue.ClearLastPrintJob();
             queue.AddBitmapPage(job, 0, 1, 1, Page(16, 8), 50, 30, Roll, User);
             Assert.Equal(PrintJobState.Completed, queue.GetQueueStatus().LastPrintJob.State);
+
+            // A page's raster gone from the cache when the last page comes: the merge fails the job.
+            var lost = PrintJobID.NewId();
+            queue.AddBitmapPage(lost, 0, 2, 1, Page(16, 8), 50, 30, Roll, User);
+            File.Delete(Path.Combine(printer.Driver.GetPrintJobDir(lost), lost.Guid + "-1.ras"));
+            queue.AddBitmapPage(lost, 1, 2, 1, Page(16, 8), 50, 30, Roll, User);
+            Assert.Equal(PrintJobState.Error, queue.GetQueueStatus().Queue.Single().State);
             SimulatedRadio.Unregister(device);
         }
 

@@ -54,10 +54,10 @@ public abstract class ThermomarkPrintManager
     var rasPath   = Path.Combine(tempDir, $"{name}.ras");
     var rasLog    = Path.Combine(tempDir, $"{name}.ras.log");
 
-    // The native return code is not checked, so a conversion failure surfaces only if later steps
-    // throw.
-    drv.ImageToRasterBitmapFile(model.ModelId(), jobId.Guid.ToString(), name, bmpPath, copies, cupsParam, rasPath,
-      rasLog);
+    // A non-zero native return code is a failed step; its log file tells why.
+    if (drv.ImageToRasterBitmapFile(model.ModelId(), jobId.Guid.ToString(), name, bmpPath, copies, cupsParam, rasPath,
+      rasLog) != 0)
+      throw new IOException($"Page {name} was not converted to a raster, see {rasLog}");
 
     string prnPath;
     string logPath;
@@ -75,9 +75,11 @@ public abstract class ThermomarkPrintManager
 
       var mergeName = jobId.Guid.ToString() + "-merge";
       rasPath = Path.Combine(tempDir, $"{mergeName}.ras");
-      drv.MergeRasters(rasterDict[jobId], rasPath);
+      var merged = drv.MergeRasters(rasterDict[jobId], rasPath);
       // Cleared before conversion so the list does not grow if the same job id is used again.
       ResetPrintJob(jobId);
+      if (merged != 0)
+        throw new IOException($"Rasters of job {jobId} were not merged into {rasPath}");
       prnPath = Path.Combine(tempDir, $"{mergeName}.prn");
       logPath = Path.Combine(tempDir, $"{mergeName}.prn.log");
     }
@@ -88,8 +90,9 @@ public abstract class ThermomarkPrintManager
     }
 
     // In the merged case the input is the merged raster, while pageName still names the last page.
-    drv.RasterToCab(model.ModelId(), jobId.Guid.ToString(), name, rasPath, copies, cupsParam, prnPath,
-      logPath);
+    if (drv.RasterToCab(model.ModelId(), jobId.Guid.ToString(), name, rasPath, copies, cupsParam, prnPath,
+      logPath) != 0)
+      throw new IOException($"Raster {rasPath} was not converted to a print file, see {logPath}");
 
     return prnPath;
   }
