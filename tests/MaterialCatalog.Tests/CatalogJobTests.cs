@@ -76,12 +76,15 @@ namespace MaterialCatalog.Tests
         }
 
         [Theory]
-        [InlineData("AC-25", new[] { 1 })]
-        [InlineData(" Yellow 50 ", new[] { 4 })]
-        public async Task Search_MatchesMaterialsAndLinkedCompetitors(string q, int[] expectedIds)
+        [InlineData("AC-25", 0, new[] { 1 })]
+        [InlineData(" Yellow 50 ", 0, new[] { 4 })]
+        [InlineData("acme", 32, new[] { 2 })]
+        public async Task Search_MatchesMaterialsAndLinkedCompetitors(string q, int color, int[] expectedIds)
         {
             var products = await ShippedCatalog.Products();
-            Assert.Equal(expectedIds, products.FetchMaterialsList(Request(q)).data.Select(p => p.id));
+            var list = products.FetchMaterialsList(color == 0 ? Request(q) : Request(q, filters: ("3", new[] { color })));
+            Assert.Equal(expectedIds, list.data.Select(p => p.id));
+            Assert.Equal(expectedIds.Length, list.meta.total);
         }
 
         [Theory]

@@ -468,7 +468,13 @@ namespace MaterialCatalog.Controllers
 
                 swtxt.Append(" JOIN lnk_material_competitives lnk ON (material.material_id = lnk.material_id) ");
                 swtxt.Append(" JOIN  competitives cmp ON (cmp.competitives_id = lnk.competitives_id) ");
-                swtxt.Append(" WHERE cmp.competitives_article LIKE '%" + token_for_where + "%' OR cmp.competitives_text_search LIKE '%" + token_for_where + "%' ");
+                swtxt.Append(" WHERE (cmp.competitives_article LIKE '%" + token_for_where + "%' OR cmp.competitives_text_search LIKE '%" + token_for_where + "%') ");
+                // The request's filters and material-files requirement hold for these materials too.
+                string whereForCompetitives = GenerateFiltersWhere(GenerateNonFilterConditions(null, filterRequiresMatfiles), filtersWork)?.ToString();
+                if (!string.IsNullOrEmpty(whereForCompetitives))
+                {
+                    swtxt.Append(" AND " + whereForCompetitives);
+                }
 
                 // A material linked to several matching competitors would otherwise appear once
                 // per link.
