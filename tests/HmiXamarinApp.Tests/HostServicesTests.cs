@@ -182,16 +182,18 @@ namespace HmiXamarinApp.Tests
             List<Uri> picked = null;
             var cancelled = 0;
 
-            app.Call(() => loader.OnLoadImages(1024, 90, list => picked = list, () => cancelled++));
+            var pick = app.Call(() => loader.OnLoadImages(1024, 90, list => picked = list, () => cancelled++));
             Input.AnswerResult(image);
             app.Screen();
             Assert.Equal(image, picked.Single().LocalPath);
+            Assert.Same(picked, pick.IsCompleted ? pick.Result : null);
             Assert.Equal(0, cancelled);
 
-            app.Call(() => loader.OnLoadImages(1024, 90, list => picked = null, () => cancelled++));
+            pick = app.Call(() => loader.OnLoadImages(1024, 90, list => picked = null, () => cancelled++));
             Input.AnswerResult();
             app.Screen();
             Assert.Equal(1, cancelled);
+            Assert.True(pick.IsCanceled);
         }
 
         [Fact]

@@ -43,10 +43,11 @@ namespace Valrenia.LannoRel.HmiXamarinApp.Droid.Dependencies
         }
 
         private RequestParameters currentRequestParameters;
+        private System.Threading.Tasks.TaskCompletionSource<List<Uri>> currentTaskCompletion;
 
         public System.Threading.Tasks.Task<List<Uri>> OnLoadImages(int maxPixelDimension, int percentQuality, Action<List<Uri>> picturesAvailable, Action assumeCancelled)
         {
-            // The task is never completed here; results arrive only through the callbacks.
+            // The task completes with the picked images as the callbacks are called, or is cancelled.
             var tcs = new System.Threading.Tasks.TaskCompletionSource<List<Uri>>();
             // A second call while one is pending throws instead of queuing.
             if (currentRequestParameters != null)
@@ -55,6 +56,7 @@ namespace Valrenia.LannoRel.HmiXamarinApp.Droid.Dependencies
             }
 
             currentRequestParameters = new RequestParameters(maxPixelDimension, percentQuality, picturesAvailable, assumeCancelled);
+            currentTaskCompletion = tcs;
 
             var imageIntent = new Intent();
             imageIntent.SetType("image/*");
@@ -118,6 +120,7 @@ namespace Valrenia.LannoRel.HmiXamarinApp.Droid.Dependencies
                 }
 
                 currentRequestParameters.PictureAvailable(namesList);
+                currentTaskCompletion.TrySetResult(namesList);
                 wasFinished = true;
             }
             finally
@@ -126,6 +129,7 @@ namespace Valrenia.LannoRel.HmiXamarinApp.Droid.Dependencies
                 if (!wasFinished)
                 {
                     currentRequestParameters.AssumeCancelled();
+                    currentTaskCompletion.TrySetCanceled();
                 }
                 
                 // Clearing this allows the next OnLoadImages call.
