@@ -190,6 +190,43 @@ namespace LanroTor.Core.Tests
             Assert.Equal(11, DecodeColumns(module.Sent.Take(1)).Count);
         }
 
+        [Theory]
+        [InlineData(0, null)]
+        [InlineData(1, "BadConnection")]
+        public async Task CommandQueue_SgAcceptedOnRetryGivesTheNextSgItsColumnsLeft(byte retrySerialShift, string error)
+        {
+            var module = new SimModule();
+            var printer = new SimPrinter(module);
+            var sgReplies = 0;
+            module.Reply = c =>
+            {
+                var reply = module.Ds((byte)(sgReplies == 0 ? 0x40 : 0), (byte)(c.Data[^7] + (sgReplies == 1 ? retrySerialShift : 0)));
+                reply[13] = (byte)(++sgReplies == 2 ? 0x01 : 0);
+                return reply;
+            };
+            var queue = new ConcurrentQueue<AbstractCommand>(new[] { Sg(64, 200), Sg(64, 100) });
+
+            var caught = await Record.ExceptionAsync(() => CommandSequenceClient.GetCommandSequenceClient(printer).AddCommandQueue(queue).ExecuteAsync(module));
+
+            Assert.Equal(error, (caught as PrintException)?.ErrorId);
+            if (error == null)
+                Assert.Equal(new[] { 0, 0, 256 }, module.Sent.Select(c => ((SGParameterData)((ParameterizedCommand)c).ParameterData).LeftColumnsLastSG));
+        }
+
+        [Fact]
+        public async Task CommandQueue_ClientPrintsAgainAfterACancelledPrint()
+        {
+            var module = new SimModule();
+            var printer = new SimPrinter(module);
+            var client = CommandSequenceClient.GetCommandSequenceClient(printer);
+            module.Reply = c => { printer.CancelPrinting(); return module.Ds(0, c.Data[^7]); };
+            await Assert.ThrowsAnyAsync<OperationCanceledException>(() => client.AddCommand(Sg(64, 10)).ExecuteAsync(module));
+
+            module.Reply = null;
+            await client.AddCommand(Sg(64, 10)).ExecuteAsync(module);
+            Assert.Equal(2, module.Names.Count(n => n == "SG"));
+        }
+
         private static AbstractCommand Sg(int w, int h) => ParameterizedCommandBuilder.SGCommandBuilder(0, 0, w, h, new byte[w / 8 * h]);
 
         [Theory]

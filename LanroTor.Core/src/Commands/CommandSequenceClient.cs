@@ -114,6 +114,12 @@ namespace LanroTor.Core.Commands
         /// </summary>
         public async Task ExecuteAsync(LanrotorAbstractConnectionModule lanrotorAbstractConnectionModule, byte lastSerial = 0x00)
         {
+            // A print cancelled earlier on this client leaves its token cancelled; this run takes a new one.
+            if (_cts.IsCancellationRequested)
+            {
+                _cts = new CancellationTokenSource();
+                _token = _cts.Token;
+            }
             lanrotorAbstractPrinter.PrinterCallback?.PrintStart();
             lanrotorAbstractConnectionModule.Cts = _cts;
             lanrotorAbstractConnectionModule.Token = _token;
@@ -352,6 +358,16 @@ namespace LanroTor.Core.Commands
                                                 DSResponse dsResponse2 = resp.DSResponseParse();
                                                 if (dsResponse2 != null && !dsResponse2.IsValidationError())
                                                 {
+                                                    if (realRequestCommand.Name == "SG")
+                                                    {
+                                                        // The accepted reply gives the columns left and must echo the SG's serial.
+                                                        leftColumnsLastSG = dsResponse2.ColumnLeft;
+                                                        if (dsResponse2.SGSerial != sendingSerial)
+                                                        {
+                                                            lanrotorAbstractPrinter.ExceptionCallback?.OnResponseNotMatchedError(realRequestCommand.Name, resp.Name);
+                                                            throw new PrintException("BadConnection", string.Format("Response serial {0} doesn't match with sender {1}", dsResponse2.SGSerial, sendingSerial));
+                                                        }
+                                                    }
                                                     dsResponse = dsResponse2;
                                                     break;
                                                 }
