@@ -160,6 +160,12 @@ namespace HmiXamarinApp.Tests
             var mail = app.Screen();
             Assert.Contains("android.intent.action.SEND", mail);
             Assert.Contains("Marking App: export of the wishlist 'Shelf'", mail);
+            // Another app gets the file through the app's file provider, never as a file: URI.
+            Assert.Matches("content://valrenia.lannorel.hmixamarinapp.fileprovider/external_cache/wishlist[^/]*.csv", mail);
+            Input.AnswerResult();
+            var ioHelper = app.Resolve<IOHelper>();
+            app.Call(() => { ioHelper.SendByEmail("wishlist.csv", "Shelf"); return 0; });
+            Assert.Matches("content://valrenia.lannorel.hmixamarinapp.fileprovider/external_cache/wishlist[^/]*.csv", app.Screen());
             Input.AnswerResult();
 
             await app.Call(() => pdf.OpenPdfAsync(Path.Combine(personal, "manual.pdf")));

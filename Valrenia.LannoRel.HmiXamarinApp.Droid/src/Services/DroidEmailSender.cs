@@ -43,7 +43,9 @@ namespace Valrenia.LannoRel.HmiXamarinApp.Droid.Services
 
 
 				Intent emailIntent = new Intent(Intent.ActionSend);
-				Android.Net.Uri path = Android.Net.Uri.FromFile(newFile);
+				Android.Net.Uri path = AndroidX.Core.Content.FileProvider.GetUriForFile(Android.App.Application.Context,
+						Android.App.Application.Context.PackageName + ".fileprovider", newFile);
+				emailIntent.AddFlags(ActivityFlags.GrantReadUriPermission);
 				emailIntent.PutExtra(Intent.ExtraSubject, "Marking App: export of the wishlist '" + wishListName + "'");
 				emailIntent.PutExtra(Intent.ExtraStream, path);
 				// The "message/rfc822" type narrows the chooser towards mail apps.

@@ -33,7 +33,8 @@ namespace Valrenia.LannoRel.HmiXamarinApp.Droid.Services
                 // The copy overwrites the temp file created above.
                 System.IO.File.Copy(filesDir, tempFile.Path, true);
                 var email = new Intent(Intent.ActionSend);
-                var uri = Android.Net.Uri.FromFile(tempFile);
+                var uri = AndroidX.Core.Content.FileProvider.GetUriForFile(Application.Context, Application.Context.PackageName + ".fileprovider", tempFile);
+                email.AddFlags(ActivityFlags.GrantReadUriPermission);
 
                 email.PutExtra(Android.Content.Intent.ExtraSubject,
                     $"Northwind Marking App: export of the wishlist '{wishListName}'");

@@ -282,7 +282,8 @@ namespace Valrenia.LannoRel.HmiXamarinApp.Droid.Views
             file.SetWritable(true);
             System.IO.File.Copy(filePath, file.Path, true);
             Intent sendIntent = new Intent("android.intent.action.SEND");
-            var uri = global::Android.Net.Uri.FromFile(file);
+            var uri = AndroidX.Core.Content.FileProvider.GetUriForFile(this, PackageName + ".fileprovider", file);
+            sendIntent.AddFlags(ActivityFlags.GrantReadUriPermission);
             sendIntent.PutExtra(Intent.ExtraSubject,
                 "Northwind Marking App: export of the wishlist '" + wishListName + "'");
             sendIntent.PutExtra(Intent.ExtraStream, uri);

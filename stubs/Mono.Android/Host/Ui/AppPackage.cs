@@ -14,11 +14,16 @@ namespace AndroidHost.Ui
         public static int VersionCode { get; set; } = 1;
 
         /// <summary>
+        /// The manifest's root element; null before Load.
+        /// </summary>
+        public static XElement Manifest { get; private set; }
+
+        /// <summary>
         /// Reads package, android:versionCode and android:versionName of the manifest's root element.
         /// </summary>
         public static void Load(string manifestPath)
         {
-            var manifest = XDocument.Load(manifestPath).Root;
+            var manifest = Manifest = XDocument.Load(manifestPath).Root;
             PackageName = (string)manifest.Attribute("package") ?? PackageName;
             VersionName = (string)manifest.Attribute(Android + "versionName") ?? VersionName;
             if (int.TryParse((string)manifest.Attribute(Android + "versionCode"), out var code))
