@@ -466,10 +466,11 @@ namespace Valrenia.POVX.Printers.Print
                     {
                         var ae = pt.Exception;
                         PLog.VTM("FIXME? Consumed task exception");
-                        var pe = ae?.InnerException as PrintJobException;
+                        var fault = ae?.InnerException;
+                        var pe = fault as PrintJobException;
 
 
-                        if (ae?.InnerException != null)
+                        if (fault != null)
                         {
                             lock (_queueLock)
                             {
@@ -484,7 +485,7 @@ namespace Valrenia.POVX.Printers.Print
                                     // Paused and blocked, so RunPrintTask skips the job until
                                     // ResumeFirstPrintJob clears both.
                                     j.IsPaused = true;
-                                    j.BlockedBy = ae.InnerException;
+                                    j.BlockedBy = fault;
                                     status = queue.GetStatus();
                                 }
                             }

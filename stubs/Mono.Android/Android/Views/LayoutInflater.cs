@@ -117,7 +117,7 @@ namespace Android.Views
             {
                 return (XDocument.Parse(builtIn, LoadOptions.SetLineInfo), ResourceTable.NameOf(resource));
             }
-            var file = ResourceTable.LayoutFile(resource);
+            var file = ResourceTable.XmlFile(resource, "layout");
             if (file == null)
             {
                 throw new Android.Content.Res.Resources.NotFoundException("Resource ID #0x" + resource.ToString("x") + " (no layout file"

@@ -5,7 +5,7 @@ namespace AndroidHost.Ui
 {
     public static class AppPackage
     {
-        private static readonly XNamespace Android = "http://schemas.android.com/apk/res/android";
+        internal static readonly XNamespace Android = "http://schemas.android.com/apk/res/android";
 
         public static string PackageName { get; set; } = "com.androidhost.app";
 

@@ -182,12 +182,12 @@ namespace AndroidHost.Ui
         }
 
         /// <summary>
-        /// res/layout/NAME.xml (or the first layout-* folder holding it) for a layout id.
+        /// res/TYPE/NAME.xml (or the first TYPE-* folder holding it) for an id of that type (layout, xml).
         /// </summary>
-        internal static string LayoutFile(int id)
+        internal static string XmlFile(int id, string type)
         {
-            var name = EntryOf(id, "layout");
-            return name == null ? null : FindFile(new[] { "layout" }, name, ".xml");
+            var name = EntryOf(id, type);
+            return name == null ? null : FindFile(new[] { type }, name, ".xml");
         }
 
         /// <summary>

@@ -10,23 +10,20 @@ namespace AndroidX.Core.Content
 {
     public class FileProvider : Java.Lang.Object
     {
-        private static readonly XNamespace AndroidNs = "http://schemas.android.com/apk/res/android";
-
         /// <summary>
         /// content://AUTHORITY/ROOT-NAME/PATH-UNDER-THE-ROOT; a file under none of the provider's roots, or an
         /// authority no provider of the manifest has, is refused.
         /// </summary>
         public static Android.Net.Uri GetUriForFile(Context context, string authority, Java.IO.File file)
         {
-            var provider = AppPackage.Manifest?.Descendants("provider").FirstOrDefault(p => (string)p.Attribute(AndroidNs + "authorities") == authority)
+            var provider = AppPackage.Manifest?.Descendants("provider").FirstOrDefault(p => (string)p.Attribute(AppPackage.Android + "authorities") == authority)
                 ?? throw new Java.Lang.IllegalArgumentException("Couldn't find meta-data for provider with authority " + authority);
-            var paths = (string)provider.Elements("meta-data").First(m => (string)m.Attribute(AndroidNs + "name") == "android.support.FILE_PROVIDER_PATHS").Attribute(AndroidNs + "resource");
+            var paths = (string)provider.Elements("meta-data").First(m => (string)m.Attribute(AppPackage.Android + "name") == "android.support.FILE_PROVIDER_PATHS").Attribute(AppPackage.Android + "resource");
             var full = Path.GetFullPath(file.Path);
-            foreach (var root in XDocument.Load(Path.Combine(ResourceTable.ResDirectory, paths.TrimStart('@') + ".xml")).Root.Elements())
+            foreach (var root in XDocument.Load(ResourceTable.XmlFile(ResourceTable.Resolve(paths), "xml")).Root.Elements("external-cache-path"))
             {
-                var dir = root.Name.LocalName == "external-cache-path" ? context.ExternalCacheDir : null;
-                var rootPath = dir == null ? null : Path.GetFullPath(Path.Combine(dir.Path, (string)root.Attribute("path") ?? string.Empty));
-                if (rootPath != null && full.StartsWith(rootPath.TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar, StringComparison.Ordinal))
+                var rootPath = Path.GetFullPath(Path.Combine(context.ExternalCacheDir.Path, (string)root.Attribute("path") ?? string.Empty));
+                if (full.StartsWith(rootPath.TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar, StringComparison.Ordinal))
                 {
                     var relative = Path.GetRelativePath(rootPath, full).Replace(Path.DirectorySeparatorChar, '/');
                     return Android.Net.Uri.Parse("content://" + authority + "/" + Android.Net.Uri.Encode((string)root.Attribute("name"), string.Empty)
